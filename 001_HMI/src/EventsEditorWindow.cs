@@ -1,0 +1,571 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.Drawing;
+using System.Windows.Forms;
+using PelvaLin.HMI.Controls;
+using PelvaLin.HMI.Script;
+using InterCode;
+using Lorrerix.IHMIControl;
+using Lorrerix.Libraries.Forms.Docking;
+
+public sealed partial class EventsEditorWindow : DockableWindow
+{
+    void OpenMouseDownEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenMouseUpEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenMouseMoveEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenKeyDownEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenKeyUpEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenClickEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenDoubleClickEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    /// <summary>
+    /// Copies every stored property onto the control. A new Font is created on each call.
+    /// </summary>
+    void ApplyControlProperties(Control sender, HMICtr hmiCtr)
+    {
+        sender.Visible = true;
+        sender.Name = hmiCtr.name;
+        sender.Text = hmiCtr.text;
+        sender.Location = hmiCtr.location;
+        sender.Size = hmiCtr.size;
+        sender.BackColor = hmiCtr.backColor;
+        sender.ForeColor = hmiCtr.foreColor;
+        sender.Font = new Font(hmiCtr.fontName, hmiCtr.fontSize, hmiCtr.fontStyle);
+        sender.Anchor = hmiCtr.anchor;
+        sender.Dock = hmiCtr.dock;
+    }
+
+    /// <summary>
+    /// Only size and location are applied, so other properties are left as the designer has them.
+    /// </summary>
+    void ApplyControlBounds(Control sender, HMICtr hmiCtr)
+    {
+        sender.Size = hmiCtr.size;
+        sender.Location = hmiCtr.location;
+    }
+
+    /// <summary>
+    /// Timer Tick is the only event routed to the timer variant; the other event methods here all
+    /// go to OpenEventEditor.
+    /// </summary>
+    void OpenTimerTickEditor(string cmd)
+    {
+        OpenTimerEventEditor(cmd);
+    }
+
+    void OpenLoadEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenShownEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenResizeEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenPaintEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenEnterEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenLeaveEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenValueChangedEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenCheckedChangedEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenTextChangedEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenSelectedIndexChangedEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenDragEnterEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenDragDropEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenFocusEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenValidatingEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenActivatedEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    void OpenClosingEditor(string cmd)
+    {
+        OpenEventEditor(cmd);
+    }
+
+    /// <summary>
+    /// Opens the script editor for one event of the first selected control. An editor that is
+    /// already docked is found by its tab text and brought forward, so each control and event pair
+    /// gets one editor. Any other selected components are ignored.
+    /// </summary>
+    void OpenEventEditor(string cmd)
+    {
+        if (cmd != ResourceStrings.ue(-444289881))
+        {
+            ISelectionService selectionService = (ISelectionService)designServices.GetService(typeof(ISelectionService));
+            if (selectionService.SelectionCount > 0)
+            {
+                object[] selComps = new object[selectionService.SelectionCount];
+                selectionService.GetSelectedComponents().CopyTo(selComps, 0);
+                Control selCtr = (Control)selComps[0];
+                CommonCtr commonCtr = (CommonCtr)selCtr.Tag;
+                bool exists = false;
+                foreach (IDockableWindow win in DockContainer.Contents)
+                {
+                    EventEditorWindow existingCodeEditor = win as EventEditorWindow;
+                    if (existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
+                    {
+                        exists = true;
+                        existingCodeEditor.Show();
+                        break;
+                    }
+                }
+
+                if (!exists)
+                {
+                    EventEditorWindow ce = new EventEditorWindow();
+                    // The editor reports changes back through these callbacks. One applies bounds
+                    // only, the other applies every stored property.
+                    ce.ControlPropertiesChangedAction += ApplyControlBounds;
+                    ce.InitControlAction += ApplyControlProperties;
+                    ce.Show(DockContainer);
+                    // This must be built exactly like the text compared in the search loop above.
+                    // If the two differ, a second editor opens for the same event.
+                    ce.TabText = commonCtr.Name + ResourceStrings.ue(-444289870) + cmd;
+                    ce.codeEditor.StartEditor(commonCtr.eventsCode[cmd]);
+                    // The editor carries the control's CommonCtr. CompileScreenScript reads it
+                    // back from the sender's Tag.
+                    ce.Tag = selCtr.Tag;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Builds the whole screen script in a fixed order: declarations, instantiation, screen-level
+    /// code, and then the event blocks of the control being edited. The sender must be an
+    /// EventEditorWindow whose Tag is a CommonCtr.
+    /// </summary>
+    void CompileScreenScript(object sender)
+    {
+        string hmiCoords = string.Empty;
+        int n = controlList.Count;
+        // This starts at 1 because entry 0 of controlList is the screen itself, which is read
+        // separately below.
+        for (int i = 1; i < n; i++)
+        {
+            CommonCtr comp = controlList[i];
+            // Timers get their own declaration form, and ExterCtr entries get none.
+            if (comp.Type == ResourceStrings.ue(-444286064))
+            {
+                hmiCoords = hmiCoords + ResourceStrings.ue(-444289161) + comp.Name + ResourceStrings.ue(-444289148);
+            }
+            else if (!(comp is ExterCtr))
+            {
+                hmiCoords = hmiCoords + comp.Type + ResourceStrings.ue(-444289138) + comp.Name + ResourceStrings.ue(-444289148);
+            }
+        }
+
+        List<String> controlTypeList = new List<string>();
+        foreach (Control c in hmiPanel.Controls)
+        {
+            if (c is IHMIControl)
+            {
+                IHMIControl p = (IHMIControl)c;
+                // The designer name is overwritten with NameId, the identifier the script uses for
+                // this control.
+                c.Name = p.NameId;
+
+                hmiCoords = hmiCoords + c.ProductName + ResourceStrings.ue(-444289870) + c.ProductName + ResourceStrings.ue(-444289138) + p.NameId + ResourceStrings.ue(-444289148);
+                // Each ProductName is kept once; this list goes to both Code and Compile.
+                if (!controlTypeList.Contains(c.ProductName))
+                {
+                    controlTypeList.Add(c.ProductName);
+                }
+            }
+        }
+        hmiCoords += ResourceStrings.ue(-444289130);
+
+        CommonCtr commonCtr = (CommonCtr)((EventEditorWindow)sender).Tag;
+
+        for (int i = 1; i < n; i++)
+        {
+            CommonCtr comp = controlList[i];
+            if (!(comp is ExterCtr))
+            {
+                if (comp.Type != ResourceStrings.ue(-444286064))
+                {
+                    hmiCoords = hmiCoords + comp.Name + ResourceStrings.ue(-444289073) + comp.Type + ResourceStrings.ue(-444289064) + comp.Name + ResourceStrings.ue(-444289035);
+                }
+                else
+                {
+                    TimerCtr tm = (TimerCtr)comp;
+                    hmiCoords = hmiCoords + comp.Name + ResourceStrings.ue(-444289535);
+                    hmiCoords = hmiCoords + comp.Name + ResourceStrings.ue(-444289512) + tm.Interval.ToString() + ResourceStrings.ue(-444289148);
+                    hmiCoords = hmiCoords + comp.Name + ResourceStrings.ue(-444289494);
+                    // This extra line is written only for the timer whose editor triggered the
+                    // compile.
+                    if (commonCtr.Name == comp.Name)
+                    {
+                        hmiCoords = hmiCoords + comp.Name + ResourceStrings.ue(-444289468) + comp.Name + ResourceStrings.ue(-444289435);
+                    }
+                }
+            }
+        }
+
+        foreach (Control c in hmiPanel.Controls)
+        {
+            if (c is IHMIControl)
+            {
+                IHMIControl p = (IHMIControl)c;
+                hmiCoords = hmiCoords + p.NameId + ResourceStrings.ue(-444289073) + c.ProductName + ResourceStrings.ue(-444289870) + c.ProductName + ResourceStrings.ue(-444289064) + p.NameId + ResourceStrings.ue(-444289035);
+            }
+        }
+        hmiCoords += ResourceStrings.ue(-444289419);
+
+        CommonCtr hmiCommonCtr = controlList[0];
+        // Screen-level code is wrapped only when its key exists. A null or empty body still emits
+        // the wrapper with nothing inside.
+        if (hmiCommonCtr.eventsCode.ContainsKey(ResourceStrings.ue(-444292261)))
+        {
+            hmiCoords += ResourceStrings.ue(-444289407);
+            string code = hmiCommonCtr.eventsCode[ResourceStrings.ue(-444292261)];
+            if (code != null && code != string.Empty)
+            {
+                hmiCoords += code;
+            }
+            hmiCoords += ResourceStrings.ue(-444289379);
+        }
+        hmiCoords += ResourceStrings.ue(-444289368);
+
+        // Only the edited control's event blocks are compiled here, not those of the other
+        // controls. The screen-level key is skipped because it was already emitted above.
+        foreach (KeyValuePair<String, String> block in commonCtr.eventsCode)
+        {
+            if (block.Key != ResourceStrings.ue(-444289881))
+            {
+                // Four event keys get their own header endings; every other key shares the generic
+                // one.
+                if (block.Key == ResourceStrings.ue(-444289345))
+                {
+                    hmiCoords = hmiCoords + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444289304);
+                    hmiCoords = hmiCoords + block.Value + ResourceStrings.ue(-444290814);
+                }
+                else if (block.Key == ResourceStrings.ue(-444290802))
+                {
+                    hmiCoords = hmiCoords + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290779);
+                    hmiCoords = hmiCoords + block.Value + ResourceStrings.ue(-444290814);
+                }
+                else if (block.Key == ResourceStrings.ue(-444292178))
+                {
+                    hmiCoords = hmiCoords + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290740);
+                    hmiCoords = hmiCoords + block.Value + ResourceStrings.ue(-444290814);
+                }
+                else if (block.Key == ResourceStrings.ue(-444292113))
+                {
+                    hmiCoords = hmiCoords + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290711);
+                    hmiCoords = hmiCoords + block.Value + ResourceStrings.ue(-444290814);
+                }
+                else if (block.Key != ResourceStrings.ue(-444292261))
+                {
+                    hmiCoords = hmiCoords + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290673);
+                    hmiCoords = hmiCoords + block.Value + ResourceStrings.ue(-444290814);
+                }
+            }
+        }
+
+        // A fresh engine replaces the previous one on each compile.
+        scriptEngine = new ScriptEng(null, null);
+        scriptEngine.Code(hmiCoords, controlTypeList);
+
+        // A throwaway form is handed to Compile and disposed when the using block ends.
+        using (Form xForm = new Form())
+        {
+            bool sucess = scriptEngine.Compile(xForm, true, controlTypeList);
+            xForm.Close();
+
+            List<string> ec = scriptEngine.errorList;
+            // On failure, the errors are loaded into the editor that asked for the compile.
+            if (!sucess)
+            {
+                for (int k = 0; k < ec.Count; k++)
+                {
+                    int num = 0;
+                    ec[k] = num.ToString();
+                }
+                ((EventEditorWindow)sender).codeEditor.LoadCompileErrors(scriptEngine.errorListDesc, ec, scriptEngine.errorColList);
+                ((EventEditorWindow)sender).codeEditor.Focus();
+                ((EventEditorWindow)sender).codeEditor.tsMessage.Text = ResourceStrings.ue(-444290661);
+            }
+            else
+            {
+                // Empty lists clear any errors shown by an earlier failed compile, and the first
+                // description becomes the status text.
+                List<string> s1 = new List<string>();
+                List<string> s2 = new List<string>();
+                List<string> s3 = new List<string>();
+
+                ((EventEditorWindow)sender).codeEditor.LoadCompileErrors(s1, s2, s3);
+                ((EventEditorWindow)sender).codeEditor.tsMessage.Text = scriptEngine.errorListDesc[0];
+            }
+        }
+    }
+
+    /// <summary>
+    /// Same flow as OpenEventEditor, but the selection is a Timer component rather than a Control,
+    /// so the cast differs.
+    /// </summary>
+    void OpenTimerEventEditor(string cmd)
+    {
+        if (cmd != ResourceStrings.ue(-444289881))
+        {
+            ISelectionService selectionService = (ISelectionService)designServices.GetService(typeof(ISelectionService));
+            if (selectionService.SelectionCount > 0)
+            {
+                object[] selComps = new object[selectionService.SelectionCount];
+                selectionService.GetSelectedComponents().CopyTo(selComps, 0);
+                System.Windows.Forms.Timer selCtr = (System.Windows.Forms.Timer)selComps[0];
+                CommonCtr commonCtr = (CommonCtr)selCtr.Tag;
+                bool exists = false;
+                EventEditorWindow existingCodeEditor;
+                foreach (IDockableWindow win in DockContainer.Contents)
+                {
+                    existingCodeEditor = win as EventEditorWindow;
+                    if (existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
+                    {
+                        exists = true;
+                        existingCodeEditor.Show();
+                        break;
+                    }
+                }
+
+                if (!exists)
+                {
+                    EventEditorWindow ce = new EventEditorWindow();
+                    ce.ControlPropertiesChangedAction += ApplyControlBounds;
+                    ce.InitControlAction += ApplyControlProperties;
+                    ce.Show(DockContainer);
+                    ce.TabText = commonCtr.Name + ResourceStrings.ue(-444289870) + cmd;
+                    ce.codeEditor.StartEditor(commonCtr.eventsCode[cmd]);
+                    ce.Tag = selCtr.Tag;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Unlike OpenEventEditor, this adds both callbacks to every docked editor visited during the
+    /// search. It also gives a new editor the panel's Tag rather than the selected control's.
+    /// </summary>
+    void OpenEventEditorAttachingHandlers(string cmd)
+    {
+        if (cmd != ResourceStrings.ue(-444289881))
+        {
+            ISelectionService selectionService = (ISelectionService)designServices.GetService(typeof(ISelectionService));
+            if (selectionService.SelectionCount > 0)
+            {
+                object[] selComps = new object[selectionService.SelectionCount];
+                selectionService.GetSelectedComponents().CopyTo(selComps, 0);
+                Control selCtr = (Control)selComps[0];
+                CommonCtr commonCtr = (CommonCtr)selCtr.Tag;
+                bool exists = false;
+                foreach (IDockableWindow win in DockContainer.Contents)
+                {
+                    EventEditorWindow existingCodeEditor = win as EventEditorWindow;
+                    existingCodeEditor.ControlPropertiesChangedAction += ApplyControlBounds;
+                    existingCodeEditor.InitControlAction += ApplyControlProperties;
+                    if (existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
+                    {
+                        exists = true;
+                        existingCodeEditor.Show();
+                        break;
+                    }
+                }
+
+                if (!exists)
+                {
+                    EventEditorWindow ce = new EventEditorWindow();
+                    ce.ControlPropertiesChangedAction += ApplyControlBounds;
+                    ce.InitControlAction += ApplyControlProperties;
+                    ce.Show(DockContainer);
+                    ce.TabText = commonCtr.Name + ResourceStrings.ue(-444289870) + cmd;
+                    ce.codeEditor.StartEditor(commonCtr.eventsCode[cmd]);
+                    ce.Tag = hmiPanel.Tag;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs only when ProjectState.gh is set; otherwise it shows a message.
+    /// </summary>
+    void ShowTagSelector(object sender, EventArgs e)
+    {
+        if (ProjectState.gh != null)
+        {
+            List<string> filesList = new List<string>();
+            // The distinct ProductNames of the panel's controls become the screens the preview
+            // opens.
+            foreach (Control c in hmiPanel.Controls)
+            {
+                if (c is IHMIControl && !filesList.Contains(c.ProductName))
+                {
+                    filesList.Add(c.ProductName);
+                }
+            }
+
+            MainForm2 runForm = new MainForm2();
+            runForm.openScreenNames = filesList;
+            runForm.Show();
+            // The PLC connection is made before the screen named by entry 0 of controlList is
+            // opened.
+            runForm.ConnectToPlc();
+            CommonCtr screenCtr = controlList[0];
+            runForm.OpenScreen(screenCtr.Text);
+            return;
+        }
+        MessageBox.Show(ResourceStrings.ue(-444290648));
+    }
+
+    /// <summary>
+    /// Removes the first controlList entry whose name matches the first selected component, then
+    /// runs the designer's Delete command.
+    /// </summary>
+    void DeleteSelectedControl(object sender, EventArgs e)
+    {
+        ISelectionService selectionService = (ISelectionService)designServices.GetService(typeof(ISelectionService));
+        if (selectionService.SelectionCount > 0)
+        {
+            string name = string.Empty;
+            object[] selComps = new object[selectionService.SelectionCount];
+            selectionService.GetSelectedComponents().CopyTo(selComps, 0);
+            // A Timer is a component rather than a Control, so its CommonCtr is reached through
+            // the Timer's own Tag.
+            if (selComps[0] is System.Windows.Forms.Timer)
+            {
+                System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)selComps[0];
+                if (timer.Tag != null)
+                {
+                    CommonCtr timerCtr = (CommonCtr)timer.Tag;
+                    name = timerCtr.Name;
+                }
+            }
+            else
+            {
+                Control selCtr = (Control)selComps[0];
+                CommonCtr commonCtr = (CommonCtr)selCtr.Tag;
+                name = commonCtr.Name;
+            }
+
+            // Returning here also skips the designer Delete, so this control stays both in the
+            // list and on the surface.
+            if (name == ResourceStrings.ue(-444286836))
+            {
+                return;
+            }
+
+            bool found = false;
+            int index = -1;
+            for (int i = 0; i < controlList.Count; i++)
+            {
+                CommonCtr comp = controlList[i];
+                if (comp.Name == name)
+                {
+                    found = true;
+                    index = i;
+                    break;
+                }
+            }
+            // Only the first entry with the matching name is removed.
+            if (found)
+            {
+                controlList.RemoveAt(index);
+            }
+        }
+        // This runs after controlList is updated, and also runs when nothing is selected.
+        commandRouter.GlobalInvoke(StandardCommands.Delete);
+    }
+
+    /// <summary>
+    /// Enables the events button on every selection change. ProjectState.hl is replaced only when
+    /// something is selected, so clearing the selection leaves the previous array in place.
+    /// </summary>
+    void UpdateSelectionState(object sender, EventArgs e)
+    {
+        eventsToolButton.Enabled = true;
+        ISelectionService selectionService = (ISelectionService)designServices.GetService(typeof(ISelectionService));
+        if (selectionService.SelectionCount > 0)
+        {
+            ProjectState.hl = new object[selectionService.SelectionCount];
+            selectionService.GetSelectedComponents().CopyTo(ProjectState.hl, 0);
+        }
+    }
+}

@@ -1,0 +1,116 @@
+using System;
+using System.CodeDom.Compiler;
+using Microsoft.CSharp;
+using System.Reflection;
+using System.Collections.Generic;
+using PelvaLin.HMI;
+
+namespace PelvaLin.HMI.Script
+{
+    public class ScriptComp
+    {
+
+        /// <summary>
+        /// Uses the default C# provider.
+        /// </summary>
+        public static CompilerResults CompileScript(string Source, string reference, List<string> extCtrls)
+        {
+            CodeDomProvider Compiler = new CSharpCodeProvider();
+            return CompileScript(Source, reference, Compiler, extCtrls);
+        }
+
+        /// <summary>
+        /// Compile errors do not throw; they come back in the results, and any compiled assembly
+        /// exists only in memory.
+        /// </summary>
+        public static CompilerResults CompileScript(string Source, string references, CodeDomProvider Provider, List<string> extCtrls)
+        {
+            CompilerParameters Params = new CompilerParameters();
+            Params.GenerateExecutable = false;
+            Params.GenerateInMemory = true;
+            Params.IncludeDebugInformation = false;
+
+            Params.ReferencedAssemblies.Add("System.Windows.Forms.dll");
+            Params.ReferencedAssemblies.Add("System.dll");
+            Params.ReferencedAssemblies.Add("System.Drawing.dll");
+
+                // References come from the executable's folder, so the current directory does not
+                // change which copies are found.
+                string ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                // GetDirectoryName drops the trailing separator except at a drive root, so one is
+                // added only when missing.
+                if (!ass.EndsWith(@"\")) ass += @"\";
+                ass += "MenuControl.dll";
+                Params.ReferencedAssemblies.Add(ass);
+
+                ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                if (!ass.EndsWith(@"\")) ass += @"\";
+                ass += "ILManager.dll";
+                Params.ReferencedAssemblies.Add(ass);
+                
+                    
+                    ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                    if (!ass.EndsWith(@"\")) ass += @"\";
+                    ass += "EngineDll.dll";
+                    Params.ReferencedAssemblies.Add(ass);
+                    
+
+                    
+                    ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                    if (!ass.EndsWith(@"\")) ass += @"\";
+                    ass += "Lorrerix.Docking.dll";
+                    Params.ReferencedAssemblies.Add(ass);
+
+                    ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                    if (!ass.EndsWith(@"\")) ass += @"\";
+                    ass += "InterCode.dll";
+                    Params.ReferencedAssemblies.Add(ass);
+             
+                    ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                    if (!ass.EndsWith(@"\")) ass += @"\";
+                    ass += "VariableDialog.dll";
+                    Params.ReferencedAssemblies.Add(ass);
+
+                    ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                    if (!ass.EndsWith(@"\")) ass += @"\";
+                    ass += "Graphic.dll";
+                    Params.ReferencedAssemblies.Add(ass);
+
+                    // Each entry is a file name without extension, e.g. "Gauge" becomes "<exe
+                    // folder>\Gauge.dll". A null list throws here.
+                    foreach (string extctr in extCtrls)
+                    {
+                        ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                        if (!ass.EndsWith(@"\")) ass += @"\";
+                        ass = ass +extctr+".dll";
+                        Params.ReferencedAssemblies.Add(ass);
+                    }
+
+            // Lets scripts use the host application's own types.
+            string mainAssembly = System.Reflection.Assembly.GetAssembly(typeof(MainForm)).Location;
+            Params.ReferencedAssemblies.Add(mainAssembly);
+            CompilerResults Results =
+                Provider.CompileAssemblyFromSource(Params, new string[] { Source });
+            return Results;
+        }
+
+        /// <summary>
+        /// Returns an instance of the first type, in GetTypes order, that implements InterfaceName,
+        /// matched ignoring case. Returns null when no type does. The type needs a public
+        /// parameterless constructor.
+        /// </summary>
+        public static object FindInterface(Assembly DLL, string InterfaceName)
+        {
+            object returnVal = null;
+            Type[] types = DLL.GetTypes();
+            foreach (Type aType in types)
+                if (aType.GetInterface(InterfaceName, true) != null)
+                {
+                    returnVal = DLL.CreateInstance(aType.FullName);
+                    break;
+                }
+            return returnVal;
+        }
+
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.ComponentModel.Design.Serialization;
+using System.Runtime.CompilerServices;
+using System.Drawing.Design;
+
+#region Converters
+/// <summary>
+/// Class to convert/transform event code values
+/// </summary>
+public sealed class EventNameConverter : StringConverter
+{
+    /// <summary>
+    /// Constructor
+    /// </summary>
+    public EventNameConverter()
+    {
+
+    }
+
+    /// <summary>
+    /// Gets a collection of standard values supported by the data type.
+    /// </summary>
+    /// <param name="context">An ITypeDescriptorContext that provides context</param>
+    /// <returns></returns>
+    public override Boolean GetStandardValuesSupported(ITypeDescriptorContext context)
+    {
+        // Returning true makes the property grid offer a drop-down list of values.
+        return true;
+    }
+
+ 
+
+    /// <summary>
+    /// Gets a collection of standard values supported by the data type.
+    /// </summary>
+    /// <param name="context">An ITypeDescriptorContext that provides context</param>
+    /// <returns></returns>
+    public override Boolean GetStandardValuesExclusive(ITypeDescriptorContext context)
+    {
+        // Exclusive means the grid accepts only listed values and rejects free text.
+        return true;
+    }
+
+    /// <summary>
+    /// Gets a collection of standard values supported by the data type.
+    /// </summary>
+    /// <param name="context">An ITypeDescriptorContext that provides context</param>
+    /// <returns></returns>
+    public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
+    {
+        // The array is sized from Count so CopyTo fits exactly; an empty dictionary gives an empty
+        // list. Keys come in dictionary order, not sorted.
+        string[] strResult = new string[EventCodes.EventCodes2.Count];
+        EventCodes.EventCodes2.Keys.CopyTo(strResult, 0);
+        return new System.ComponentModel.TypeConverter.StandardValuesCollection(strResult);
+    }
+}
+#endregion
+public static class EventCodes
+{
+    #region Params
+    public static string CurrentKey;
+    public static string CurrentValue;
+    public static bool IsEnabled = false;
+    /// <summary>
+    /// Keys feed the EventNameConverter drop-down. These static fields are shared across all
+    /// editors in the process.
+    /// </summary>
+    public static Dictionary<string, string> EventCodes2 = new Dictionary<string, string>();
+    public static bool IsBusy = false;
+    #endregion
+
+}

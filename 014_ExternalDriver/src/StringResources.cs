@@ -1,0 +1,15 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.Globalization;
+using System.Resources;
+
+[GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0"), DebuggerNonUserCode]
+internal sealed class StringResources
+{
+    private static ResourceManager resourceMan;
+    private static CultureInfo resourceCulture;
+
+    internal StringResources()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System.IO;
+
+namespace EVLALIO
+{
+    public abstract class NetworkStream : Stream
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+public class ConnectionClosedException : Exception
+{
+}
+
+public class AsyncOperationException : Exception
+{
+}
