@@ -519,7 +519,8 @@ public sealed partial class EventsEditorWindow : DockableWindow
         {
             List<IDockableWindow> openWindows = new List<IDockableWindow>();
             foreach (IDockableWindow window in DockContainer.Contents)
-                openWindows.Add(window);
+                if (window is EventEditorWindow)
+                    openWindows.Add(window);
             foreach (IDockableWindow window in openWindows)
                 window.DockHandler.Close();
 
@@ -552,7 +553,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
                     editor.Subscribe(new EventEditorWindow.CompileRequestHandler(CompileScreenScript));
                     editor.Show(DockContainer);
                     editor.TabText = source.Key + separator + code.Key;
-                    editor.ScriptEditor.StartEditor(code.Value);
+                    editor.codeEditor.StartEditor(code.Value);
                     editor.Tag = ctr;
                 }
             }

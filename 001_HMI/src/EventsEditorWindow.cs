@@ -181,7 +181,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 foreach (IDockableWindow win in DockContainer.Contents)
                 {
                     EventEditorWindow existingCodeEditor = win as EventEditorWindow;
-                    if (existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
+                    if (existingCodeEditor != null && existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
                     {
                         exists = true;
                         existingCodeEditor.Show();
@@ -196,6 +196,8 @@ public sealed partial class EventsEditorWindow : DockableWindow
                     // only, the other applies every stored property.
                     ce.ControlPropertiesChangedAction += ApplyControlBounds;
                     ce.InitControlAction += ApplyControlProperties;
+                    ce.Subscribe(new EventEditorWindow.ControlActivatedHandler(UpdatePropertyMenu));
+                    ce.Subscribe(new EventEditorWindow.CompileRequestHandler(CompileScreenScript));
                     ce.Show(DockContainer);
                     // This must be built exactly like the text compared in the search loop above.
                     // If the two differ, a second editor opens for the same event.
@@ -399,7 +401,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 foreach (IDockableWindow win in DockContainer.Contents)
                 {
                     existingCodeEditor = win as EventEditorWindow;
-                    if (existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
+                    if (existingCodeEditor != null && existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
                     {
                         exists = true;
                         existingCodeEditor.Show();
@@ -412,6 +414,8 @@ public sealed partial class EventsEditorWindow : DockableWindow
                     EventEditorWindow ce = new EventEditorWindow();
                     ce.ControlPropertiesChangedAction += ApplyControlBounds;
                     ce.InitControlAction += ApplyControlProperties;
+                    ce.Subscribe(new EventEditorWindow.ControlActivatedHandler(UpdatePropertyMenu));
+                    ce.Subscribe(new EventEditorWindow.CompileRequestHandler(CompileScreenScript));
                     ce.Show(DockContainer);
                     ce.TabText = commonCtr.Name + ResourceStrings.ue(-444289870) + cmd;
                     ce.codeEditor.StartEditor(commonCtr.eventsCode[cmd]);
@@ -440,9 +444,11 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 foreach (IDockableWindow win in DockContainer.Contents)
                 {
                     EventEditorWindow existingCodeEditor = win as EventEditorWindow;
+                    if (existingCodeEditor == null)
+                        continue;
                     existingCodeEditor.ControlPropertiesChangedAction += ApplyControlBounds;
                     existingCodeEditor.InitControlAction += ApplyControlProperties;
-                    if (existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
+                    if (existingCodeEditor != null && existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
                     {
                         exists = true;
                         existingCodeEditor.Show();
@@ -455,6 +461,8 @@ public sealed partial class EventsEditorWindow : DockableWindow
                     EventEditorWindow ce = new EventEditorWindow();
                     ce.ControlPropertiesChangedAction += ApplyControlBounds;
                     ce.InitControlAction += ApplyControlProperties;
+                    ce.Subscribe(new EventEditorWindow.ControlActivatedHandler(UpdatePropertyMenu));
+                    ce.Subscribe(new EventEditorWindow.CompileRequestHandler(CompileScreenScript));
                     ce.Show(DockContainer);
                     ce.TabText = commonCtr.Name + ResourceStrings.ue(-444289870) + cmd;
                     ce.codeEditor.StartEditor(commonCtr.eventsCode[cmd]);
@@ -485,11 +493,9 @@ public sealed partial class EventsEditorWindow : DockableWindow
             MainForm2 runForm = new MainForm2();
             runForm.openScreenNames = filesList;
             runForm.Show();
-            // The PLC connection is made before the screen named by entry 0 of controlList is
-            // opened.
+            // The PLC connection is made before the screen being edited is opened by its key.
             runForm.ConnectToPlc();
-            CommonCtr screenCtr = controlList[0];
-            runForm.OpenScreen(screenCtr.Text);
+            runForm.OpenScreen(screenKey);
             return;
         }
         MessageBox.Show(ResourceStrings.ue(-444290648));
@@ -566,6 +572,314 @@ public sealed partial class EventsEditorWindow : DockableWindow
         {
             ProjectState.hl = new object[selectionService.SelectionCount];
             selectionService.GetSelectedComponents().CopyTo(ProjectState.hl, 0);
+        }
+    }
+
+    /// <summary>
+    /// Wrappers of the controls placed on the canvas join the screen's list.
+    /// </summary>
+    void AddControl(CommonCtr ctr)
+    {
+        controlList.Add(ctr);
+        HasUnsavedChanges = true;
+    }
+
+    /// <summary>
+    /// A timer is a component, not a control, so the canvas does not wrap it: it gets its
+    /// TimerCtr here.
+    /// </summary>
+    void AddTimer(object sender, ComponentEventArgs e)
+    {
+        System.Windows.Forms.Timer timer = e.Component as System.Windows.Forms.Timer;
+        if (timer != null && timer.Tag == null)
+        {
+            TimerCtr timerCtr = new TimerCtr();
+            timerCtr.SetName(timer.Site.Name);
+            timerCtr.ChangeEvent += new TimerCtr.TimerChangeHandler(OpenEditorForEvent);
+            timer.Tag = timerCtr;
+            controlList.Add(timerCtr);
+            HasUnsavedChanges = true;
+        }
+    }
+
+    /// <summary>
+    /// A wrapper reports the event chosen for its control: its code editor opens.
+    /// </summary>
+    void OpenEditorForEvent(string ev)
+    {
+        switch (ev)
+        {
+            case "Click": OpenClickEditor(ev); break;
+            case "DblClick": OpenDoubleClickEditor(ev); break;
+            case "KeyDown": OpenKeyDownEditor(ev); break;
+            case "Load": OpenLoadEditor(ev); break;
+            case "FormClosing": OpenClosingEditor(ev); break;
+            case "CheckedChanged": OpenCheckedChangedEditor(ev); break;
+            case "SelectedIndexChanged": OpenSelectedIndexChangedEditor(ev); break;
+            case "TextChanged": OpenTextChangedEditor(ev); break;
+            case "Scroll": OpenValueChangedEditor(ev); break;
+            case "Tick": OpenTimerTickEditor(ev); break;
+            default: OpenEventEditor(ev); break;
+        }
+    }
+
+    void SaveClick(object sender, EventArgs e)
+    {
+        Save();
+    }
+
+    /// <summary>
+    /// Standard controls and the timer.
+    /// </summary>
+    void ToolboxsvrcLoadToolboxItems(IToolboxService toolboxService)
+    {
+        foreach (Type t in new Type[] { typeof(Button), typeof(CheckBox), typeof(ComboBox), typeof(DataGridView), typeof(HScrollBar), typeof(Label), typeof(ListBox), typeof(PictureBox), typeof(ProgressBar), typeof(RadioButton), typeof(RichTextBox), typeof(TextBox), typeof(TrackBar), typeof(VScrollBar), typeof(System.Windows.Forms.Timer) })
+            toolboxService.AddToolboxItem(new ToolboxItem(t));
+    }
+
+    /// <summary>
+    /// Gauges, displays, shapes and the chart.
+    /// </summary>
+    void Toolboxsvrc_Load_Miscellaneous(IToolboxService toolboxService)
+    {
+        foreach (Type t in new Type[] { typeof(GraphComponents.BarGraph), typeof(DigDisplay.DigitalDisplay), typeof(AGaugeApp.AGauge), typeof(Shapes.ShapeControl), typeof(GraphLed), typeof(ToggleButton), typeof(System.Windows.Forms.DataVisualization.Charting.Chart) })
+            toolboxService.AddToolboxItem(new ToolboxItem(t));
+    }
+
+    /// <summary>
+    /// Plug-in controls: every IHMIControl in the DLLs beside the program.
+    /// </summary>
+    void EventsActions(IToolboxService toolboxService)
+    {
+        foreach (string dll in System.IO.Directory.GetFiles(System.Windows.Forms.Application.StartupPath, "*.dll"))
+        {
+            try
+            {
+                foreach (Type t in System.Reflection.Assembly.LoadFrom(dll).GetExportedTypes())
+                    if (typeof(IHMIControl).IsAssignableFrom(t) && typeof(Control).IsAssignableFrom(t) && !t.IsAbstract)
+                        toolboxService.AddToolboxItem(new ToolboxItem(t));
+            }
+            catch
+            {
+            }
+        }
+    }
+
+    /// <summary>
+    /// HMICtr fields and the wrapper or control properties they hold, in the order they are
+    /// applied (a range before its value).
+    /// </summary>
+    static readonly string[,] screenFields = {
+        { "text", "Text" }, { "size", "Size" }, { "backColor", "BackColor" }, { "foreColor", "ForeColor" },
+        { "anchor", "Anchor" }, { "dock", "Dock" }, { "variable", "Variable" }, { "variableValue", "VariableValue" },
+        { "order", "Order" }, { "textAlligment", "TextAlign" }, { "check", "Checked" }, { "check", "On" },
+        { "borderStyle", "BorderStyle" }, { "items", "Items" }, { "items", "Columns" }, { "rows", "Rows" },
+        { "maximun", "Maximum" }, { "minimun", "Minimum" }, { "value", "Value" }, { "multiline", "Multiline" },
+        { "scrollBars", "ScrollBars" }, { "style", "Style" }, { "imageLayout", "BackgroundImageLayout" },
+        { "sizeMode", "SizeMode" }, { "largeChange", "LargeChange" }, { "smallChange", "SmallChange" },
+        { "tickFreq", "TickFrequency" }, { "orientation", "Orientation" }, { "tickstyle", "TickStyle" },
+        { "interval", "Interval" }, { "interval", "RefreshInterval" }, { "enabled", "Enabled" },
+        { "controlBox", "ControlBox" }, { "controlBox", "Interlocked" }, { "maximizeBox", "MaximizeBox" },
+        { "minimizeBox", "MinimizeBox" }, { "opacity", "Opacity" }, { "topMost", "TopMost" },
+        { "startPos", "FormStartPosition" }, { "border", "FormBorderStyle" }, { "state", "FormWindowsState" },
+        { "startUpPage", "StartUpPage" }, { "location", "Location" } };
+
+    /// <summary>
+    /// The properties MainScreen.BuildScreen reads from listaProp, by index, for each control type.
+    /// </summary>
+    static readonly Dictionary<string, string[]> listProps = new Dictionary<string, string[]>() {
+        { "BarGraph", new string[] { "AboveRangeColor", "AboveRangeValue", "BackgroundImage", "BarColor", "BarGraduation", "BarValue", "BelowRangeColor", "BelowRangeValue", "MaximumValue", "MinimumValue", "ShowRangeLines", "ShowRangeValues", "ValueAlignment", "Vertical" } },
+        { "DigitalDisplay", new string[] { "TotalCharCount", "TextAllignment", "BackColor_1", "BackColor_2" } },
+        { "AGauge", new string[] { "BaseArcColor", "BaseArcRadius", "BaseArcStart", "BaseArcSweep", "BaseArcWidth", "Center", "MaxValue", "MinValue", "NeedleColor1", "NeedleColor2", "NeedleRadius", "NeedleType", "NeedleWidth", "RangesColor", "RangesEnabled", "RangesEndValue", "RangesInnerRadius", "RangesOuterRadius", "RangesStartValue", "ScaleLinesInterColor", "ScaleLinesInterInnerRadius", "ScaleLinesInterOuterRadius", "ScaleLinesInterWidth", "ScaleLinesMajorColor", "ScaleLinesMajorInnerRadius", "ScaleLinesMajorOuterRadius", "ScaleLinesMajorStepValue", "ScaleLinesMajorWidth", "ScaleLinesMinorColor", "ScaleLinesMinorInnerRadius", "ScaleLinesMinorNumOf", "ScaleLinesMinorOuterRadius", "ScaleLinesMinorWidth", "ScaleNumbersColor", "ScaleNumbersFormat", "ScaleNumbersRadius", "ScaleNumbersRotation", "ScaleNumbersStartScaleLine", "ScaleNumbersStepScaleLines", "Value" } },
+        { "ShapeControl", new string[] { "BackColor", "BorderColor", "BorderWidth", "CenterColor", "Shape", "SurroundColor", "UseGradient" } } };
+
+    /// <summary>
+    /// The wrapper's property of that name, else the control's.
+    /// </summary>
+    static System.Reflection.PropertyInfo FindProperty(CommonCtr ctr, string name, out object owner)
+    {
+        owner = ctr;
+        System.Reflection.PropertyInfo p = ctr.GetType().GetProperty(name);
+        if ((p == null || !p.CanRead) && ctr.Control != null)
+        {
+            owner = ctr.Control;
+            p = ctr.Control.GetType().GetProperty(name);
+        }
+        return p;
+    }
+
+    /// <summary>
+    /// The screen entry in the form MainScreen.BuildScreen reads: its type key, the fixed name
+    /// "screen", and the event keys that its handlers call.
+    /// </summary>
+    static string[,] screenEvents = { { "DblClick", "doubleClick" }, { "Load", "EventLoad" } };
+    static string[,] controlEvents = { { "DblClick", "DoubleClick" }, { "Tick", "OnTimer" } };
+
+    static HMICtr ToHMICtr(CommonCtr ctr)
+    {
+        Control c = ctr.Control;
+        HMICtr h = new HMICtr(c != null ? c.Name : ctr.Name);
+        h.type = ctr is FormCtr ? "HMIScrStruct" : ctr is ExterCtr ? "ScriptVariable" : ctr is TimerCtr ? "Timer" : c.GetType().Name;
+        object owner;
+        for (int i = 0; i < screenFields.GetLength(0); i++)
+        {
+            System.Reflection.FieldInfo f = typeof(HMICtr).GetField(screenFields[i, 0]);
+            System.Reflection.PropertyInfo p = FindProperty(ctr, screenFields[i, 1], out owner);
+            if (p != null && p.CanRead && p.PropertyType == f.FieldType)
+                f.SetValue(h, p.GetValue(owner, null));
+        }
+        if (ctr.Font != null)
+        {
+            h.fontName = ctr.Font.Name;
+            h.fontSize = ctr.Font.Size;
+            h.fontStyle = ctr.Font.Style;
+        }
+        h.location = ctr is FormCtr ? ((FormCtr)ctr).Location : ctr.Location;
+        System.Reflection.PropertyInfo picture = ctr.GetType().GetProperty("Picture");
+        if (picture != null)
+        {
+            if (ctr is FormCtr)
+                h.backgrounImage = (string)picture.GetValue(ctr, null);
+            else
+                h.image = (string)picture.GetValue(ctr, null);
+        }
+        string[,] events = ctr is FormCtr ? screenEvents : controlEvents;
+        foreach (KeyValuePair<string, string> code in ctr.eventsCode)
+        {
+            string key = code.Key;
+            for (int i = 0; i < events.GetLength(0); i++)
+                if (key == events[i, 0])
+                    key = events[i, 1];
+            if (code.Key != "None")
+                h.eventsCode[key] = code.Value;
+        }
+        if (ctr is FormCtr)
+        {
+            h.name = "screen";
+            h.visible = true;
+        }
+        else if (ctr is ExterCtr)
+        {
+            ((ExterCtr)ctr).ReadProperties();
+            h.variable = ((ExterCtr)ctr).Lib;
+            h.fontName = "ScriptVariable";
+            h.listaProp = ((ExterCtr)ctr).propCol;
+        }
+        else if (listProps.ContainsKey(h.type))
+        {
+            foreach (string name in listProps[h.type])
+            {
+                System.Reflection.PropertyInfo p = FindProperty(ctr, name, out owner);
+                h.listaProp.Add(p.GetValue(owner, null));
+            }
+        }
+        return h;
+    }
+
+    /// <summary>
+    /// Writes the designed screen into the project file under this screen's key, entry 0 the
+    /// screen itself.
+    /// </summary>
+    public void Save()
+    {
+        ProgramData data = new ProgramDataLoader().LoadProgramData(projectFile);
+        List<HMICtr> screen = new List<HMICtr>();
+        foreach (CommonCtr ctr in controlList)
+            screen.Add(ToHMICtr(ctr));
+        data.HMIScreens[screenKey] = screen;
+        data.SaveProgramData(projectFile);
+        HasUnsavedChanges = false;
+    }
+
+    /// <summary>
+    /// Sets the wrapper's or the control's properties from a saved entry.
+    /// </summary>
+    static void ApplySaved(object target, HMICtr h, string type)
+    {
+        for (int i = 0; i < screenFields.GetLength(0); i++)
+        {
+            System.Reflection.FieldInfo f = typeof(HMICtr).GetField(screenFields[i, 0]);
+            System.Reflection.PropertyInfo p = target.GetType().GetProperty(screenFields[i, 1]);
+            if (p != null && p.CanWrite && p.PropertyType == f.FieldType && f.GetValue(h) != null)
+            {
+                try { p.SetValue(target, f.GetValue(h), null); }
+                catch { }
+            }
+        }
+        if (listProps.ContainsKey(type) && h.listaProp.Count == listProps[type].Length)
+        {
+            for (int i = 0; i < h.listaProp.Count; i++)
+            {
+                System.Reflection.PropertyInfo p = target.GetType().GetProperty(listProps[type][i]);
+                if (p != null && p.CanWrite && p.PropertyType.IsInstanceOfType(h.listaProp[i]))
+                    p.SetValue(target, h.listaProp[i], null);
+            }
+        }
+        System.Reflection.PropertyInfo picture = target.GetType().GetProperty("Picture");
+        string path = type == "HMIScrStruct" ? h.backgrounImage : h.image;
+        if (picture != null && !string.IsNullOrEmpty(path))
+            picture.SetValue(target, path, null);
+    }
+
+    /// <summary>
+    /// Puts the saved screen back on the canvas: each control is created on the surface with its
+    /// saved properties, gets its wrapper as a placed control does, and the wrapper takes the
+    /// saved values and event code.
+    /// </summary>
+    void LoadScreen()
+    {
+        ProgramData data = new ProgramDataLoader().LoadProgramData(projectFile);
+        if (!data.HMIScreens.ContainsKey(screenKey))
+            return;
+        IDesignerHost host = (IDesignerHost)designServices.GetService(typeof(IDesignerHost));
+        foreach (HMICtr h in data.HMIScreens[screenKey])
+        {
+            CommonCtr ctr;
+            string[,] events = controlEvents;
+            if (h.type == "HMIScrStruct")
+            {
+                ctr = controlList[0];
+                ApplyControlBounds(hmiPanel, h);
+                events = screenEvents;
+            }
+            else if (h.type == "Timer")
+            {
+                System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)host.CreateComponent(typeof(System.Windows.Forms.Timer), h.name);
+                ctr = (CommonCtr)timer.Tag;
+            }
+            else
+            {
+                Type type;
+                if (h.type == "ScriptVariable")
+                    type = System.Reflection.Assembly.LoadFrom(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, h.variable + ".dll")).GetType(h.variable + "." + h.variable);
+                else
+                    type = Array.Find(new Type[] { typeof(Button), typeof(CheckBox), typeof(ComboBox), typeof(DataGridView), typeof(HScrollBar), typeof(Label), typeof(ListBox), typeof(PictureBox), typeof(ProgressBar), typeof(RadioButton), typeof(RichTextBox), typeof(TextBox), typeof(TrackBar), typeof(VScrollBar), typeof(System.Windows.Forms.DataVisualization.Charting.Chart), typeof(GraphLed), typeof(ToggleButton), typeof(GraphComponents.BarGraph), typeof(DigDisplay.DigitalDisplay), typeof(AGaugeApp.AGauge), typeof(Shapes.ShapeControl) }, delegate(Type t) { return t.Name == h.type; });
+                if (type == null)
+                    continue;
+                Control control = (Control)host.CreateComponent(type, h.name);
+                if (h.type == "ScriptVariable")
+                {
+                    ((IHMIControl)control).SetControlProperties(h.listaProp);
+                }
+                else
+                {
+                    ApplyControlProperties(control, h);
+                    ApplySaved(control, h, h.type);
+                }
+                hmiPanel.Controls.Add(control);
+                ctr = (CommonCtr)control.Tag;
+                if (ctr is ExterCtr)
+                    continue;
+            }
+            ApplySaved(ctr, h, h.type);
+            foreach (KeyValuePair<string, string> code in h.eventsCode)
+            {
+                string key = code.Key;
+                for (int i = 0; i < events.GetLength(0); i++)
+                    if (key == events[i, 1])
+                        key = events[i, 0];
+                ctr.CodeEvents(key, code.Value);
+            }
         }
     }
 }

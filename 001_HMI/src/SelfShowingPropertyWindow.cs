@@ -15,6 +15,14 @@ public sealed class SelfShowingPropertyWindow : DockableWindow
         InitializeComponent();
     }
 
+    /// <summary>
+    /// The grid that shows what is selected on the design surface.
+    /// </summary>
+    public System.Windows.Forms.PropertyGrid PropertyGrid
+    {
+        get { return splitter1; }
+    }
+
     protected override void Dispose(bool disposing)
     {
         if (disposing && (components != null))

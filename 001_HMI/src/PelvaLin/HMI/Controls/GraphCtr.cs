@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-namespace HMI_System
+namespace PelvaLin.HMI.Controls
 {
     #region Bar graph
 
@@ -12,9 +12,9 @@ namespace HMI_System
     {
         #region HMI Manager events
         [NonSerialized]
-        private GraphChangeHandler change;
-        public delegate void GraphChangeHandler(string eventName);
-        public event GraphChangeHandler ChangeEvent
+        private ChangeDelegator change;
+        public delegate void ChangeDelegator(string eventName);
+        public event ChangeDelegator ChangeEvent
         {
             add
             {
@@ -35,9 +35,9 @@ namespace HMI_System
         }
         #endregion
 
-        private GraphEvent events;
+        private EventType events;
 
-        public enum GraphEvent
+        public enum EventType
         {
             None,            
             Click            
@@ -47,10 +47,10 @@ namespace HMI_System
         public GraphCtr()
             : base("BAR CHART")
         {
-            events = GraphEvent.None;
+            events = EventType.None;
         }
 
-        public GraphEvent Events
+        public EventType Events
         {
             get
             {

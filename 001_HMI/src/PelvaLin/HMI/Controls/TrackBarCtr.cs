@@ -8,7 +8,7 @@ using System.Drawing.Imaging;
 using System.IO.Ports;
 using System.Net.Sockets;
 
-namespace HMI_System
+namespace PelvaLin.HMI.Controls
 {
 	public class TrackBarCtr : CommonCtr
 	{
@@ -21,21 +21,21 @@ namespace HMI_System
 		private Orientation orientation;
 		private TickStyle style;
 		
-		public delegate void TrackBarChangeHandler(string ev);
+		public delegate void ChangeDelegator(string ev);
 		/// <summary>
 		/// Keeps subscribers out of binary serialization. After a load the event has no handlers
 		/// until they are attached again.
 		/// </summary>
 		[field: NonSerialized]
-		public event TrackBarChangeHandler ChangeEvent;
+		public event ChangeDelegator ChangeEvent;
 		public void OnChangeEvent(string ev)
 		{
 			// With no subscriber the announcement is dropped.
 			if(ChangeEvent != null)
 				ChangeEvent(ev);
 		}
-		public enum TrackBarEvents { None=0, Scroll=1 }
-		private TrackBarEvents events;
+		public enum EventType { None=0, Scroll=1 }
+		private EventType events;
 
 		
 		/// <summary>
@@ -43,7 +43,7 @@ namespace HMI_System
 		/// </summary>
 		public TrackBarCtr():base(StringDecryptor.DecodeString(1547347))
 		{
-			this.events = TrackBarEvents.None;
+			this.events = EventType.None;
 		}
 		
 		/// <summary>
@@ -56,7 +56,7 @@ namespace HMI_System
 			set{base.VariableValue = value;}
 		}
 		
-		public TrackBarEvents Events
+		public EventType Events
 		{
 			get{return this.events;}
 			set{

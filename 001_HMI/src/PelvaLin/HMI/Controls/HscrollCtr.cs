@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 using InterCode;
-namespace HMI_System {
+namespace PelvaLin.HMI.Controls {
     public class HscrollCtr : CommonCtr {
 
         private int maximun;
@@ -11,23 +11,23 @@ namespace HMI_System {
 
         private int value;
 
-        public delegate void ChangeEventHandler(string evento);
+        public delegate void ChangeDelegator(string evento);
         /// <summary>
         /// The backing delegate field is excluded from serialization, so saving the element never
         /// tries to serialize its subscribers.
         /// </summary>
         [field: NonSerialized]
-        public event ChangeEventHandler ChangeEvent;
+        public event ChangeDelegator ChangeEvent;
 
-        public enum EventKind {
+        public enum EventType {
             None = 0,
             Scroll = 1
         }
-        private EventKind events;
+        private EventType events;
         public HscrollCtr()
             : base(StringDecryptor.DecodeString(1547475)) {
 
-            events = EventKind.None;
+            events = EventType.None;
 
         }
         public void OnChangeEvent(string ev) {
@@ -36,7 +36,7 @@ namespace HMI_System {
                 ChangeEvent(ev);
             }
         }
-        public EventKind Events {
+        public EventType Events {
             // An empty script slot is added only when none exists under the enum name, so a script
             // already written for that event is kept. Listeners are notified on every assignment,
             // even if the value is unchanged.

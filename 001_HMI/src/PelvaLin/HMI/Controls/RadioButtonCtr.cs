@@ -2,31 +2,30 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.CompilerServices;
-using IHMIControl;
-namespace HMI_System
+namespace PelvaLin.HMI.Controls
 {
     public class RadioButtonCtr : CommonCtr
     {
-        public enum EventKind
+        public enum EventType
         {
             None = 0,
             CheckedChanged = 1,
             Click = 2
         }
-        public delegate void StringEventHandler(string p0);
+        public delegate void ChangeDelegator(string p0);
         private ContentAlignment textAlligment;
         private bool check;
         /// <summary>
         /// Listeners are not stored with the element, so none are attached after deserialization.
         /// </summary>
         [NonSerialized]
-        private StringEventHandler du;
-        private EventKind events;
+        private ChangeDelegator du;
+        private EventType events;
         public RadioButtonCtr() : base(StringDecryptor.DecodeString(1547293))
         {
-            events = EventKind.None;
+            events = EventType.None;
         }
-        public event StringEventHandler ChangeEvent
+        public event ChangeDelegator ChangeEvent
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
@@ -59,7 +58,7 @@ namespace HMI_System
                 du(ev);
             }
         }
-        public EventKind Events
+        public EventType Events
         {
             get
             {

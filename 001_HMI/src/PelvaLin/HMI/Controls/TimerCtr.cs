@@ -3,11 +3,11 @@ using System.Windows.Forms;
 using Lorrerix.PLCEngine;
 using System.ComponentModel;
 
-namespace HMI_System
+namespace PelvaLin.HMI.Controls
 {
     public class TimerCtr : CommonCtr
     {
-        public enum TimerEvents
+        public enum EvenType
         {
             None,
             Tick
@@ -16,7 +16,7 @@ namespace HMI_System
         public delegate void TimerChangeHandler(string ev);
         [field: NonSerialized]
         public event TimerChangeHandler ChangeEvent;
-        private TimerEvents events;
+        private EvenType events;
 
         /// <summary>
         /// Default interval; CreateProperties puts it back to this value.
@@ -27,7 +27,7 @@ namespace HMI_System
         public TimerCtr()
             : base("Tools.TimerObj")
         {
-            events = TimerEvents.None;
+            events = EvenType.None;
         }
 
         public void OnChangeEvent(string ev)
@@ -69,7 +69,7 @@ namespace HMI_System
 
 
 
-        public TimerEvents Events
+        public EvenType Events
         {
             get
             {

@@ -2,14 +2,14 @@ using System;
 using System.Windows.Forms;
 using Lorrerix.PLCEngine;
 
-namespace HMI_System
+namespace PelvaLin.HMI.Controls
 {
     /// <summary>
     /// Wraps a TextBox. The casts assume that Control and each ctr argument are TextBox instances.
     /// </summary>
     public class TextBoxCtr : CommonCtr
     {
-        public enum TextBoxEvents
+        public enum EventType
         {
             None,
             Click,
@@ -18,22 +18,22 @@ namespace HMI_System
             TextChanged
         };
 
-        public delegate void TextBoxChangeHandler(string ev);
+        public delegate void ChangeDelegator(string ev);
         /// <summary>
         /// NonSerialized keeps subscribers out of the serialized element.
         /// </summary>
         [field: NonSerialized]
-        public event TextBoxChangeHandler ChangeEvent;
+        public event ChangeDelegator ChangeEvent;
 
         private BorderStyle borderStyle;
-        private TextBoxEvents events;
+        private EventType events;
         private bool multiline = false;
         private ScrollBars scrollBars = ScrollBars.None;
 
         public TextBoxCtr()
             : base("IHMIControl.Text")
         {
-            events = TextBoxEvents.None;
+            events = EventType.None;
         }
 
         public void OnChangeEvent(string ev)
@@ -45,7 +45,7 @@ namespace HMI_System
 
         
 
-        public TextBoxEvents Events
+        public EventType Events
         {
             get
             {

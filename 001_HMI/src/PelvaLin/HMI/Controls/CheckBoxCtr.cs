@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-namespace HMI_System
+namespace PelvaLin.HMI.Controls
 {
 
     /// <summary>
@@ -26,13 +26,13 @@ namespace HMI_System
         /// <summary>
         /// delegate to  ChangeEvent event
         /// </summary>
-        public delegate void CheckChangeHandler(string eventName);
+        public delegate void CheckChangedHandler(string eventName);
 
         /// <summary>
         /// Event to notify changes of the events mode
         /// </summary>
         [field: NonSerialized]
-        public event CheckChangeHandler ChangeEvent;
+        public event CheckChangedHandler ChangeEvent;
 
 
         #endregion
@@ -45,7 +45,7 @@ namespace HMI_System
         {
             // Assigning the field rather than the Events property adds no eventsCode entry and
             // raises no ChangeEvent during construction.
-            events = CheckBoxEvents.None;
+            events = EvenType.None;
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace HMI_System
         /// <summary>
         /// Events mode
         /// </summary>
-        public enum CheckBoxEvents
+        public enum EvenType
         {
             /// <summary>
             /// No events.
@@ -101,12 +101,12 @@ namespace HMI_System
         /// <summary>
         /// Events
         /// </summary>
-        private CheckBoxEvents events;
+        private EvenType events;
 
         /// <summary>
         /// Events mode set/get
         /// </summary>
-        public CheckBoxEvents Events
+        public EvenType Events
         {
             get
             {
@@ -122,6 +122,14 @@ namespace HMI_System
                 OnChangeEvent(events.ToString());
             }
 
+        }
+
+        /// <summary>
+        /// Sets the events mode, as the Events setter does
+        /// </summary>
+        public void SetEvents(EvenType ev)
+        {
+            Events = ev;
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using Lorrerix.PLCEngine;
 using System.ComponentModel;
 
-namespace HMI_System
+namespace PelvaLin.HMI.Controls
 {
     /// <summary>
     /// Wraps a RichTextBox. Every cast below assumes that Control and each ctr argument are
@@ -11,7 +11,7 @@ namespace HMI_System
     /// </summary>
     public class RichTextBoxCtr : CommonCtr
     {
-        public enum RichTextBoxEvents
+        public enum EventType
         {
             None,
             Click,
@@ -20,21 +20,21 @@ namespace HMI_System
             TextChanged
         };
 
-        public delegate void RichTextBoxChangeHandler(string ev);
+        public delegate void ChangeDelegator(string ev);
         /// <summary>
         /// NonSerialized on the backing field keeps subscribers out of the element when it is
         /// serialized.
         /// </summary>
         [field: NonSerialized]
-        public event RichTextBoxChangeHandler ChangeEvent;
+        public event ChangeDelegator ChangeEvent;
 
         private BorderStyle borderStyle;
-        private RichTextBoxEvents events;
+        private EventType events;
 
         public RichTextBoxCtr()
             : base("IHMIControl.RichTextbox")
         {
-            events = RichTextBoxEvents.None;
+            events = EventType.None;
         }
 
         public void OnChangeEvent(string ev)
@@ -72,7 +72,7 @@ namespace HMI_System
             }
         }
 
-        public RichTextBoxEvents Events
+        public EventType Events
         {
             get
             {
