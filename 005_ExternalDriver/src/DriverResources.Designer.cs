@@ -10,4 +10,20 @@ internal sealed partial class DriverResources {
     /// <summary> Initializes a new instance of the <strong>DriverResources</strong> class. </summary>
     internal DriverResources() {
     }
+    
+    /// <summary> Returns the cached ResourceManager instance used by this class. </summary>
+    internal static global::System.Resources.ResourceManager ResourceManager {
+        get {
+            if (object.ReferenceEquals(e, null)) {
+                e = new global::System.Resources.ResourceManager("DriverResources", typeof(DriverResources).Assembly);
+            }
+            return e;
+        }
+    }
+    
+    internal static global::System.Drawing.Icon circuitIcon {
+        get {
+            return ((global::System.Drawing.Icon)(ResourceManager.GetObject("circuitIcon", f)));
+        }
+    }
 }

@@ -93,9 +93,12 @@ internal sealed class MpusbApi
 
     public int Read(byte[] vOut, uint lengthOut, byte[] vIn, ref uint lengthIn, uint timeOut1, uint timeOut2) {
         if (IsDeviceReady) {
+            // The request vOut is sent first; a failed write is returned without reading.
             // On entry lengthIn is the buffer size, and on return it holds the bytes read. Returns
             // -1 when the device is not ready, otherwise the DLL result.
-            return _MPUSBRead(Handle, vIn, lengthIn, out lengthIn, timeOut1);
+            int result = _MPUSBWrite(Handle, vOut, lengthOut, out lengthOut, timeOut1);
+            if (result != 1) return result;
+            return _MPUSBRead(Handle, vIn, lengthIn, out lengthIn, timeOut2);
         }
         return -1;
     }

@@ -16,4 +16,21 @@ internal sealed class ResourceStrings
     {
     }
 
+    internal static ResourceManager ResourceManager
+    {
+        get
+        {
+            if (object.ReferenceEquals(resourceMan, null))
+            {
+                resourceMan = new ResourceManager("ResourceStrings", typeof(ResourceStrings).Assembly);
+            }
+            return resourceMan;
+        }
+    }
+
+    internal static System.Drawing.Icon GetIcon()
+    {
+        return (System.Drawing.Icon)ResourceManager.GetObject("Icon", resourceCulture);
+    }
+
 }
