@@ -209,7 +209,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
                     LabelCtr ctr = (LabelCtr)ctrl.Tag;
                     ctr.Events = LabelCtr.EventType.Click;
                 }
-                else if (components[0] is GraphLed)
+                else if (components[0] is GraphLed.GraphLed)
                 {
                     LedCtr ctr = (LedCtr)ctrl.Tag;
                     ctr.Events = LedCtr.EventsType.Click;
@@ -249,7 +249,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
                     TextBoxCtr ctr = (TextBoxCtr)ctrl.Tag;
                     ctr.Events = TextBoxCtr.EventType.Click;
                 }
-                else if (components[0] is ToggleButton)
+                else if (components[0] is ToggleButton.ToggleButton)
                 {
                     ToggleButtonCtr ctr = (ToggleButtonCtr)ctrl.Tag;
                     ctr.Events = ToggleButtonCtr.EventsType.Click;

@@ -506,7 +506,7 @@ public sealed class MainScreen : Form
 
                 case "GraphLed":
                     {
-                        GraphLed glControl = new GraphLed();
+                        GraphLed.GraphLed glControl = new GraphLed.GraphLed();
                         AssignProperties(glControl, HMIControl);
                         glControl.Color = HMIControl.foreColor;
                         glControl.On = HMIControl.check;
@@ -524,7 +524,7 @@ public sealed class MainScreen : Form
 
                 case "ToggleButton":
                     {
-                        ToggleButton myControl = new ToggleButton();
+                        ToggleButton.ToggleButton myControl = new ToggleButton.ToggleButton();
                         AssignProperties(myControl, HMIControl);
                         myControl.TextColor = HMIControl.foreColor;
                         myControl.On = HMIControl.check;
@@ -1014,11 +1014,11 @@ public sealed class MainScreen : Form
     /// </summary>
     private void myControl_ClickUp(object sender, EventArgs e)
     {
-        if (((ToggleButton)sender).Interlocked)
+        if (((ToggleButton.ToggleButton)sender).Interlocked)
         {
             return;
         }
-        HMICtr sClass = (HMICtr)((ToggleButton)sender).Tag;
+        HMICtr sClass = (HMICtr)((ToggleButton.ToggleButton)sender).Tag;
         if (sClass != null && sClass.variable != string.Empty)
         {
             if (sClass.variableValue != string.Empty)
@@ -1038,10 +1038,10 @@ public sealed class MainScreen : Form
     /// </summary>
     private void myControl_ClickDown(object sender, EventArgs e)
     {
-        HMICtr sClass = (HMICtr)((ToggleButton)sender).Tag;
+        HMICtr sClass = (HMICtr)((ToggleButton.ToggleButton)sender).Tag;
         if (sClass != null)
         {
-            if (((ToggleButton)sender).Interlocked)
+            if (((ToggleButton.ToggleButton)sender).Interlocked)
             {
                 if (sClass.variable != string.Empty)
                 {
@@ -1051,7 +1051,7 @@ public sealed class MainScreen : Form
                     }
                     else
                     {
-                        SetVar(sClass.variable, ((ToggleButton)sender).On);
+                        SetVar(sClass.variable, ((ToggleButton.ToggleButton)sender).On);
                     }
                 }
             }
@@ -1072,7 +1072,7 @@ public sealed class MainScreen : Form
             return;
         }
         ScriptEng myGlobal = EventScrpt;
-        myGlobal.Exec(((ToggleButton)sender).Name + "_Click", null);
+        myGlobal.Exec(((ToggleButton.ToggleButton)sender).Name + "_Click", null);
     }
 
     private void glControl_Click(object sender, EventArgs e)
@@ -1083,7 +1083,7 @@ public sealed class MainScreen : Form
             return;
         }
         myGlobal = EventScrpt;
-        myGlobal.Exec(((GraphLed)sender).Name + "_Click", null);
+        myGlobal.Exec(((GraphLed.GraphLed)sender).Name + "_Click", null);
     }
 
     private void frmHMI_ScreenCallEvent(string name)
@@ -1862,9 +1862,9 @@ public sealed class MainScreen : Form
                     {
                         ((TrackBar)component).Value = GetVarInt(varName);
                     }
-                    else if (component is GraphLed)
+                    else if (component is GraphLed.GraphLed)
                     {
-                        ((GraphLed)component).On = GetVarBool(varName);
+                        ((GraphLed.GraphLed)component).On = GetVarBool(varName);
                     }
                     else if (component is Chart)
                     {

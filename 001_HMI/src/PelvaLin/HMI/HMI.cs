@@ -271,7 +271,7 @@ namespace PelvaLin.HMI
              OnAddControlEvent(gr);
              
             }
-            else if(e.Control is GraphLed)
+            else if(e.Control is GraphLed.GraphLed)
             {
              LedCtr led = new LedCtr();
              led.SetName(e.Control.Name);
@@ -280,7 +280,7 @@ namespace PelvaLin.HMI
              led.ChangeEvent +=new LedCtr.ChangeDelegator(Led_ChangeEvent);
              OnAddControlEvent(led);
             }
-            else if(e.Control is ToggleButton)
+            else if(e.Control is ToggleButton.ToggleButton)
             {
              ToggleButtonCtr tg = new ToggleButtonCtr();
              tg.SetName(e.Control.Text);
