@@ -1,7 +1,14 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using InterCode;
 using Lorrerix.ExternalDriver;
+using Lorrerix.PLCEngine;
+using PLCEngineHost;
 using Xunit;
 using Lcd = LCD_USB_Lorrerix_16x2.LCD_USB_Lorrerix_16x2;
 
@@ -146,5 +153,78 @@ public class DeviceDriverTests : IDisposable
 		lcd.SetText("lost");
 		Assert.Null(Get("lcd_text"));
 		Assert.Equal("ERROR: LCD USB Lorrerix 16x2 Not connected!. ", lcd.LCDStatus());
+	}
+
+	// Configures a driver in the host, answering its dialog with answer.
+	static void Configure(ProgramData pd, string name, Action<Form> answer)
+	{
+		Thread user = new Thread(delegate()
+		{
+			while (Application.OpenForms.Count == 0)
+				Thread.Sleep(20);
+			Form f = Application.OpenForms[0];
+			f.Invoke((MethodInvoker)delegate { answer(f); });
+		});
+		user.Start();
+		DriverHost.Configure(pd, DriverHost.DefaultFolder, name);
+		user.Join();
+	}
+
+	void WaitFor(Func<bool> condition)
+	{
+		for (int i = 0; i < 100 && !condition(); i++)
+			Thread.Sleep(50);
+		Assert.True(condition());
+	}
+
+	[Fact]
+	public void DriversConfiguredAndRunInTheEngineHost()
+	{
+		File.WriteAllText(state, "joy_devs 1\njoy_x 500\njoy_buttons 2\nusb_board 2\nusb_board_serial 7654321\nusb_inputs 1 0 0\nport_633 0x88\n");
+		ProgramData pd = new ProgramData();
+		pd.Drivers.Add("Joystick1");
+		pd.DriversEn.Add(true);
+		// Two boards: SysaZa opens the one with the serial number typed in its dialog.
+		Configure(pd, "SysaZa", f =>
+		{
+			f.Controls["textBox1"].Text = "7654321";
+			((Button)f.Controls["button1"]).PerformClick();
+		});
+		Configure(pd, "ParallelPort", f =>
+		{
+			((RadioButton)f.Controls["radioButton2"]).Checked = true;
+			((Button)f.Controls["button1"]).PerformClick();
+		});
+		Assert.Equal("7654321", pd.DriversData[1][4]);
+		Assert.Equal(632, pd.DriversData[2][4]);
+		string file = Path.GetTempFileName();
+		pd.SaveProgramData(file);
+
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		IComm before = Cache.Observer;
+		EngineServer server = new EngineServer();
+		server.Start(file, port);
+		try
+		{
+			CommUtils cu = new CommUtils();
+			WaitFor(() => cu.varAInp(0, 0) == 500 && cu.varInp(0, 1) && cu.varInp(1, 0) && cu.varInp(2, 4));
+			Assert.False(cu.varInp(0, 0));
+			Assert.False(cu.varInp(2, 0));
+			Assert.True(cu.varInp(2, 1));
+
+			cu.ForceOut(1, 9, 0, true, true);
+			cu.ForceOut(2, 3, 0, true, true);
+			WaitFor(() => Get("usb_outputs") == "0 2" && Get("port_632") == "8");
+		}
+		finally
+		{
+			server.Stop();
+			Cache.Attach(before);
+			File.Delete(file);
+		}
+		Assert.Equal("0 0", Get("usb_outputs"));
 	}
 }
