@@ -52,12 +52,6 @@ namespace PLCEngineHost
 				pd.ChangeProperties(6, port.ToString());
 				pd.SaveProgramData(projectFile);
 			}
-			Comm = new MemoryComm(pd, Path.GetFileNameWithoutExtension(projectFile));
-			Cache.Attach(Comm);
-			Drivers = new DriverHost(Comm);
-			Drivers.Load(pd);
-			Drivers.Start();
-
 			IDictionary props = new Hashtable();
 			props["name"] = "PLCEngineHost:" + port;
 			props["port"] = port;
@@ -65,6 +59,12 @@ namespace PLCEngineHost
 			props["machineName"] = "127.0.0.1";
 			channel = new TcpChannel(props, null, null);
 			ChannelServices.RegisterChannel(channel, false);
+
+			Comm = new MemoryComm(pd, Path.GetFileNameWithoutExtension(projectFile));
+			Cache.Attach(Comm);
+			Drivers = new DriverHost(Comm);
+			Drivers.Load(pd);
+			Drivers.Start();
 			service = new CommUtils();
 			RemotingServices.Marshal(service, ServiceName, typeof(CommUtils));
 		}
