@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
+using System.Drawing.Design;
 using System.Windows.Forms;
 using PelvaLin.HMI.Controls;
 using PelvaLin.HMI.Script;
@@ -642,7 +644,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
     /// </summary>
     void Toolboxsvrc_Load_Miscellaneous(IToolboxService toolboxService)
     {
-        foreach (Type t in new Type[] { typeof(GraphComponents.BarGraph), typeof(DigDisplay.DigitalDisplay), typeof(AGaugeApp.AGauge), typeof(Shapes.ShapeControl), typeof(GraphLed), typeof(ToggleButton), typeof(System.Windows.Forms.DataVisualization.Charting.Chart) })
+        foreach (Type t in new Type[] { typeof(GraphComponents.BarGraph), typeof(DigDisplay.DigitalDisplay), typeof(AGaugeApp.AGauge), typeof(Shapes.ShapeControl), typeof(GraphLed.GraphLed), typeof(ToggleButton.ToggleButton), typeof(System.Windows.Forms.DataVisualization.Charting.Chart) })
             toolboxService.AddToolboxItem(new ToolboxItem(t));
     }
 
@@ -853,7 +855,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 if (h.type == "ScriptVariable")
                     type = System.Reflection.Assembly.LoadFrom(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, h.variable + ".dll")).GetType(h.variable + "." + h.variable);
                 else
-                    type = Array.Find(new Type[] { typeof(Button), typeof(CheckBox), typeof(ComboBox), typeof(DataGridView), typeof(HScrollBar), typeof(Label), typeof(ListBox), typeof(PictureBox), typeof(ProgressBar), typeof(RadioButton), typeof(RichTextBox), typeof(TextBox), typeof(TrackBar), typeof(VScrollBar), typeof(System.Windows.Forms.DataVisualization.Charting.Chart), typeof(GraphLed), typeof(ToggleButton), typeof(GraphComponents.BarGraph), typeof(DigDisplay.DigitalDisplay), typeof(AGaugeApp.AGauge), typeof(Shapes.ShapeControl) }, delegate(Type t) { return t.Name == h.type; });
+                    type = Array.Find(new Type[] { typeof(Button), typeof(CheckBox), typeof(ComboBox), typeof(DataGridView), typeof(HScrollBar), typeof(Label), typeof(ListBox), typeof(PictureBox), typeof(ProgressBar), typeof(RadioButton), typeof(RichTextBox), typeof(TextBox), typeof(TrackBar), typeof(VScrollBar), typeof(System.Windows.Forms.DataVisualization.Charting.Chart), typeof(GraphLed.GraphLed), typeof(ToggleButton.ToggleButton), typeof(GraphComponents.BarGraph), typeof(DigDisplay.DigitalDisplay), typeof(AGaugeApp.AGauge), typeof(Shapes.ShapeControl) }, delegate(Type t) { return t.Name == h.type; });
                 if (type == null)
                     continue;
                 Control control = (Control)host.CreateComponent(type, h.name);

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace PelvaLin.HMI.Controls
 {
 	/// <summary>
-	/// GraphLed wrapper; its colour is the fore colour
+	/// GraphLed.GraphLed wrapper; its colour is the fore colour
 	/// </summary>
 	public class LedCtr : CommonCtr
 	{
@@ -68,11 +68,11 @@ namespace PelvaLin.HMI.Controls
 		{
 			get
 			{
-				return ((GraphLed)Control).On;
+				return ((GraphLed.GraphLed)Control).On;
 			}
 			set
 			{
-				((GraphLed)Control).On = value;
+				((GraphLed.GraphLed)Control).On = value;
 			}
 		}
 

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace PelvaLin.HMI.Controls
 {
 	/// <summary>
-	/// ToggleButton wrapper; its text colour is the fore colour
+	/// ToggleButton.ToggleButton wrapper; its text colour is the fore colour
 	/// </summary>
 	public class ToggleButtonCtr : CommonCtr
 	{
@@ -68,11 +68,11 @@ namespace PelvaLin.HMI.Controls
 		{
 			get
 			{
-				return ((ToggleButton)Control).On;
+				return ((ToggleButton.ToggleButton)Control).On;
 			}
 			set
 			{
-				((ToggleButton)Control).On = value;
+				((ToggleButton.ToggleButton)Control).On = value;
 			}
 		}
 
@@ -80,11 +80,11 @@ namespace PelvaLin.HMI.Controls
 		{
 			get
 			{
-				return ((ToggleButton)Control).Interlocked;
+				return ((ToggleButton.ToggleButton)Control).Interlocked;
 			}
 			set
 			{
-				((ToggleButton)Control).Interlocked = value;
+				((ToggleButton.ToggleButton)Control).Interlocked = value;
 			}
 		}
 
