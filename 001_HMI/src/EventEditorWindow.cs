@@ -31,7 +31,8 @@ public sealed class EventEditorWindow : DockableWindow
         codeEditor.Dock = DockStyle.Fill;
         codeEditor.CodeChanged += new EventHandler(StoreCode);
         compileButton = new ToolStripButton("Compile", null, new EventHandler(CompileClick));
-        toolStrip = new ToolStrip(compileButton);
+        toolStrip = new ToolStrip();
+        toolStrip.Items.Add(compileButton);
         Controls.Add(codeEditor);
         Controls.Add(toolStrip);
         ShowHint = DockState.Document;

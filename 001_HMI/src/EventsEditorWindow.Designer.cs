@@ -90,7 +90,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
             }
         };
         IComponentChangeService changes = (IComponentChangeService)designServices.GetService(typeof(IComponentChangeService));
-        changes.ComponentAdded += new ComponentEventHandler(AddTimer);
+        changes.ComponentAdded += new ComponentEventHandler(OnComponentAdded);
         changes.ComponentChanged += delegate(object sender, ComponentChangedEventArgs e) { HasUnsavedChanges = true; };
 
         Control view = (Control)designServices.View;

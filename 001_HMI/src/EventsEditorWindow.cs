@@ -587,11 +587,15 @@ public sealed partial class EventsEditorWindow : DockableWindow
     }
 
     /// <summary>
-    /// A timer is a component, not a control, so the canvas does not wrap it: it gets its
-    /// TimerCtr here.
+    /// A control created on the surface takes its site's name (Mono's controls do not read it
+    /// from the site). A timer is a component, not a control, so the canvas does not wrap it: it
+    /// gets its TimerCtr here.
     /// </summary>
-    void AddTimer(object sender, ComponentEventArgs e)
+    void OnComponentAdded(object sender, ComponentEventArgs e)
     {
+        Control control = e.Component as Control;
+        if (control != null && control.Name.Length == 0)
+            control.Name = e.Component.Site.Name;
         System.Windows.Forms.Timer timer = e.Component as System.Windows.Forms.Timer;
         if (timer != null && timer.Tag == null)
         {
@@ -841,7 +845,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
             if (h.type == "HMIScrStruct")
             {
                 ctr = controlList[0];
-                ApplyControlBounds(hmiPanel, h);
+                hmiPanel.Size = h.size;
                 events = screenEvents;
             }
             else if (h.type == "Timer")

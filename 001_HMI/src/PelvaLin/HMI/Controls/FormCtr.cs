@@ -341,6 +341,7 @@ namespace PelvaLin.HMI.Controls
             minimizeBox = ((Form)ctr).MinimizeBox;
             startPos = ((Form)ctr).StartPosition;
             border = ((Form)ctr).FormBorderStyle;
+            opacity = ((Form)ctr).Opacity;
             state = FormWindowState.Maximized;
             base.CreateProperties(ctr);
 
