@@ -212,7 +212,7 @@ namespace Lorrerix.ExternalDriver
                     // The string has the form "port;baud;databits;parity;stopbits", for example
                     // "COM1;9600;8;None;One". Fewer than five fields throws
                     // IndexOutOfRangeException, which the catch reports.
-                    serialPort1 = new SerialPort(par_ser[0].ToUpper());
+                    serialPort1 = new SerialPort(par_ser[0]);
                     serialPort1.BaudRate = int.Parse(par_ser[1]);
                     serialPort1.DataBits = int.Parse(par_ser[2]);
 
