@@ -44,6 +44,7 @@ namespace Lorrerix.ExternalDriver
             this.radioButton2.Text = "Ethernet (TCP/IP)";
             this.radioButton2.Location = new Point(150, 12);
             this.radioButton2.Size = new Size(140, 20);
+            this.radioButton2.CheckedChanged += new EventHandler(this.radioButton_CheckedChanged);
             this.Controls.Add(this.radioButton1);
             this.Controls.Add(this.radioButton2);
 
@@ -56,7 +57,7 @@ namespace Lorrerix.ExternalDriver
             this.textBox6 = AddField("Entradas digitais", 4, 1, 1);
             this.textBox8 = AddField("Primeira saída digital", 5, 0, 1);
             this.textBox7 = AddField("Saídas digitais", 5, 1, 1);
-            this.textBox10 = AddField("Primeira entrada analógica", 6, 0, 1);
+            this.textBox10 = AddField("Primeira entr. analógica", 6, 0, 1);
             this.textBox9 = AddField("Entradas analógicas", 6, 1, 1);
             this.textBox12 = AddField("Primeira saída analógica", 7, 0, 1);
             this.textBox11 = AddField("Saídas analógicas", 7, 1, 1);

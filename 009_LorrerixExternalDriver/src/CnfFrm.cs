@@ -67,7 +67,7 @@ namespace Lorrerix.ExternalDriver
         {
             this.SuspendLayout();
             this.textBox1 = AddBox("URL do Servidor OPC", 12, 12, 456, 20);
-            this.textBox2 = AddBox("Taxa de Atualização (ms)", 12, 56, 120, 20);
+            this.textBox2 = AddBox("Taxa de Atualização (ms)", 12, 56, 160, 20);
             this.dInpBox = AddBox("Entradas Digitais", 12, 100, 222, 120);
             this.dOutBox = AddBox("Saídas Digitais", 246, 100, 222, 120);
             this.aInpBox = AddBox("Entradas Analogicas", 12, 244, 222, 120);
