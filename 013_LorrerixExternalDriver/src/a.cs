@@ -3,6 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using EVLALIO;
 
@@ -17,6 +19,103 @@ internal static partial class DriverState
     private static int inputCount = 0;
     private static int outputCount = 0;
     public static string MessageStatus = string.Empty;
+
+    /// <summary>
+    /// Stops serving the page.
+    /// </summary>
+    public static void n()
+    {
+        if (server != null)
+        {
+            server.Stop();
+            ((IDisposable) server).Dispose();
+            server = null;
+        }
+    }
+
+    /// <summary>
+    /// Serves on port a page of buttons, one for each input, and lamps, one for each output.
+    /// The page holds {i} where the colour of input i goes and {inputs + o} for output o.
+    /// </summary>
+    public static void n(int port, int inputs, int outputs, Point buttonSize, List<string> inputNames, List<string> outputNames)
+    {
+        inputCount = inputs;
+        outputCount = outputs;
+        DriverState.inputNames = inputNames;
+        DriverState.outputNames = outputNames;
+        DigitalInputs = new bool[inputs];
+        DigitalOutputs = new bool[outputs];
+        string size = "width:" + buttonSize.X + "px;height:" + buttonSize.Y + "px;";
+        StringBuilder text = new StringBuilder("<html><head><meta http-equiv=\"refresh\" content=\"1; url=/\"></head><body><form action=\"/\" method=\"get\">");
+        for (int index = 0; index < inputs; index++)
+        {
+            text.Append("<button name=\"in\" value=\"" + index + "\" style=\"" + size + "background:{" + index + "}\">" + Escape(inputNames[index]) + "</button>");
+        }
+        text.Append("</form><p>");
+        for (int index = 0; index < outputs; index++)
+        {
+            text.Append("<span style=\"display:inline-block;" + size + "background:{" + (inputs + index) + "}\">" + Escape(outputNames[index]) + "</span>");
+        }
+        page = text.Append("</p></body></html>").ToString();
+        server = new Server();
+        server.OnConnect += Connected;
+        try
+        {
+            server.Start(port);
+            MessageStatus = string.Empty;
+        }
+        catch (Exception ex)
+        {
+            MessageStatus = ex.Message;
+        }
+    }
+
+    private static string Escape(string name)
+    {
+        return System.Net.WebUtility.HtmlEncode(name).Replace("{", "{{").Replace("}", "}}");
+    }
+
+    private static void Connected(IConnection connection)
+    {
+        connection.ReadAsync(new byte[4096], 4096, RequestRead, null);
+    }
+
+    /// <summary>
+    /// Answers a request with the page; a pressed button (GET /?in=index) first toggles its input.
+    /// </summary>
+    private static void RequestRead(OperationArgs args)
+    {
+        args.Repeat = false;
+        if (args.Bytes == 0)
+            return;
+        Match press = Regex.Match(Encoding.ASCII.GetString(args.Buffer, 0, args.Bytes), @"^GET /\?in=(\d{1,4}) ");
+        if (press.Success && int.Parse(press.Groups[1].Value) < inputCount)
+        {
+            int index = int.Parse(press.Groups[1].Value);
+            DigitalInputs[index] = !DigitalInputs[index];
+        }
+        bool[] outputStates = DigitalOutputs;
+        object[] colours = new object[inputCount + outputCount];
+        for (int index = 0; index < inputCount; index++)
+            colours[index] = DigitalInputs[index] ? "lime" : "silver";
+        for (int index = 0; index < outputCount; index++)
+            colours[inputCount + index] = outputStates[index] ? "lime" : "silver";
+        byte[] body = Encoding.UTF8.GetBytes(string.Format(page, colours));
+        byte[] header = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html; charset=utf-8\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+        byte[] response = new byte[header.Length + body.Length];
+        header.CopyTo(response, 0);
+        body.CopyTo(response, header.Length);
+        args.Connection.WriteAsync(response, response.Length, ResponseWritten, null);
+    }
+
+    /// <summary>
+    /// A failed write (0 bytes) is closed by the connection itself.
+    /// </summary>
+    private static void ResponseWritten(OperationArgs args)
+    {
+        if (args.Bytes != 0)
+            args.Connection.Close();
+    }
 }
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0"), System.Diagnostics.DebuggerNonUserCodeAttribute()]
 internal sealed partial class ResourceStrings
@@ -25,6 +124,28 @@ internal sealed partial class ResourceStrings
     private static global::System.Globalization.CultureInfo resourceCulture;
     internal ResourceStrings()
     {
+    }
+
+    internal static global::System.Resources.ResourceManager ResourceManager
+    {
+        get
+        {
+            if (resourceManager == null)
+            {
+                resourceManager = new global::System.Resources.ResourceManager("ResourceStrings", typeof(ResourceStrings).Assembly);
+            }
+            return resourceManager;
+        }
+    }
+
+    internal static System.Drawing.Icon s()
+    {
+        return (System.Drawing.Icon) ResourceManager.GetObject("s", resourceCulture);
+    }
+
+    internal static System.Drawing.Icon bp()
+    {
+        return (System.Drawing.Icon) ResourceManager.GetObject("bp", resourceCulture);
     }
 }
 internal static partial class StringTable
@@ -36,6 +157,14 @@ internal static partial class StringTable
     private static byte[] data;
     private static bool loaded;
     private static readonly Dictionary<int, string> cache = new Dictionary<int, string>(77);
+
+    /// <summary>
+    /// Decoder of the hidden strings: nothing is decoded.
+    /// </summary>
+    internal static string aa(int id)
+    {
+        return string.Empty;
+    }
 }
 namespace Lorrerix.ExternalDriver
 {

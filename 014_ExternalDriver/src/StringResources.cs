@@ -12,4 +12,21 @@ internal sealed class StringResources
     internal StringResources()
     {
     }
+
+    internal static ResourceManager ResourceManager
+    {
+        get
+        {
+            if (resourceMan == null)
+            {
+                resourceMan = new ResourceManager("StringResources", typeof(StringResources).Assembly);
+            }
+            return resourceMan;
+        }
+    }
+
+    internal static System.Drawing.Icon lorrerixIcon_64x64()
+    {
+        return (System.Drawing.Icon) ResourceManager.GetObject("lorrerixIcon_64x64", resourceCulture);
+    }
 }

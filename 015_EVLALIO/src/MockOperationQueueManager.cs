@@ -9,6 +9,10 @@ public class MockOperationQueueManager
     public MockOperationQueueManager()
     {
         store = new Dictionary<IntPtr, MockOperation>();
+        unsafe
+        {
+            manager = CppInterface.OpQueueManagerCreate();
+        }
     }
 
     /// <summary>

@@ -17,6 +17,30 @@ namespace EVLALIO
 		private InternalCallbackDelegate internalWriteComplete;
 		private InternalCallbackDelegate internalReadComplete;
 		private InternalCallbackDelegate internalCloseComplete;
+		private IntPtr readCompleteNative;
+		private IntPtr writeCompleteNative;
+		private IntPtr closeCompleteNative;
+		unsafe internal Connection (Server server, CConnection *connection)
+		{
+			this.server = server;
+			this.connection = connection;
+			internalReadComplete = new InternalCallbackDelegate(ReadComplete);
+			internalWriteComplete = new InternalCallbackDelegate(WriteComplete);
+			internalCloseComplete = new InternalCallbackDelegate(CloseComplete);
+			readCompleteHandle = GCHandle.Alloc(internalReadComplete);
+			writeCompleteHandle = GCHandle.Alloc(internalWriteComplete);
+			closeCompleteHandle = GCHandle.Alloc(internalCloseComplete);
+			readCompleteNative = Marshal.GetFunctionPointerForDelegate(internalReadComplete);
+			writeCompleteNative = Marshal.GetFunctionPointerForDelegate(internalWriteComplete);
+			closeCompleteNative = Marshal.GetFunctionPointerForDelegate(internalCloseComplete);
+		}
+		/// <summary>
+		/// The native connection is gone once closed, so the connection is disposed.
+		/// </summary>
+		private void CloseComplete (int bytes)
+		{
+			Dispose();
+		}
 		unsafe private void ReadComplete (int bytes)
 		{
 			// A completion of zero bytes is taken as a closed connection.

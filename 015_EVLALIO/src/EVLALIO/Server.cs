@@ -22,6 +22,15 @@ namespace EVLALIO
 		/// Raised for each accepted connection
 		/// </summary>
 		public virtual event ConnectDelegate OnConnect;
+		public Server ()
+		{
+			unsafe
+			{
+				OnConnectNative = new ConnectCallback(OnConnectInternal);
+				connectNativeHandle = GCHandle.Alloc(OnConnectNative);
+				server = NativeMethods.New(Marshal.GetFunctionPointerForDelegate(OnConnectNative));
+			}
+		}
 		public virtual void  Start (int port)
 		{
 			if (this.disposed)
