@@ -89,10 +89,10 @@ internal static partial class DriverState
         if (args.Bytes == 0)
             return;
         Match press = Regex.Match(Encoding.ASCII.GetString(args.Buffer, 0, args.Bytes), @"^GET /\?in=(\d{1,4}) ");
-        if (press.Success && int.Parse(press.Groups[1].Value) < inputCount)
+        int pressed;
+        if (press.Success && (pressed = int.Parse(press.Groups[1].Value)) < inputCount)
         {
-            int index = int.Parse(press.Groups[1].Value);
-            DigitalInputs[index] = !DigitalInputs[index];
+            DigitalInputs[pressed] = !DigitalInputs[pressed];
         }
         bool[] outputStates = DigitalOutputs;
         object[] colours = new object[inputCount + outputCount];
