@@ -194,6 +194,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
         this.Name = "EventsEditorWindow";
         this.ShowHint = DockState.Document;
         this.FormClosing += new FormClosingEventHandler(OnFormClosing);
+        this.Load += new EventHandler(EnableToolbarButton);
         this.splitContainer.Panel1.ResumeLayout(false);
         this.ResumeLayout(false);
         this.PerformLayout();
