@@ -1,12 +1,10 @@
 using System;
 using System.Windows.Forms;
-using Ionic.Zip;
 using InterCode;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Remoting.Channels;
 using Lorrerix.PLCEngine;
-using Microsoft.JScript;
 
 #region PLC HMI Runtime Application
 public sealed partial class MainForm2 : System.Windows.Forms.Form
@@ -62,6 +60,22 @@ public sealed partial class MainForm2 : System.Windows.Forms.Form
             else
             {
                 MessageBox.Show("此界面不存在，也许已被删除，也许是要添加新界面", "打开失败");
+            }
+        }
+    }
+
+    /// <summary>
+    /// Opens the screen whose entry 0 is marked as the start-up page.
+    /// </summary>
+    public void OpenStartUpScreen()
+    {
+        ProgramData progdata = new ProgramDataLoader().LoadProgramData(ProjectState.TempFilePath);
+        foreach (KeyValuePair<string, List<HMICtr>> kv in progdata.HMIScreens)
+        {
+            if (kv.Value.Count > 0 && kv.Value[0].startUpPage)
+            {
+                OpenScreen(kv.Value);
+                return;
             }
         }
     }

@@ -793,7 +793,7 @@ public sealed class MainScreen : Form
             HMICtr myControl = ControlsIn[i4];
             if (myControl.type == "Timer")
             {
-                strPublic += "public " + myControl.name + ";";
+                strPublic += "public Timer " + myControl.name + ";";
             }
             else if ((myControl.fontName == "ScriptVariable"))
             {
@@ -805,13 +805,15 @@ public sealed class MainScreen : Form
             }
             else
             {
-                strPublic += myControl.type + " " + myControl.name + ";";
+                // Declared with the full name of the control built above, so every control
+                // kind resolves in the script.
+                strPublic += Controls[myControl.name].GetType().FullName + " " + myControl.name + ";";
             }
         }
 
-        // The "\n}" strings below close scopes that this text never opens. Their count must stay
-        // in step with the text that ScriptEng.Code receives around this fragment.
-        strPublic += "\n";
+        // The declarations above are fields; Init binds them and is closed after the timer
+        // wiring. ScriptEng.Code puts this text inside the class.
+        strPublic += "\npublic void Init(Form MyScr)\n{\n";
 
         for (int i3 = 1; i3 < qty; i3++)
         {
@@ -824,29 +826,27 @@ public sealed class MainScreen : Form
                 {
                     // Each field is bound by looking up MyScr.Controls by name. Every entry other
                     // than a Timer must therefore have created a control with exactly that name.
-                    strPublic += myControl.name + " = (" + myControl.type + ")MyScr.Controls[\"" + myControl.name + "\"];\n";
+                    strPublic += myControl.name + " = (" + Controls[myControl.name].GetType().FullName + ")MyScr.Controls[\"" + myControl.name + "\"];\n";
                 }
             else
                 {
-                    strPublic += myControl.name + " As Object;";
-                    strPublic += myControl.name + ".interval = " + myControl.interval.ToString() + ";";
+                    strPublic += myControl.name + " = new Timer();";
+                    strPublic += myControl.name + ".Interval = " + myControl.interval.ToString() + ";";
                     // bool.ToString gives "True" or "False", lowered here to the literals "true"
-                    // and "false". An interval of 250 emits "name.interval = 250;".
-                    strPublic += myControl.name + ".enabled = " + myControl.enabled.ToString().ToLower() + ";";
-                    strPublic += myControl.name + ".onTick = " + myControl.name + "_OnTick;\n";
+                    // and "false". An interval of 250 emits "name.Interval = 250;".
+                    strPublic += myControl.name + ".Enabled = " + myControl.enabled.ToString().ToLower() + ";\n";
                 }
         }
 
-        strPublic += "\n}";
         strPublic += "\n\n";
 
         for (int i2 = 1; i2 < qty; i2++)
         {
             HMICtr myControl = ControlsIn[i2];
-            if (myControl.type == "Timer")
+            if (myControl.type == "Timer" && myControl.eventsCode.ContainsKey("Tick"))
             {
                 strPublic += myControl.name + ".Tick += new EventHandler(";
-                strPublic += myControl.name + "_OnTimer);\n";
+                strPublic += myControl.name + "_Tick);\n";
             }
         }
 

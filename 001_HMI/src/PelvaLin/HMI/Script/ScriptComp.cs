@@ -37,57 +37,23 @@ namespace PelvaLin.HMI.Script
                 // References come from the executable's folder, so the current directory does not
                 // change which copies are found.
                 string ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                // GetDirectoryName drops the trailing separator except at a drive root, so one is
-                // added only when missing.
-                if (!ass.EndsWith(@"\")) ass += @"\";
-                ass += "MenuControl.dll";
-                Params.ReferencedAssemblies.Add(ass);
-
-                ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                if (!ass.EndsWith(@"\")) ass += @"\";
-                ass += "ILManager.dll";
-                Params.ReferencedAssemblies.Add(ass);
-                
-                    
-                    ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                    if (!ass.EndsWith(@"\")) ass += @"\";
-                    ass += "EngineDll.dll";
-                    Params.ReferencedAssemblies.Add(ass);
-                    
-
-                    
-                    ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                    if (!ass.EndsWith(@"\")) ass += @"\";
-                    ass += "Lorrerix.Docking.dll";
-                    Params.ReferencedAssemblies.Add(ass);
-
-                    ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                    if (!ass.EndsWith(@"\")) ass += @"\";
-                    ass += "InterCode.dll";
-                    Params.ReferencedAssemblies.Add(ass);
-             
-                    ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                    if (!ass.EndsWith(@"\")) ass += @"\";
-                    ass += "VariableDialog.dll";
-                    Params.ReferencedAssemblies.Add(ass);
-
-                    ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                    if (!ass.EndsWith(@"\")) ass += @"\";
-                    ass += "Graphic.dll";
-                    Params.ReferencedAssemblies.Add(ass);
+                Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, "Lorrerix.Docking.dll"));
+                Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, "InterCode.dll"));
 
                     // Each entry is a file name without extension, e.g. "Gauge" becomes "<exe
-                    // folder>\Gauge.dll". A null list throws here.
+                    // folder>/Gauge.dll". A null list throws here.
                     foreach (string extctr in extCtrls)
                     {
-                        ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                        if (!ass.EndsWith(@"\")) ass += @"\";
-                        ass = ass +extctr+".dll";
-                        Params.ReferencedAssemblies.Add(ass);
+                        Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, extctr + ".dll"));
                     }
 
+                // The assemblies of the screen controls that scripts declare.
+                Params.ReferencedAssemblies.Add("System.Windows.Forms.DataVisualization.dll");
+                foreach (string control in new string[] { "BarGraph", "DigitalDisplay", "Gauges", "GraphLed", "ShapeControl", "ToggleButton" })
+                    Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, control + ".dll"));
+
             // Lets scripts use the host application's own types.
-            string mainAssembly = System.Reflection.Assembly.GetAssembly(typeof(MainForm)).Location;
+            string mainAssembly = System.Reflection.Assembly.GetAssembly(typeof(MainForm2)).Location;
             Params.ReferencedAssemblies.Add(mainAssembly);
             CompilerResults Results =
                 Provider.CompileAssemblyFromSource(Params, new string[] { Source });

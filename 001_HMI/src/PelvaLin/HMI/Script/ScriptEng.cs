@@ -73,6 +73,7 @@ namespace PelvaLin.HMI.Script
 
         /// <summary>
         /// Builds the source only. Compile must be called afterwards for codigo to take effect.
+        /// codigo holds the members of the class, Init(Form) among them.
         /// </summary>
         public void Code(string codigo, List<string> extCtrls)
         {
@@ -94,11 +95,7 @@ namespace PelvaLin.HMI.Script
                 {
                     public " + objs +
                      @" IHMI hmi = null; 
-
-                    public void Init(Form frm)
-                    {
                     " + codigo + @"
-                    }
 
                     public void set_HMI_Interface(IHMI _hmi)
                     {
@@ -173,17 +170,16 @@ namespace PelvaLin.HMI.Script
 
         public void Exec(string method, object[] pars)
         {
-            try
-            {
-                // Every failure is swallowed: an unknown method name, wrong arguments, an
-                // exception thrown by the script, or a call before a successful Compile. The
-                // caller gets no sign that nothing ran.
-                MethodInfo meth = typTest.GetMethod(method);
-                meth.Invoke(objTest, pars);
-            }
-            catch
-            {
-            }
+            // An unknown method name, or a call before a successful Compile, runs nothing. The
+            // handlers pass at most the event arguments: they go to the last parameters and the
+            // sender is null. An exception thrown by the script reaches the caller.
+            MethodInfo meth = typTest == null ? null : typTest.GetMethod(method);
+            if (meth == null)
+                return;
+            object[] args = new object[meth.GetParameters().Length];
+            if (pars != null)
+                Array.Copy(pars, 0, args, args.Length - pars.Length, pars.Length);
+            meth.Invoke(objTest, args);
         }
 
         //InterCode interface
