@@ -741,7 +741,7 @@ public sealed class MainScreen : Form
                         // implements IHMIControl and has a public parameterless constructor.
                         // Anything else throws here and BuildScreen ends before the script is
                         // compiled.
-                        string newControlName = Application.StartupPath + @"\" + HMIControl.variable + ".dll";
+                        string newControlName = Path.Combine(Application.StartupPath, HMIControl.variable + ".dll");
                         var ctrlAssem = Assembly.LoadFile(newControlName);
                         string ctrlName = Path.GetFileNameWithoutExtension(newControlName);
                         Type ctrlType = ctrlAssem.GetType(ctrlName + "." + ctrlName);

@@ -34,13 +34,13 @@ namespace PelvaLin.HMI.Script
             Params.ReferencedAssemblies.Add("System.dll");
             Params.ReferencedAssemblies.Add("System.Drawing.dll");
 
-                // References come from the executable's folder, so the current directory does not
-                // change which copies are found.
-                string ass = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                // References come from the folder of this program, so the current directory does
+                // not change which copies are found.
+                string ass = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(MainForm2)).Location);
                 Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, "Lorrerix.Docking.dll"));
                 Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, "InterCode.dll"));
 
-                    // Each entry is a file name without extension, e.g. "Gauge" becomes "<exe
+                    // Each entry is a file name without extension, e.g. "Gauge" becomes "<program
                     // folder>/Gauge.dll". A null list throws here.
                     foreach (string extctr in extCtrls)
                     {

@@ -111,7 +111,7 @@ namespace PelvaLin.HMI.Script
             // instance, so Exec still runs the last good script.
             results = ScriptComp.CompileScript(ScriptSource, "", extCtrls);
 
-            if (results.Errors.Count == 0)
+            if (!results.Errors.HasErrors)
             {
                 //
                 // ..If compile-time errors did not occur, create
