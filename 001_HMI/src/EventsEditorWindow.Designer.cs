@@ -106,7 +106,10 @@ public sealed partial class EventsEditorWindow : DockableWindow
         if (disposing && components != null)
             components.Dispose();
         if (disposing && designServices != null)
+        {
             designServices.Dispose();
+            hmiPanel.Dispose();
+        }
         base.Dispose(disposing);
     }
 
