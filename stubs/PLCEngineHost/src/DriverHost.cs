@@ -232,11 +232,9 @@ namespace PLCEngineHost
 			}
 			IExternalDriver d = CreateDriver(folder, name);
 			ArrayList args;
-			if (pd.DriversData.TryGetValue(n, out args))
-			{
-				// Opened with the stored settings so that its dialog shows them.
-				d.OpenDriver(n, args);
-			}
+			// Opened with the stored settings, or null as Load does, so that its dialog shows them.
+			pd.DriversData.TryGetValue(n, out args);
+			d.OpenDriver(n, args);
 			d.ConfigChanged += delegate(object sender, EventArgs e)
 			{
 				pd.DriversData[n] = (ArrayList)sender;
