@@ -119,7 +119,7 @@ public class HMIRuntimeTests : IDisposable
     {
         HMICtr button = Ctr("Button", "btnLevel", "Level");
         button.variableValue = "7";
-        button.eventsCode.Add("Click", "hmi.ShowHMI(\"Second\");");
+        button.eventsCode.Add("Click", "hmi.WriteVariable(\"Speed\", (int)hmi.ReadVariable(\"Level\") + 1); hmi.ShowHMI(\"Second\");");
         HMICtr track = Ctr("TrackBar", "trkLevel", "Level");
         track.maximun = 100;
         Dictionary<string, List<HMICtr>> screens = new Dictionary<string, List<HMICtr>>();
@@ -149,7 +149,9 @@ public class HMIRuntimeTests : IDisposable
 
         ((Button)screen.Controls["btnLevel"]).PerformClick();
         Assert.Equal(7, server.Comm.varint(2));
-        // The button's Click script asks for the other screen, which MainForm2 opens.
+        // The button's Click script runs after the force: it writes Level + 1 to Speed and asks
+        // for the other screen, which MainForm2 opens.
+        Assert.Equal(8, server.Comm.varint(0));
         Pump(() => Array.Exists(main.MdiChildren, f => f.Text == "Second"));
 
         ((CheckBox)screen.Controls["chkRun"]).Checked = true;
