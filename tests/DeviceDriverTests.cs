@@ -163,6 +163,8 @@ public class DeviceDriverTests : IDisposable
 			while (Application.OpenForms.Count == 0)
 				Thread.Sleep(20);
 			Form f = Application.OpenForms[0];
+			// Closing a dialog before X has shown it hangs Mono's WinForms.
+			Thread.Sleep(300);
 			f.Invoke((MethodInvoker)delegate { answer(f); });
 		});
 		user.Start();
