@@ -108,8 +108,8 @@ namespace HMI_System
             //Getting user varaibles from ast file.
             if (EventCodes.CurrentKey != null) 
             {
-                ReservedMarker generator = new ReservedMarker();
-                ProgramData progData = generator.GenerateProgram(EventCodes.CurrentKey);
+                ProgramDataLoader generator = new ProgramDataLoader();
+                ProgramData progData = generator.LoadProgramData(EventCodes.CurrentKey);
                 variablesRef = progData.OnLineVars;
                 varCNT = progData.varCNT;
                 varTMR = progData.varTMR;
@@ -631,12 +631,12 @@ namespace HMI_System
                         SetCommonProperties2(shape, c);
                         break;
                     case Intercode.ExtControl: //Control faits par le client en language Dotnet C#
-                        // The assembly is loaded from HMIScreen\Dll under the startup folder and
-                        // named after c.variable. For variable "Pump" the file is
-                        // HMIScreen\Dll\Pump.dll and the type is Pump.Pump, so the namespace and
+                        // The assembly is loaded from the program's folder, where the script
+                        // compiler also finds it, and named after c.variable. For variable "Pump"
+                        // the file is Pump.dll and the type is Pump.Pump, so the namespace and
                         // class must both match the file name. The type must derive from Control
                         // and implement IHMIControl. Any failure here throws out of InitMHIPage.
-                        string path = Application.StartupPath + "\\HMIScreen\\Dll\\" + c.variable + ".dll";
+                        string path = Path.Combine(Path.GetDirectoryName(typeof(HMI_Test).Assembly.Location), c.variable + ".dll");
                         var DLL = System.Reflection.Assembly.LoadFile(path); //Charger la librairy
                         string ctrName = Path.GetFileNameWithoutExtension(path);
                         Type ctrType = DLL.GetType(ctrName + "." + ctrName); //Resolve type of class
@@ -674,30 +674,32 @@ namespace HMI_System
             for (int i = 1; i < size; i++)
             {
                 HMICtr com = list[i];
-                // Led entries are declared with the full GraphLed.GraphLed type name. Entries
-                // whose fontName equals Intercode.ExtControl are declared as name_variable, and
-                // each variable is collected once into variables, which goes to both Code and
-                // Compile.
+                // Each entry is declared with the full type name of the control built for it
+                // (its kind where none was built, as for a Timer). Entries whose fontName equals
+                // Intercode.ExtControl are declared as name_variable, and each variable is
+                // collected once into variables, which goes to both Code and Compile.
+                string typeName = Controls[com.name] != null ? Controls[com.name].GetType().FullName : com.type;
                 if (com.type == Intercode.Led)
                     code += "\t\tGraphLed.GraphLed " + com.name + ";\r\n";
                 else if (com.fontName == Intercode.ExtControl)
                 {
-                    code += com.type + " " + com.name + "_" + com.variable + ";\r\n";
+                    code += typeName + " " + com.name + "_" + com.variable + ";\r\n";
                     if (!variables.Contains(com.variable))
                         variables.Add(com.variable);
                 }
                 else
-                    code += com.type + " " + com.name + ";\r\n";
+                    code += typeName + " " + com.name + ";\r\n";
             }
             code += Intercode.creatingForms;
 
             for (int i = 1; i < size; i++)
             {
                 HMICtr com = list[i];
+                string typeName = Controls[com.name] != null ? Controls[com.name].GetType().FullName : com.type;
                 if (com.fontName == Intercode.ExtControl)
-                    code += com.name + "_" + com.variable + " = new DigDisplay.DigitalDisplay();\r\n";
+                    code += com.name + "_" + com.variable + " = new " + typeName + "();\r\n";
                 else
-                    code += com.name + " = new " + com.type + "();\r\n";
+                    code += com.name + " = new " + typeName + "();\r\n";
             }
 
 			//-------------------------------------------------------
@@ -771,7 +773,8 @@ namespace HMI_System
                     }
                     else if (defaultEventCode.Key == Intercode.Tick)
                     {
-                        code += "private void " + com.name + "_Tick(object sender, System.EventArgs e)\r\n{\r\n";
+                        // The timer's code is the method T1() that its T1_Tick above calls.
+                        code += "private void " + com.name + "()\r\n{\r\n";
                         code += defaultEventCode.Value + "}\r\n";
                     }
                     else if (defaultEventCode.Key != Intercode.Tick && defaultEventCode.Key != Intercode.Screen)

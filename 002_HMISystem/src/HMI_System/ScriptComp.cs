@@ -36,90 +36,90 @@ namespace HMI_System
             compilerParams.GenerateInMemory = true;
             compilerParams.IncludeDebugInformation = false;
             // Bare names are found through the compiler's own search rules. The full paths below
-            // all point to the folder that holds the running executable.
-            compilerParams.ReferencedAssemblies.Add("PLCEngine.dll");
+            // all point to the folder that holds the program (HMI_Test.exe and its libraries).
+            compilerParams.ReferencedAssemblies.Add(typeof(Lorrerix.PLCEngine.CommUtils).Assembly.Location);
             compilerParams.ReferencedAssemblies.Add("System.Windows.Forms.dll");
             compilerParams.ReferencedAssemblies.Add("System.Drawing.dll");
             
                 string dllPath;
-                dllPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                if (!dllPath.EndsWith("\\")) {
-                    dllPath += "\\";
+                dllPath = Path.GetDirectoryName(typeof(ScriptComp).Assembly.Location);
+                if (!dllPath.EndsWith("/")) {
+                    dllPath += "/";
                 }
                 dllPath += "HMI_Test.exe";
                 compilerParams.ReferencedAssemblies.Add(dllPath);
 
-                dllPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                if (!dllPath.EndsWith("\\")) {
-                    dllPath += "\\";
+                dllPath = Path.GetDirectoryName(typeof(ScriptComp).Assembly.Location);
+                if (!dllPath.EndsWith("/")) {
+                    dllPath += "/";
                 }
                 dllPath += "InterCode.dll";
                 compilerParams.ReferencedAssemblies.Add(dllPath);
 
                 /** HMI CONTROLS **/
-                dllPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                if (!dllPath.EndsWith("\\"))
+                dllPath = Path.GetDirectoryName(typeof(ScriptComp).Assembly.Location);
+                if (!dllPath.EndsWith("/"))
                 {
-                    dllPath += "\\";
+                    dllPath += "/";
                 }
                 dllPath += "GraphLed.dll";
                 compilerParams.ReferencedAssemblies.Add(dllPath);
                 
-                dllPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                if (!dllPath.EndsWith("\\"))
+                dllPath = Path.GetDirectoryName(typeof(ScriptComp).Assembly.Location);
+                if (!dllPath.EndsWith("/"))
                 {
-                    dllPath += "\\";
+                    dllPath += "/";
                 }
                 dllPath += "ToggleButton.dll";
                 compilerParams.ReferencedAssemblies.Add(dllPath);
 
-                dllPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                if (!dllPath.EndsWith("\\"))
+                dllPath = Path.GetDirectoryName(typeof(ScriptComp).Assembly.Location);
+                if (!dllPath.EndsWith("/"))
                 {
-                    dllPath += "\\";
+                    dllPath += "/";
                 }
                 dllPath += "BarGraph.dll";
                 compilerParams.ReferencedAssemblies.Add(dllPath);
                 
-                dllPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                if (!dllPath.EndsWith("\\"))
+                dllPath = Path.GetDirectoryName(typeof(ScriptComp).Assembly.Location);
+                if (!dllPath.EndsWith("/"))
                 {
-                    dllPath += "\\";
+                    dllPath += "/";
                 }
                 dllPath += "DigitalDisplay.dll";
                 compilerParams.ReferencedAssemblies.Add(dllPath);
                 
-                dllPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                if (!dllPath.EndsWith("\\"))
+                dllPath = Path.GetDirectoryName(typeof(ScriptComp).Assembly.Location);
+                if (!dllPath.EndsWith("/"))
                 {
-                    dllPath += "\\";
+                    dllPath += "/";
                 }
                 dllPath += "Gauges.dll";
                 compilerParams.ReferencedAssemblies.Add(dllPath);
                 
-                dllPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                if (!dllPath.EndsWith("\\"))
+                dllPath = Path.GetDirectoryName(typeof(ScriptComp).Assembly.Location);
+                if (!dllPath.EndsWith("/"))
                 {
-                    dllPath += "\\";
+                    dllPath += "/";
                 }
                 dllPath += "ShapeControl.dll";
                 compilerParams.ReferencedAssemblies.Add(dllPath);
 
-                dllPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                if (!dllPath.EndsWith("\\"))
+                dllPath = Path.GetDirectoryName(typeof(ScriptComp).Assembly.Location);
+                if (!dllPath.EndsWith("/"))
                 {
-                    dllPath += "\\";
+                    dllPath += "/";
                 }
                 dllPath += "IHMIControl.dll";
                 compilerParams.ReferencedAssemblies.Add(dllPath);
 
                 // Each entry is a file name without extension, and ".dll" is appended: "Gauges"
-                // becomes "<exe folder>\Gauges.dll". ScriptEng.Code also emits the same names as
+                // becomes "<exe folder>/Gauges.dll". ScriptEng.Code also emits the same names as
                 // using directives, so each entry must also be a namespace.
                 foreach (string ext in extCtrls) {
-                  dllPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                  if (!dllPath.EndsWith("\\")) {
-                      dllPath += "\\";
+                  dllPath = Path.GetDirectoryName(typeof(ScriptComp).Assembly.Location);
+                  if (!dllPath.EndsWith("/")) {
+                      dllPath += "/";
                   }
                   dllPath = dllPath + ext + ".dll";
                   compilerParams.ReferencedAssemblies.Add(dllPath);

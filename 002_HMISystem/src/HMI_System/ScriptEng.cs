@@ -50,8 +50,8 @@ namespace HMI_System
           if (EventCodes.CurrentKey != null)
           {
 
-            ReservedMarker sPLC = new ReservedMarker();
-            ProgramData prog = sPLC.CarregaDados(EventCodes.CurrentKey);
+            ProgramDataLoader sPLC = new ProgramDataLoader();
+            ProgramData prog = sPLC.LoadProgramData(EventCodes.CurrentKey);
 
             variablesRef = prog.OnLineVars;
           }
@@ -179,15 +179,18 @@ namespace HMI_System
         #region "HMI Engine Interface"
 
         /// <summary>
-        /// Calls a public method of the compiled AllCtrl by name. Every failure is swallowed: a
-        /// call before a successful Compile, an unknown method name, or an exception thrown by the
-        /// script.
+        /// Calls a method of the compiled AllCtrl by name. The generated event handlers take
+        /// (sender, e): they get the screen and the event's arguments (EventArgs.Empty when none
+        /// are passed). Every failure is swallowed: a call before a successful Compile, an unknown
+        /// method name, or an exception thrown by the script.
         /// </summary>
         public void Exec(string method, object [] pars)
         {
             try 
             {
-                MethodInfo miTeste = typTest.GetMethod(method);
+                MethodInfo miTeste = typTest.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (miTeste.GetParameters().Length == 2)
+                    pars = new object[] { hmi_Test, pars == null ? EventArgs.Empty : pars[0] };
                 miTeste.Invoke(objTest, pars);
             }
             catch 
@@ -204,8 +207,8 @@ namespace HMI_System
             try
             {
                 // The name must be known to both EventCodes2 and variablesRef. The EventCodes2
-                // entry is comma-separated, and its second field is the type name; a type not
-                // listed below returns null.
+                // entry is comma-separated, and its second field is the type name as HMI_Test
+                // reads it; a type not listed below returns null.
                 if (EventCodes.EventCodes2.ContainsKey(name) && variablesRef.ContainsKey(name))
                 {
                     string refName = EventCodes.EventCodes2[name];
@@ -213,17 +216,17 @@ namespace HMI_System
 
                     switch (line[1])
                     {
-                        case "Bool":
+                        case "BOOL":
                             return commUtilsHMI.varBool(variablesRef[name]);
-                        case "Int16":
+                        case "INT":
                             return (commUtilsHMI.varInt(variablesRef[name]));
-                        case "Int32":
+                        case "LONG":
                             return (commUtilsHMI.varLong(variablesRef[name]));
-                        case "Float":
+                        case "FLOAT":
                             return (commUtilsHMI.varFloat(variablesRef[name]));
-                        case "Double":
+                        case "DOUBLE":
                             return (commUtilsHMI.varDouble(variablesRef[name]));
-                        case "String":
+                        case "STRING":
                             return (commUtilsHMI.varString(variablesRef[name]));
 
                     }
@@ -240,8 +243,8 @@ namespace HMI_System
 
         /// <summary>
         /// Unlike ReadVariable, this lets exceptions propagate. The value must be boxed as exactly
-        /// the type cast below: "Int16" expects an Int32 and "Int32" expects an Int64. A boxed int
-        /// passed for an "Int32" variable throws InvalidCastException.
+        /// the type cast below: "INT" expects an Int32 and "LONG" expects an Int64. A boxed int
+        /// passed for a "LONG" variable throws InvalidCastException.
         /// </summary>
         public void WriteVariable(string name, object value)
         {
@@ -252,23 +255,23 @@ namespace HMI_System
 
                 switch (line[1])
                 {
-                    case "Bool":
+                    case "BOOL":
                         commUtilsHMI.ForceBoolVar(variablesRef[name], (Boolean)value, true);
                         commUtilsHMI.ForceBoolVar(variablesRef[name], (Boolean)value, false);
                         break;
-                    case "Int16":
+                    case "INT":
                         commUtilsHMI.ForceIntVar(variablesRef[name], (Int32)value);
                         break;
-                    case "Int32":
+                    case "LONG":
                         commUtilsHMI.ForceLongVar(variablesRef[name], (Int64)value);
                         break;
-                    case "Float":
+                    case "FLOAT":
                         commUtilsHMI.ForceFloatVar(variablesRef[name], (Single)value);
                         break;
-                    case "Double":
+                    case "DOUBLE":
                         commUtilsHMI.ForceDoubleVar(variablesRef[name], (Double)value);
                         break;
-                    case "String":
+                    case "STRING":
                         commUtilsHMI.ForceStringVar(variablesRef[name], (String)value);
                         break;
 

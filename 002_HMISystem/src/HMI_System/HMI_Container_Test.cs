@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Windows.Forms;
+using InterCode;
+using Lorrerix.PLCEngine;
+
+namespace HMI_System
+{
+    /// <summary>
+    /// The HMI_Test program: an MDI window on a project file. It connects to the project's PLC
+    /// engine, opens the start-up screen as an HMI_Test child and opens each screen that a screen
+    /// script asks for.
+    /// </summary>
+    public class HMI_Container_Test : Form
+    {
+        private ProgramData progData;
+        private CommUtils commUtils;
+        private TcpChannel channel;
+
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            Application.Run(new HMI_Container_Test(args.Length > 0 ? args[0] : null));
+        }
+
+        /// <summary>
+        /// Sets EventCodes from the project: its path, and its variables as "address,TYPE".
+        /// </summary>
+        public HMI_Container_Test(string projectFile)
+        {
+            IsMdiContainer = true;
+            Name = "HMI_Container_Test";
+            Text = Intercode.HMI;
+            ClientSize = new System.Drawing.Size(800, 600);
+            EventCodes.CurrentKey = projectFile;
+            progData = new ProgramDataLoader().LoadProgramData(projectFile);
+            EventCodes.EventCodes2 = new Dictionary<string, string>(progData.VariablesInfo);
+            Load += new EventHandler(HMI_Container_Test_Load);
+            FormClosing += new FormClosingEventHandler(HMI_Container_Test_FormClosing);
+        }
+
+        private void HMI_Container_Test_Load(object sender, EventArgs e)
+        {
+            ConnectToPlc();
+            foreach (KeyValuePair<string, List<HMICtr>> screen in progData.HMIScreens)
+            {
+                if (screen.Value.Count > 0 && screen.Value[0].startUpPage)
+                    OpenScreen(screen.Key);
+            }
+        }
+
+        /// <summary>
+        /// Gets CommUtils from the PLC engine at the project's address and port. The proxy reaches
+        /// the engine only on its first call, so a work mode is read to know that it answers.
+        /// </summary>
+        public void ConnectToPlc()
+        {
+            EventCodes.IsBusy = false;
+            try
+            {
+                channel = new TcpChannel();
+                ChannelServices.RegisterChannel(channel, false);
+                commUtils = (CommUtils)Activator.GetObject(typeof(CommUtils),
+                    "tcp://" + progData.projectProperties[5] + ":" + progData.projectProperties[6] + "/PLCSysMonitor");
+                commUtils.ReadWorkMode();
+                EventCodes.IsBusy = true;
+            }
+            catch
+            {
+                Text = Intercode.HMI + " - PLC engine not reached";
+            }
+        }
+
+        /// <summary>
+        /// Brings the screen to the front if it is open, else builds it from the project.
+        /// </summary>
+        public void OpenScreen(string name)
+        {
+            foreach (Form child in MdiChildren)
+            {
+                if (child.Name == name)
+                {
+                    child.Activate();
+                    return;
+                }
+            }
+            if (!progData.HMIScreens.ContainsKey(name))
+                return;
+            HMI_Test screen = new HMI_Test();
+            screen.MdiParent = this;
+            screen.ScreenCallEvent += new HMI_Test.ScreenCallDelegate(OpenScreen);
+            screen.InitMHIPage(progData.HMIScreens[name], this, commUtils);
+            screen.Show();
+        }
+
+        private void HMI_Container_Test_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (channel != null)
+                ChannelServices.UnregisterChannel(channel);
+        }
+    }
+}
