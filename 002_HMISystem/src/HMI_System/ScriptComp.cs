@@ -38,6 +38,7 @@ namespace HMI_System
             // Bare names are found through the compiler's own search rules. The full paths below
             // all point to the folder that holds the program (HMI_Test.exe and its libraries).
             compilerParams.ReferencedAssemblies.Add(typeof(Lorrerix.PLCEngine.CommUtils).Assembly.Location);
+            compilerParams.ReferencedAssemblies.Add("System.dll");
             compilerParams.ReferencedAssemblies.Add("System.Windows.Forms.dll");
             compilerParams.ReferencedAssemblies.Add("System.Drawing.dll");
             

@@ -121,9 +121,8 @@ namespace HMI_System
 
             results = ScriptComp.CompileScript(ScriptSource, string.Empty, extCtrls);
 
-            // Errors also holds warnings, so a warning alone sends compilation down the failure
-            // path.
-            if (results.Errors.Count == 0)
+            // Errors also holds warnings; only errors send compilation down the failure path.
+            if (!results.Errors.HasErrors)
             {
                 objTest = results.CompiledAssembly.CreateInstance("AllCtrl");
                 typTest = results.CompiledAssembly.GetType("AllCtrl");
