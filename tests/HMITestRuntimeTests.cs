@@ -40,7 +40,7 @@ public class HMITestRuntimeTests : IDisposable
         public bool vartmr(int n) { return false; }
         public long mSecsEllapsed() { return 0; }
         public bool varInp(int dev, int n) { return false; }
-        public bool varOut(int dev, int n) { return false; }
+        public bool varOut(int dev, int n) { return dev == 0 && n == 2; }
         public float varAInp(int dev, int n) { return 0; }
         public float varAOut(int dev, int n) { return 0; }
         public bool varTrue() { return true; }
@@ -88,6 +88,7 @@ public class HMITestRuntimeTests : IDisposable
         project.ChangeProperties(6, port.ToString());
         project.VariablesInfo.Add("speed", ",INT");
         project.VariablesInfo.Add("run", ",BOOL");
+        project.VariablesInfo.Add("lamp", "out.0.2,BOOL");
         project.OnLineVars.Add("speed", 0);
         project.OnLineVars.Add("run", 1);
 
@@ -98,6 +99,9 @@ public class HMITestRuntimeTests : IDisposable
         HMICtr label = Ctr("Label", "lblSpeed");
         label.variable = "speed";
         main.Add(label);
+        HMICtr lamp = Ctr("Label", "lblLamp");
+        lamp.variable = "lamp";
+        main.Add(lamp);
         HMICtr button = Ctr("Button", "btnSet");
         button.variable = "speed";
         button.variableValue = "42";
@@ -146,13 +150,14 @@ public class HMITestRuntimeTests : IDisposable
     }
 
     [Fact]
-    public void StartUpScreenShowsTheValueOfItsVariable()
+    public void StartUpScreenShowsTheValuesOfItsVariables()
     {
         plc.Vars[0] = 17;
         HMI_Test screen = Start();
         Assert.Equal("Main", screen.Name);
         PumpUntil(() => screen.Controls["lblSpeed"].Text == "17");
         Assert.Equal("17", screen.Controls["lblSpeed"].Text);
+        Assert.Equal("True", screen.Controls["lblLamp"].Text);
     }
 
     [Fact]

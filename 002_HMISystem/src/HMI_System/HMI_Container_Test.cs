@@ -27,7 +27,15 @@ namespace HMI_System
         }
 
         /// <summary>
-        /// Sets EventCodes from the project: its path, and its variables as "address,TYPE".
+        /// The project's IO address kinds and PLC types (ProgramData.VariablesInfo, "address,type")
+        /// and the names HMI_Test reads them under; BOOL, INT and STRING are the same in both.
+        /// </summary>
+        private static readonly string[] projectNames = { "inp", "out", "ainp", "aout", "cnt", "file", "LINT", "REAL", "LREAL" };
+        private static readonly string[] testNames = { "%IX", "%QX", "%IW", "%QW", "%SX", "%MW", "LONG", "FLOAT", "DOUBLE" };
+
+        /// <summary>
+        /// Sets EventCodes from the project: its path, and its variables as "address,TYPE" in the
+        /// names HMI_Test reads.
         /// </summary>
         public HMI_Container_Test(string projectFile)
         {
@@ -37,7 +45,17 @@ namespace HMI_System
             ClientSize = new System.Drawing.Size(800, 600);
             EventCodes.CurrentKey = projectFile;
             progData = new ProgramDataLoader().LoadProgramData(projectFile);
-            EventCodes.EventCodes2 = new Dictionary<string, string>(progData.VariablesInfo);
+            EventCodes.EventCodes2 = new Dictionary<string, string>();
+            foreach (KeyValuePair<string, string> v in progData.VariablesInfo)
+            {
+                string[] fields = v.Value.Split(',');
+                string[] address = fields[0].Split('.');
+                int a = Array.IndexOf(projectNames, address[0]);
+                if (a >= 0)
+                    address[0] = testNames[a];
+                int t = Array.IndexOf(projectNames, fields[1]);
+                EventCodes.EventCodes2[v.Key] = string.Join(".", address) + "," + (t < 0 ? fields[1] : testNames[t]);
+            }
             Load += new EventHandler(HMI_Container_Test_Load);
             FormClosing += new FormClosingEventHandler(HMI_Container_Test_FormClosing);
         }
