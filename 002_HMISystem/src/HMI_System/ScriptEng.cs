@@ -550,11 +550,11 @@ namespace HMI_System
         /// </summary>
         public double KeyPad()
         {
-          KeyPadFrm frm = new KeyPadFrm();
+          KeypadDialog frm = new KeypadDialog();
           if (frm.ShowDialog() != DialogResult.OK)
             return 0;
 
-          return frm.numero;
+          return frm.NumPad;
         }
 
         /// <summary>
@@ -562,11 +562,11 @@ namespace HMI_System
         /// </summary>
         public string Keyboard()
         {
-          KeyboardFrm frm = new KeyboardFrm();
+          KeyboardDialog frm = new KeyboardDialog();
           if (frm.ShowDialog() != DialogResult.OK)
             return string.Empty;
 
-          return frm.Texto;
+          return frm.InputText;
         }
 
         /// <summary>
