@@ -105,7 +105,7 @@ public class HMITestRuntimeTests : IDisposable
         HMICtr button = Ctr("Button", "btnSet");
         button.variable = "speed";
         button.variableValue = "42";
-        button.eventsCode.Add("Click", "hmi.ShowHMI(\"Other\");");
+        button.eventsCode.Add("Click", "hmi.WriteVariable(\"run\", !(bool)hmi.ReadVariable(\"run\")); hmi.ShowHMI(\"Other\");");
         main.Add(button);
         HMICtr check = Ctr("CheckBox", "chkRun");
         check.variable = "run";
@@ -175,6 +175,7 @@ public class HMITestRuntimeTests : IDisposable
     {
         HMI_Test screen = Start();
         ((Button)screen.Controls["btnSet"]).PerformClick();
+        Assert.Equal(true, plc.Vars[1]);
         Assert.Equal(2, container.MdiChildren.Length);
         Assert.Equal("Other", container.MdiChildren[1].Name);
     }
