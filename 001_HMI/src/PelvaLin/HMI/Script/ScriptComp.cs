@@ -47,9 +47,9 @@ namespace PelvaLin.HMI.Script
                         Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, extctr + ".dll"));
                     }
 
-                // The assemblies of the screen controls that scripts declare.
+                // The assemblies of the screen controls (and plug-in controls) that scripts declare.
                 Params.ReferencedAssemblies.Add("System.Windows.Forms.DataVisualization.dll");
-                foreach (string control in new string[] { "BarGraph", "DigitalDisplay", "Gauges", "GraphLed", "ShapeControl", "ToggleButton" })
+                foreach (string control in new string[] { "BarGraph", "DigitalDisplay", "Gauges", "GraphLed", "ShapeControl", "ToggleButton", "IHMIControl" })
                     Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, control + ".dll"));
 
             // Lets scripts use the host application's own types.
