@@ -91,6 +91,12 @@ public class DesignerTests
         }
     }
 
+    static ProgramData Load(string file)
+    {
+        using (FileStream s = File.OpenRead(file))
+            return (ProgramData)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(s);
+    }
+
     static T Field<T>(object o, string name)
     {
         return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -150,7 +156,7 @@ public class DesignerTests
                 shell.Close();
             }
 
-            List<HMICtr> saved = new ProgramDataLoader().LoadProgramData(file).HMIScreens["HMI"];
+            List<HMICtr> saved = Load(file).HMIScreens["HMI"];
             Assert.Equal(new string[] { "HMIScrStruct", "Button", "CheckBox", "ProgressBar", "BarGraph" }, saved.ConvertAll(h => h.type).ToArray());
             Assert.Equal("screen", saved[0].name);
             Assert.Equal(2, saved[2].order);
@@ -210,7 +216,7 @@ public class DesignerTests
                 designer.Save();
                 shell.Close();
             }
-            HMICtr saved = new ProgramDataLoader().LoadProgramData(file).HMIScreens["HMI"][1];
+            HMICtr saved = Load(file).HMIScreens["HMI"][1];
             Assert.Equal("ScriptVariable", saved.type);
             Assert.Equal("ScriptVariable", saved.fontName);
             Assert.Equal("Tests", saved.variable);
