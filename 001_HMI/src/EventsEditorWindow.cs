@@ -806,7 +806,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
         {
             System.Reflection.FieldInfo f = typeof(HMICtr).GetField(screenFields[i, 0]);
             System.Reflection.PropertyInfo p = target.GetType().GetProperty(screenFields[i, 1]);
-            if (p != null && p.CanWrite && p.PropertyType == f.FieldType && f.GetValue(h) != null)
+            if (p != null && p.CanWrite && p.PropertyType == f.FieldType && f.GetValue(h) != null && !f.GetValue(h).Equals(p.GetValue(target, null)))
             {
                 try { p.SetValue(target, f.GetValue(h), null); }
                 catch { }
