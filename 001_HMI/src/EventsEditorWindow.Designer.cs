@@ -74,6 +74,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
         hmiPanel.Tag = formCtr;
         controlList.Add(formCtr);
         hmiPanel.LoadProp(grid);
+        grid.PropertyValueChanged += delegate(object sender, PropertyValueChangedEventArgs e) { HasUnsavedChanges = true; };
         hmiPanel.AddControlEvent += new HMI.AddControlHandler(AddControl);
         hmiPanel.ChangeControlEvent += new HMI.ChangeControlHandler(OpenEditorForEvent);
 

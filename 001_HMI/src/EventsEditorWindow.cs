@@ -613,6 +613,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
     /// </summary>
     void OpenEditorForEvent(string ev)
     {
+        HasUnsavedChanges = true;
         switch (ev)
         {
             case "Click": OpenClickEditor(ev); break;
@@ -635,11 +636,12 @@ public sealed partial class EventsEditorWindow : DockableWindow
     }
 
     /// <summary>
-    /// Standard controls and the timer.
+    /// Standard controls. The timer is not offered: Mono's design surface fails selecting a
+    /// component that is not a control (a timer of a saved screen still loads).
     /// </summary>
     void ToolboxsvrcLoadToolboxItems(IToolboxService toolboxService)
     {
-        foreach (Type t in new Type[] { typeof(Button), typeof(CheckBox), typeof(ComboBox), typeof(DataGridView), typeof(HScrollBar), typeof(Label), typeof(ListBox), typeof(PictureBox), typeof(ProgressBar), typeof(RadioButton), typeof(RichTextBox), typeof(TextBox), typeof(TrackBar), typeof(VScrollBar), typeof(System.Windows.Forms.Timer) })
+        foreach (Type t in new Type[] { typeof(Button), typeof(CheckBox), typeof(ComboBox), typeof(DataGridView), typeof(HScrollBar), typeof(Label), typeof(ListBox), typeof(PictureBox), typeof(ProgressBar), typeof(RadioButton), typeof(RichTextBox), typeof(TextBox), typeof(TrackBar), typeof(VScrollBar) })
             toolboxService.AddToolboxItem(new ToolboxItem(t));
     }
 
