@@ -1,3 +1,4 @@
+extern alias HMITestAsm;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,7 +10,7 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Windows.Forms;
-using HMI_System;
+using HMITestAsm::HMI_System;
 using InterCode;
 using Lorrerix.PLCEngine;
 using Xunit;
@@ -134,7 +135,7 @@ public class HMITestRuntimeTests : IDisposable
         container = new HMI_Container_Test(projectFile);
         container.Show();
         Application.DoEvents();
-        Assert.True(EventCodes.IsBusy);
+        Assert.True(HMITestAsm::EventCodes.IsBusy);
         Assert.Single(container.MdiChildren);
         return (HMI_Test)container.MdiChildren[0];
     }
@@ -190,8 +191,8 @@ public class HMITestRuntimeTests : IDisposable
         RemotingServices.Disconnect(served);
         ChannelServices.UnregisterChannel(server);
         Cache.Attach(before);
-        EventCodes.CurrentKey = null;
-        EventCodes.IsBusy = false;
+        HMITestAsm::EventCodes.CurrentKey = null;
+        HMITestAsm::EventCodes.IsBusy = false;
         File.Delete(projectFile);
     }
 }

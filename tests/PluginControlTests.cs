@@ -1,8 +1,9 @@
+extern alias HMITestAsm;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using HMI_System;
+using HMITestAsm::HMI_System;
 using InterCode;
 using Lorrerix.IHMIControl;
 using Xunit;

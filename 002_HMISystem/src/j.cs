@@ -10,12 +10,12 @@ using System.Drawing.Design;
 /// <summary>
 /// Class to convert/transform event code values
 /// </summary>
-public sealed class EventNameConverter : StringConverter
+public sealed class VariableConverter : StringConverter
 {
     /// <summary>
     /// Constructor
     /// </summary>
-    public EventNameConverter()
+    public VariableConverter()
     {
 
     }
@@ -66,7 +66,7 @@ public static class EventCodes
     public static string CurrentValue;
     public static bool IsEnabled = false;
     /// <summary>
-    /// Keys feed the EventNameConverter drop-down. These static fields are shared across all
+    /// Keys feed the VariableConverter drop-down. These static fields are shared across all
     /// editors in the process.
     /// </summary>
     public static Dictionary<string, string> EventCodes2 = new Dictionary<string, string>();

@@ -43,7 +43,7 @@ namespace HMI_System
         [Category("Variable")]
         [Description("The control will be linked with the selected variable")]
         [Browsable(true)]
-        [TypeConverter(typeof(EventNameConverter))]
+        [TypeConverter(typeof(VariableConverter))]
         [DefaultValue("")]
         [DisplayName("Linked Variable")]
         public virtual string Variable
