@@ -13,59 +13,17 @@ using System.Windows.Forms;
 using HMITestAsm::HMI_System;
 using InterCode;
 using Lorrerix.PLCEngine;
+using PLCEngineHost;
 using Xunit;
 
 /// <summary>
 /// The second runtime (HMI_Test.exe): HMI_Container_Test on a project file, connected over
-/// Remoting on a loopback port to a CommUtils whose Cache holds a small in-memory PLC.
+/// Remoting on a loopback port to the PLC engine stand-in.
 /// </summary>
 public class HMITestRuntimeTests : IDisposable
 {
-    private class MemoryComm : IComm
-    {
-        public Dictionary<int, object> Vars = new Dictionary<int, object>();
-        public void Connect() { }
-        public void Disconnect() { }
-        public WorkMode ReadWorkMode() { return WorkMode.IDLE; }
-        public void SetWorkMode(WorkMode workMode) { }
-        public string ProgramName() { return "test"; }
-        public object ReadDB(int num, int elem) { return 0; }
-        public void WriteDB(int num, int elem, object value) { }
-        public bool varbool(int n) { return Vars.ContainsKey(n) && (bool)Vars[n]; }
-        public int varint(int n) { return Vars.ContainsKey(n) ? (int)Vars[n] : 0; }
-        public long varlong(int n) { return 0; }
-        public float varfloat(int n) { return 0; }
-        public double vardouble(int n) { return 0; }
-        public string varstring(int n) { return string.Empty; }
-        public long varcnt(int n) { return 0; }
-        public bool vartmr(int n) { return false; }
-        public long mSecsEllapsed() { return 0; }
-        public bool varInp(int dev, int n) { return false; }
-        public bool varOut(int dev, int n) { return dev == 0 && n == 2; }
-        public float varAInp(int dev, int n) { return 0; }
-        public float varAOut(int dev, int n) { return 0; }
-        public bool varTrue() { return true; }
-        public bool varFalse() { return false; }
-        public ProgramData SendProgram() { return null; }
-        public void ReceiveProgram(ProgramData pd) { }
-        public bool Key(int key) { return false; }
-        public bool Key(char key) { return false; }
-        public void ForceOut(int n1, int n2, int n3, bool v, bool force) { }
-        public void ForceAOut(int n1, int n2, int n3, float v) { }
-        public void ForceBoolVar(int n, bool v, bool force) { Vars[n] = v; }
-        public void ForceIntVar(int n, int v) { Vars[n] = v; }
-        public void ForceLongVar(int n, long v) { }
-        public void ForceFloatVar(int n, float v) { }
-        public void ForceDoubleVar(int n, double v) { }
-        public void ForceStringVar(int n, string v) { }
-        public void Reset() { }
-        public bool GrafcetStepStatus(string name) { return false; }
-    }
-
-    private readonly MemoryComm plc = new MemoryComm();
     private readonly IComm before = Cache.Observer;
-    private readonly TcpChannel server;
-    private readonly CommUtils served = new CommUtils();
+    private readonly EngineServer engine = new EngineServer();
     private readonly string projectFile = Path.GetTempFileName();
     private HMI_Container_Test container;
 
@@ -75,18 +33,10 @@ public class HMITestRuntimeTests : IDisposable
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        Hashtable props = new Hashtable();
-        props["name"] = "plc" + port;
-        props["port"] = port;
-        props["bindTo"] = "127.0.0.1";
-        server = new TcpChannel(props, null, null);
-        ChannelServices.RegisterChannel(server, false);
-        RemotingServices.Marshal(served, "PLCSysMonitor");
-        Cache.Attach(plc);
-
         ProgramData project = new ProgramData();
-        project.ChangeProperties(5, "127.0.0.1");
-        project.ChangeProperties(6, port.ToString());
+        // Device 0 (a driver not enabled) gives the engine an IO image for the lamp's output.
+        project.Drivers.Add("none");
+        project.DriversEn.Add(false);
         project.VariablesInfo.Add("speed", ",INT");
         project.VariablesInfo.Add("run", ",BOOL");
         project.VariablesInfo.Add("lamp", "out.0.2,BOOL");
@@ -114,6 +64,9 @@ public class HMITestRuntimeTests : IDisposable
         project.HMIScreens.Add("Main", main);
         project.HMIScreens.Add("Other", new List<HMICtr> { Ctr("HMIScrStruct", "Other") });
         project.SaveProgramData(projectFile);
+        engine.Start(projectFile, port);
+        engine.Comm.SizeDevice(0, 0, 3, 0, 0);
+        engine.Comm.ForceOut(0, 2, 0, true, true);
     }
 
     private static HMICtr Ctr(string type, string name)
@@ -153,7 +106,7 @@ public class HMITestRuntimeTests : IDisposable
     [Fact]
     public void StartUpScreenShowsTheValuesOfItsVariables()
     {
-        plc.Vars[0] = 17;
+        engine.Comm.ForceIntVar(0, 17);
         HMI_Test screen = Start();
         Assert.Equal("Main", screen.Name);
         PumpUntil(() => screen.Controls["lblSpeed"].Text == "17");
@@ -166,9 +119,9 @@ public class HMITestRuntimeTests : IDisposable
     {
         HMI_Test screen = Start();
         ((CheckBox)screen.Controls["chkRun"]).Checked = true;
-        Assert.Equal(true, plc.Vars[1]);
+        Assert.True(engine.Comm.varbool(1));
         ((Button)screen.Controls["btnSet"]).PerformClick();
-        Assert.Equal(42, plc.Vars[0]);
+        Assert.Equal(42, engine.Comm.varint(0));
     }
 
     [Fact]
@@ -176,7 +129,7 @@ public class HMITestRuntimeTests : IDisposable
     {
         HMI_Test screen = Start();
         ((Button)screen.Controls["btnSet"]).PerformClick();
-        Assert.Equal(true, plc.Vars[1]);
+        Assert.True(engine.Comm.varbool(1));
         Assert.Equal(2, container.MdiChildren.Length);
         Assert.Equal("Other", container.MdiChildren[1].Name);
     }
@@ -188,8 +141,7 @@ public class HMITestRuntimeTests : IDisposable
             container.Close();
             container.Dispose();
         }
-        RemotingServices.Disconnect(served);
-        ChannelServices.UnregisterChannel(server);
+        engine.Stop();
         Cache.Attach(before);
         HMITestAsm::EventCodes.CurrentKey = null;
         HMITestAsm::EventCodes.IsBusy = false;
