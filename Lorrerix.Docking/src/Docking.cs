@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace Lorrerix.Libraries.Forms.Docking
@@ -11,13 +10,8 @@ namespace Lorrerix.Libraries.Forms.Docking
 	public enum DockState
 	{
 		Unknown,
-		Float,
 		Document,
-		DockLeft,
-		DockRight,
-		DockTop,
-		DockBottom,
-		Hidden
+		DockLeft
 	}
 
 	/// <summary>
@@ -26,12 +20,8 @@ namespace Lorrerix.Libraries.Forms.Docking
 	[Flags]
 	public enum DockAreas
 	{
-		Float = 1,
-		DockLeft = 2,
-		DockRight = 4,
-		DockTop = 8,
-		DockBottom = 16,
-		Document = 32
+		DockLeft = 1,
+		Document = 2
 	}
 
 	/// <summary>
@@ -55,11 +45,6 @@ namespace Lorrerix.Libraries.Forms.Docking
 			this.window = window;
 		}
 
-		public DockableWindow Form
-		{
-			get { return window; }
-		}
-
 		public void Close()
 		{
 			if (window.HideOnClose)
@@ -78,7 +63,7 @@ namespace Lorrerix.Libraries.Forms.Docking
 		private DockHandler dockHandler;
 		private DockContainer dockContainer;
 		private DockState showHint = DockState.Unknown;
-		private DockAreas dockableAreas = DockAreas.Float | DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom | DockAreas.Document;
+		private DockAreas dockableAreas = DockAreas.DockLeft | DockAreas.Document;
 		private string tabText;
 		private bool allowRedocking = true;
 		private bool hideOnClose;
@@ -150,18 +135,16 @@ namespace Lorrerix.Libraries.Forms.Docking
 		}
 
 		/// <summary>
-		/// The area the window takes: its hint, else the first area allowed.
+		/// The area the window takes: its hint, else the left side when that is the only area
+		/// allowed, else the documents.
 		/// </summary>
 		internal DockState Area
 		{
 			get
 			{
-				if (showHint != DockState.Unknown && showHint != DockState.Float)
+				if (showHint != DockState.Unknown)
 					return showHint;
-				foreach (DockState s in new DockState[] { DockState.Document, DockState.DockLeft, DockState.DockRight, DockState.DockTop, DockState.DockBottom })
-					if ((dockableAreas & (DockAreas)Enum.Parse(typeof(DockAreas), s.ToString())) != 0)
-						return s;
-				return DockState.Document;
+				return dockableAreas == DockAreas.DockLeft ? DockState.DockLeft : DockState.Document;
 			}
 		}
 
@@ -185,32 +168,23 @@ namespace Lorrerix.Libraries.Forms.Docking
 	{
 		private List<IDockableWindow> contents = new List<IDockableWindow>();
 		private TabControl documents;
-		private Dictionary<DockState, Panel> sides = new Dictionary<DockState, Panel>();
+		private Panel left;
+		private Splitter leftSplitter;
 
 		public DockContainer()
 		{
 			documents = new TabControl();
 			documents.Dock = DockStyle.Fill;
 			Controls.Add(documents);
-			AddSide(DockState.DockLeft, DockStyle.Left);
-			AddSide(DockState.DockRight, DockStyle.Right);
-			AddSide(DockState.DockTop, DockStyle.Top);
-			AddSide(DockState.DockBottom, DockStyle.Bottom);
-		}
-
-		private void AddSide(DockState state, DockStyle style)
-		{
-			Panel side = new Panel();
-			side.Dock = style;
-			side.Size = new Size(250, 150);
-			side.Visible = false;
-			Splitter splitter = new Splitter();
-			splitter.Dock = style;
-			splitter.Visible = false;
-			side.Tag = splitter;
-			Controls.Add(splitter);
-			Controls.Add(side);
-			sides[state] = side;
+			left = new Panel();
+			left.Dock = DockStyle.Left;
+			left.Width = 250;
+			left.Visible = false;
+			leftSplitter = new Splitter();
+			leftSplitter.Dock = DockStyle.Left;
+			leftSplitter.Visible = false;
+			Controls.Add(leftSplitter);
+			Controls.Add(left);
 		}
 
 		public IList<IDockableWindow> Contents
@@ -234,20 +208,18 @@ namespace Lorrerix.Libraries.Forms.Docking
 			window.Dock = DockStyle.Fill;
 			window.Disposed += new EventHandler(Window_Disposed);
 			window.FormClosed += new FormClosedEventHandler(Window_FormClosed);
-			DockState area = window.Area;
-			if (area == DockState.Document || !sides.ContainsKey(area))
+			if (window.Area == DockState.DockLeft)
+			{
+				left.Controls.Add(window);
+				left.Visible = true;
+				leftSplitter.Visible = true;
+			}
+			else
 			{
 				TabPage page = new TabPage(window.TabText);
 				page.Controls.Add(window);
 				documents.TabPages.Add(page);
 				documents.SelectedTab = page;
-			}
-			else
-			{
-				Panel side = sides[area];
-				side.Controls.Add(window);
-				side.Visible = true;
-				((Splitter)side.Tag).Visible = true;
 			}
 		}
 
@@ -289,10 +261,10 @@ namespace Lorrerix.Libraries.Forms.Docking
 				documents.TabPages.Remove(page);
 				page.Dispose();
 			}
-			else if (parent != null && parent.Controls.Count == 0)
+			else if (parent == left && left.Controls.Count == 0)
 			{
-				parent.Visible = false;
-				((Splitter)parent.Tag).Visible = false;
+				left.Visible = false;
+				leftSplitter.Visible = false;
 			}
 			if (!window.IsDisposed)
 				window.Dispose();
