@@ -202,6 +202,43 @@ public class DesignerTests
     }
 
     [Fact]
+    public void TimerCodeWrittenInTheDesignerRunsOnTheBuiltScreen()
+    {
+        string file = Path.GetTempFileName();
+        File.Delete(file);
+        try
+        {
+            using (MainForm shell = new MainForm(file))
+            {
+                EventsEditorWindow designer = Field<EventsEditorWindow>(shell, "designer");
+                Place(designer, typeof(Label));
+                IDesignerHost host = (IDesignerHost)Field<IServiceProvider>(designer, "designServices").GetService(typeof(IDesignerHost));
+                TimerCtr timerCtr = (TimerCtr)((Timer)host.CreateComponent(typeof(Timer))).Tag;
+                timerCtr.Interval = 20;
+                timerCtr.Enabled = true;
+                timerCtr.CodeEvents("Tick", "timer1.Enabled = false; label1.Text = \"Ticked\";");
+                designer.Save();
+                shell.Close();
+            }
+            using (MainScreen screen = new MainScreen())
+            {
+                Assert.True(screen.BuildScreen(Load(file).HMIScreens["HMI"], null, null));
+                // Hidden, the screen's own refresh timer asks no PLC for values.
+                screen.Hide();
+                DateTime end = DateTime.Now.AddSeconds(5);
+                while (screen.Controls["label1"].Text != "Ticked" && DateTime.Now < end)
+                    Application.DoEvents();
+                Assert.Equal("Ticked", screen.Controls["label1"].Text);
+                screen.Close();
+            }
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void PlugInControlIsSavedAsScriptVariable()
     {
         string file = Path.GetTempFileName();

@@ -843,10 +843,10 @@ public sealed class MainScreen : Form
         for (int i2 = 1; i2 < qty; i2++)
         {
             HMICtr myControl = ControlsIn[i2];
-            if (myControl.type == "Timer" && myControl.eventsCode.ContainsKey("Tick"))
+            if (myControl.type == "Timer" && myControl.eventsCode.ContainsKey("OnTimer"))
             {
                 strPublic += myControl.name + ".Tick += new EventHandler(";
-                strPublic += myControl.name + "_Tick);\n";
+                strPublic += myControl.name + "_OnTimer);\n";
             }
         }
 
