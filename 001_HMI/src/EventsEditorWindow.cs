@@ -446,11 +446,9 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 foreach (IDockableWindow win in DockContainer.Contents)
                 {
                     EventEditorWindow existingCodeEditor = win as EventEditorWindow;
-                    if (existingCodeEditor == null)
-                        continue;
                     existingCodeEditor.ControlPropertiesChangedAction += ApplyControlBounds;
                     existingCodeEditor.InitControlAction += ApplyControlProperties;
-                    if (existingCodeEditor != null && existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
+                    if (existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
                     {
                         exists = true;
                         existingCodeEditor.Show();
@@ -463,8 +461,6 @@ public sealed partial class EventsEditorWindow : DockableWindow
                     EventEditorWindow ce = new EventEditorWindow();
                     ce.ControlPropertiesChangedAction += ApplyControlBounds;
                     ce.InitControlAction += ApplyControlProperties;
-                    ce.Subscribe(new EventEditorWindow.ControlActivatedHandler(UpdatePropertyMenu));
-                    ce.Subscribe(new EventEditorWindow.CompileRequestHandler(CompileScreenScript));
                     ce.Show(DockContainer);
                     ce.TabText = commonCtr.Name + ResourceStrings.ue(-444289870) + cmd;
                     ce.codeEditor.StartEditor(commonCtr.eventsCode[cmd]);
@@ -639,18 +635,22 @@ public sealed partial class EventsEditorWindow : DockableWindow
     /// Standard controls. The timer is not offered: Mono's design surface fails selecting a
     /// component that is not a control (a timer of a saved screen still loads).
     /// </summary>
-    void ToolboxsvrcLoadToolboxItems(IToolboxService toolboxService)
-    {
-        foreach (Type t in new Type[] { typeof(Button), typeof(CheckBox), typeof(ComboBox), typeof(DataGridView), typeof(HScrollBar), typeof(Label), typeof(ListBox), typeof(PictureBox), typeof(ProgressBar), typeof(RadioButton), typeof(RichTextBox), typeof(TextBox), typeof(TrackBar), typeof(VScrollBar) })
-            toolboxService.AddToolboxItem(new ToolboxItem(t));
-    }
+    static readonly Type[] standardControls = { typeof(Button), typeof(CheckBox), typeof(ComboBox), typeof(DataGridView), typeof(HScrollBar), typeof(Label), typeof(ListBox), typeof(PictureBox), typeof(ProgressBar), typeof(RadioButton), typeof(RichTextBox), typeof(TextBox), typeof(TrackBar), typeof(VScrollBar) };
 
     /// <summary>
     /// Gauges, displays, shapes and the chart.
     /// </summary>
+    static readonly Type[] miscellaneousControls = { typeof(GraphComponents.BarGraph), typeof(DigDisplay.DigitalDisplay), typeof(AGaugeApp.AGauge), typeof(Shapes.ShapeControl), typeof(GraphLed.GraphLed), typeof(ToggleButton.ToggleButton), typeof(System.Windows.Forms.DataVisualization.Charting.Chart) };
+
+    void ToolboxsvrcLoadToolboxItems(IToolboxService toolboxService)
+    {
+        foreach (Type t in standardControls)
+            toolboxService.AddToolboxItem(new ToolboxItem(t));
+    }
+
     void Toolboxsvrc_Load_Miscellaneous(IToolboxService toolboxService)
     {
-        foreach (Type t in new Type[] { typeof(GraphComponents.BarGraph), typeof(DigDisplay.DigitalDisplay), typeof(AGaugeApp.AGauge), typeof(Shapes.ShapeControl), typeof(GraphLed.GraphLed), typeof(ToggleButton.ToggleButton), typeof(System.Windows.Forms.DataVisualization.Charting.Chart) })
+        foreach (Type t in miscellaneousControls)
             toolboxService.AddToolboxItem(new ToolboxItem(t));
     }
 
@@ -742,7 +742,6 @@ public sealed partial class EventsEditorWindow : DockableWindow
             h.fontSize = ctr.Font.Size;
             h.fontStyle = ctr.Font.Style;
         }
-        h.location = ctr is FormCtr ? ((FormCtr)ctr).Location : ctr.Location;
         System.Reflection.PropertyInfo picture = ctr.GetType().GetProperty("Picture");
         if (picture != null)
         {
@@ -861,7 +860,10 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 if (h.type == "ScriptVariable")
                     type = System.Reflection.Assembly.LoadFrom(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, h.variable + ".dll")).GetType(h.variable + "." + h.variable);
                 else
-                    type = Array.Find(new Type[] { typeof(Button), typeof(CheckBox), typeof(ComboBox), typeof(DataGridView), typeof(HScrollBar), typeof(Label), typeof(ListBox), typeof(PictureBox), typeof(ProgressBar), typeof(RadioButton), typeof(RichTextBox), typeof(TextBox), typeof(TrackBar), typeof(VScrollBar), typeof(System.Windows.Forms.DataVisualization.Charting.Chart), typeof(GraphLed.GraphLed), typeof(ToggleButton.ToggleButton), typeof(GraphComponents.BarGraph), typeof(DigDisplay.DigitalDisplay), typeof(AGaugeApp.AGauge), typeof(Shapes.ShapeControl) }, delegate(Type t) { return t.Name == h.type; });
+                {
+                    Predicate<Type> named = delegate(Type t) { return t.Name == h.type; };
+                    type = Array.Find(standardControls, named) ?? Array.Find(miscellaneousControls, named);
+                }
                 if (type == null)
                     continue;
                 Control control = (Control)host.CreateComponent(type, h.name);
