@@ -34,6 +34,8 @@ public class PLCEngineHostTests
             cu.ForceIntVar(1, 42);
             Assert.Equal(42, cu.varInt(1));
             Assert.Equal(WorkMode.IDLE, cu.ReadWorkMode());
+            cu.SetWorkMode(WorkMode.RUN);
+            Assert.Equal(WorkMode.RUN, cu.ReadWorkMode());
         }
         finally
         {
