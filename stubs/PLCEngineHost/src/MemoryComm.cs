@@ -91,10 +91,7 @@ namespace PLCEngineHost
 			devices = new InterComm[pd.Drivers.Count];
 			for (int i = 0; i < devices.Length; i++)
 			{
-				devices[i].Input = new bool[0];
-				devices[i].Output = new bool[0];
-				devices[i].AInput = new float[0];
-				devices[i].AOutput = new float[0];
+				SizeDevice(i, 0, 0, 0, 0);
 			}
 		}
 
