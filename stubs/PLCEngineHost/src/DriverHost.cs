@@ -14,27 +14,20 @@ namespace PLCEngineHost
 {
 	/// <summary>
 	/// Device n is ProgramData.Drivers[n]: the assembly name of the driver without ".dll", loaded
-	/// from the folder given (beside PLCEngineHost.exe by default).
+	/// from DefaultFolder, beside PLCEngineHost.exe.
 	/// </summary>
 	public class DriverHost
 	{
 		public const int ScanPeriod = 100;
 
 		private MemoryComm comm;
-		private string folder;
 		private IExternalDriver[] drivers = new IExternalDriver[0];
 		private string[] status = new string[0];
 		private System.Threading.Timer timer;
 
 		public DriverHost(MemoryComm comm)
-			: this(comm, DefaultFolder)
-		{
-		}
-
-		public DriverHost(MemoryComm comm, string folder)
 		{
 			this.comm = comm;
-			this.folder = folder;
 		}
 
 		public static string DefaultFolder
@@ -82,7 +75,7 @@ namespace PLCEngineHost
 				}
 				try
 				{
-					IExternalDriver d = CreateDriver(folder, pd.Drivers[n]);
+					IExternalDriver d = CreateDriver(DefaultFolder, pd.Drivers[n]);
 					ArrayList args;
 					pd.DriversData.TryGetValue(n, out args);
 					d.OpenDriver(n, args);

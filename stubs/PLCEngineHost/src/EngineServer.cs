@@ -18,9 +18,9 @@ namespace PLCEngineHost
 
 		private TcpChannel channel;
 		private CommUtils service;
+		private DriverHost drivers;
 
 		public MemoryComm Comm;
-		public DriverHost Drivers;
 
 		/// <summary>
 		/// Reads a project file written by ProgramData.SaveProgramData; a file that is not there
@@ -62,9 +62,9 @@ namespace PLCEngineHost
 
 			Comm = new MemoryComm(pd, Path.GetFileNameWithoutExtension(projectFile));
 			Cache.Attach(Comm);
-			Drivers = new DriverHost(Comm);
-			Drivers.Load(pd);
-			Drivers.Start();
+			drivers = new DriverHost(Comm);
+			drivers.Load(pd);
+			drivers.Start();
 			service = new CommUtils();
 			RemotingServices.Marshal(service, ServiceName, typeof(CommUtils));
 		}
@@ -77,7 +77,7 @@ namespace PLCEngineHost
 			RemotingServices.Disconnect(service);
 			channel.StopListening(null);
 			ChannelServices.UnregisterChannel(channel);
-			Drivers.Finish();
+			drivers.Finish();
 		}
 	}
 }
