@@ -123,10 +123,6 @@ namespace Opc.Da
 
         public Subscription CreateSubscription(SubscriptionState state)
         {
-            if (server == null)
-            {
-                throw new InvalidOperationException("The server is not connected.");
-            }
             return new Subscription(this, state);
         }
 
