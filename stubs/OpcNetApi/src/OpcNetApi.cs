@@ -18,21 +18,14 @@ namespace Opc
         public URL(string url)
         {
             Uri uri = new Uri(url);
-            Scheme = uri.Scheme;
             HostName = uri.Host;
             Port = uri.Port;
             Path = uri.AbsolutePath.TrimStart('/');
         }
 
-        public string Scheme { get; set; }
         public string HostName { get; set; }
         public int Port { get; set; }
         public string Path { get; set; }
-
-        public override string ToString()
-        {
-            return Scheme + "://" + HostName + (Port > 0 ? ":" + Port : "") + "/" + Path;
-        }
     }
 
     /// <summary>
@@ -40,7 +33,6 @@ namespace Opc
     /// </summary>
     public interface IRequest
     {
-        object Handle { get; }
     }
 
     public class ItemIdentifier
@@ -123,7 +115,7 @@ namespace Opc.Da
 
         public Subscription CreateSubscription(SubscriptionState state)
         {
-            return new Subscription(this, state);
+            return new Subscription(this);
         }
 
         internal OpcCom.ServerObject Connection
@@ -152,7 +144,7 @@ namespace Opc.Da
         private readonly Server server;
         private readonly List<Item> items = new List<Item>();
 
-        internal Subscription(Server server, SubscriptionState state)
+        internal Subscription(Server server)
         {
             this.server = server;
         }
@@ -195,7 +187,7 @@ namespace Opc.Da
                 results[i].ItemName = names[i];
                 results[i].Value = values[i];
             }
-            request = new Request(requestHandle);
+            request = new Request();
             ThreadPool.QueueUserWorkItem(state => callback(requestHandle, results));
         }
 
@@ -218,12 +210,6 @@ namespace Opc.Da
 
         private class Request : IRequest
         {
-            public Request(object handle)
-            {
-                Handle = handle;
-            }
-
-            public object Handle { get; private set; }
         }
     }
 }
