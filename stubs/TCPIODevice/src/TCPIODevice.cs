@@ -68,8 +68,9 @@ namespace TCPIODevice
 				{
 					while (Fill(stream, frame))
 					{
-						if (Bits(frame) != outputs)
-							Console.WriteLine("outputs on: " + (outputs = Bits(frame)));
+						string received = Bits(frame);
+						if (received != outputs)
+							Console.WriteLine("outputs on: " + (outputs = received));
 					}
 				}
 				catch (IOException)
