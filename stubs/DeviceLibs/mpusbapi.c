@@ -66,9 +66,14 @@ int _MPUSBOpen(unsigned int instance, const char *pVID_PID, const char *pEP, uns
 	return -1;
 }
 
+static int is_open(int handle)
+{
+	return handle >= 0 && handle < MAX_HANDLES && handles[handle] != 0;
+}
+
 static int device_of_handle(int handle)
 {
-	if (handle < 0 || handle >= MAX_HANDLES || handles[handle] == 0)
+	if (!is_open(handle))
 		return -1;
 	if (state_int(count_key[handles[handle] - 1], 0) == 0)
 		return -1;
@@ -132,7 +137,7 @@ int _MPUSBRead(int handle, unsigned char *pData, unsigned int dwLen, unsigned in
 
 int _MPUSBClose(int handle)
 {
-	if (handle < 0 || handle >= MAX_HANDLES || handles[handle] == 0)
+	if (!is_open(handle))
 		return 0;
 	handles[handle] = 0;
 	return 1;
