@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using InterCode;
@@ -202,10 +200,7 @@ public class DeviceDriverTests : IDisposable
 		string file = Path.GetTempFileName();
 		pd.SaveProgramData(file);
 
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
+		int port = ModbusDriverTests.FreePort();
 		IComm before = Cache.Observer;
 		EngineServer server = new EngineServer();
 		server.Start(file, port);

@@ -1,5 +1,4 @@
 using System;
-using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
@@ -9,19 +8,10 @@ using Xunit;
 
 public class EvlalioTests
 {
-	static int FreePort()
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint) probe.LocalEndpoint).Port;
-		probe.Stop();
-		return port;
-	}
-
 	[Fact]
 	public void ServerAcceptsAndCompletesReadAndWrite()
 	{
-		int port = FreePort();
+		int port = ModbusDriverTests.FreePort();
 		string received = null;
 		int written = -1;
 		ManualResetEvent done = new ManualResetEvent(false);
@@ -56,7 +46,7 @@ public class EvlalioTests
 	[Fact]
 	public void PeerCloseCompletesReadWithZeroAndDisposesConnection()
 	{
-		int port = FreePort();
+		int port = ModbusDriverTests.FreePort();
 		int bytes = -1;
 		IConnection accepted = null;
 		ManualResetEvent done = new ManualResetEvent(false);

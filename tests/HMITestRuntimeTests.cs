@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
@@ -29,10 +27,7 @@ public class HMITestRuntimeTests : IDisposable
 
     public HMITestRuntimeTests()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = ModbusDriverTests.FreePort();
         ProgramData project = new ProgramData();
         // Device 0 (a driver not enabled) gives the engine an IO image for the lamp's output.
         project.Drivers.Add("none");

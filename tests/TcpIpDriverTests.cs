@@ -11,15 +11,6 @@ using Xunit;
 
 public class TcpIpDriverTests
 {
-	static int FreePort()
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint) probe.LocalEndpoint).Port;
-		probe.Stop();
-		return port;
-	}
-
 	[Fact]
 	public void ClientSendsPackedOutputsAndUnpacksInputs()
 	{
@@ -70,7 +61,7 @@ public class TcpIpDriverTests
 	public void ClientWithoutDeviceIsNotReadyAndSkipsScan()
 	{
 		TCPIPClient driver = new TCPIPClient();
-		driver.OpenDriver(0, new ArrayList { 8, 8, 0, 0, "127.0.0.1", FreePort() });
+		driver.OpenDriver(0, new ArrayList { 8, 8, 0, 0, "127.0.0.1", ModbusDriverTests.FreePort() });
 		driver.Init();
 		Assert.False(driver.Ready);
 		driver.ReadAllDigitalInputs();
@@ -107,7 +98,7 @@ public class TcpIpDriverTests
 	[Fact]
 	public void HtmlServerServesPageAndButtonTogglesInput()
 	{
-		int port = FreePort();
+		int port = ModbusDriverTests.FreePort();
 		TCPIP_HTML_Server driver = new TCPIP_HTML_Server();
 		driver.OpenDriver(0, new ArrayList { 4, 2, 0, 0, port, new Point(120, 30),
 			new List<string> { "Start", "Stop", "Up", "Down" }, new List<string> { "Motor", "Lamp" } });
