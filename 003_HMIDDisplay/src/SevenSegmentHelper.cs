@@ -4,7 +4,7 @@ namespace HMIDDisplay
 {
     /// <summary>
     /// Desenha texto em dígitos de sete segmentos. Cada dígito tem a altura da fonte; os segmentos
-    /// apagados são desenhados com o pincel escuro e os acesos por cima. Dígitos e '-' acendem os
+    /// acesos são desenhados com o pincel aceso e os apagados com o escuro. Dígitos e '-' acendem os
     /// seus segmentos, '.' e ':' são pontos estreitos, qualquer outro caractere fica apagado.
     /// </summary>
     public class SevenSegmentHelper
