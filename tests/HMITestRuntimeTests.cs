@@ -1,12 +1,8 @@
 extern alias HMITestAsm;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Runtime.Remoting;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Tcp;
 using System.Windows.Forms;
 using HMITestAsm::HMI_System;
 using InterCode;
