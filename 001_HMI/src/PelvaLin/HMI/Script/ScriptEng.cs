@@ -170,16 +170,21 @@ namespace PelvaLin.HMI.Script
 
         public void Exec(string method, object[] pars)
         {
-            // An unknown method name, or a call before a successful Compile, runs nothing. The
-            // handlers pass at most the event arguments: they go to the last parameters and the
-            // sender is null. An exception thrown by the script reaches the caller.
-            MethodInfo meth = typTest == null ? null : typTest.GetMethod(method);
-            if (meth == null)
-                return;
-            object[] args = new object[meth.GetParameters().Length];
-            if (pars != null)
-                Array.Copy(pars, 0, args, args.Length - pars.Length, pars.Length);
-            meth.Invoke(objTest, args);
+            try
+            {
+                // Every failure is swallowed: an unknown method name, an exception thrown by the
+                // script, or a call before a successful Compile. The caller gets no sign that
+                // nothing ran. The handlers pass at most the event arguments: they go to the last
+                // parameters and the sender is null.
+                MethodInfo meth = typTest.GetMethod(method);
+                object[] args = new object[meth.GetParameters().Length];
+                if (pars != null)
+                    Array.Copy(pars, 0, args, args.Length - pars.Length, pars.Length);
+                meth.Invoke(objTest, args);
+            }
+            catch
+            {
+            }
         }
 
         //InterCode interface
