@@ -36,7 +36,7 @@ namespace PelvaLin.HMI.Script
 
                 // References come from the folder of this program, so the current directory does
                 // not change which copies are found.
-                string ass = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(MainForm2)).Location);
+                string ass = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(MainForm)).Location);
                 Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, "Lorrerix.Docking.dll"));
                 Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, "InterCode.dll"));
 
@@ -53,7 +53,7 @@ namespace PelvaLin.HMI.Script
                     Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, control + ".dll"));
 
             // Lets scripts use the host application's own types.
-            string mainAssembly = System.Reflection.Assembly.GetAssembly(typeof(MainForm2)).Location;
+            string mainAssembly = System.Reflection.Assembly.GetAssembly(typeof(MainForm)).Location;
             Params.ReferencedAssemblies.Add(mainAssembly);
             CompilerResults Results =
                 Provider.CompileAssemblyFromSource(Params, new string[] { Source });
