@@ -55,7 +55,7 @@ namespace Lorrerix.Libraries.Forms.Docking
 	}
 
 	/// <summary>
-	/// A form that docks into a DockContainer by its ShowHint: the side areas hold one panel each,
+	/// A form that docks into a DockContainer by its ShowHint: the left side holds a panel,
 	/// documents go into tabs filling the rest.
 	/// </summary>
 	public class DockableWindow : Form, IDockableWindow
