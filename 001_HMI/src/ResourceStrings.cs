@@ -14,17 +14,6 @@ internal static class ResourceStrings
     }
 }
 
-/// <summary>
-/// Hidden-string decoder of the wrappers taken from the second runtime: returns string.Empty.
-/// </summary>
-internal static class StringDecryptor
-{
-    internal static string DecodeString(int id)
-    {
-        return string.Empty;
-    }
-}
-
 // The wrappers name the docking library and the PLC engine under these older names.
 namespace Lorrerix.Docking { }
 namespace PLCEngine { }
