@@ -159,6 +159,30 @@ public class HMIRuntimeTests : IDisposable
     }
 
     [Fact]
+    public void ScreenTimersCountInTheEngineAndEndWithTheirScreen()
+    {
+        HMICtr timer = Ctr("Timer", "tmrBeat", string.Empty);
+        timer.interval = 50;
+        timer.enabled = true;
+        timer.eventsCode.Add("OnTimer", "hmi.WriteVariable(\"Speed\", (int)hmi.ReadVariable(\"Speed\") + 1);");
+        Dictionary<string, List<HMICtr>> screens = new Dictionary<string, List<HMICtr>>();
+        screens.Add("Main", Screen("Main", true, timer));
+        Start(screens);
+        // Validation builds and discards the screen with no PLC connection; its timer must not tick.
+        Assert.True(main.ValidateScreens());
+        MainScreen screen = Open();
+        Pump(() => server.Comm.varint(0) >= 3);
+
+        screen.Close();
+        Application.DoEvents();
+        int count = server.Comm.varint(0);
+        DateTime end = DateTime.Now.AddMilliseconds(500);
+        while (DateTime.Now < end)
+            Application.DoEvents();
+        Assert.Equal(count, server.Comm.varint(0));
+    }
+
+    [Fact]
     public void ValidateScreensNamesTheScreenWhoseScriptFails()
     {
         HMICtr label = Ctr("Label", "lblBad", string.Empty);

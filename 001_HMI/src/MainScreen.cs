@@ -835,6 +835,8 @@ public sealed class MainScreen : Form
                     // bool.ToString gives "True" or "False", lowered here to the literals "true"
                     // and "false". An interval of 250 emits "name.Interval = 250;".
                     strPublic += myControl.name + ".Enabled = " + myControl.enabled.ToString().ToLower() + ";\n";
+                    // The timer belongs to no container, so it ends with the screen (closed or disposed).
+                    strPublic += "MyScr.Disposed += delegate { " + myControl.name + ".Dispose(); };\n";
                 }
         }
 

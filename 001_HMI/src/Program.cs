@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 
 static class Program
@@ -11,13 +12,17 @@ static class Program
     static void Main(string[] args)
     {
         Application.EnableVisualStyles();
-        if (args[0] == "--design")
+        bool design = args.Length > 0 && args[0] == "--design";
+        string file = args.Length > (design ? 1 : 0) ? args[args.Length - 1] : null;
+        if (design)
         {
-            ProjectState.Load(args[1]);
-            Application.Run(new MainForm(args[1]));
+            ProjectState.Load(file);
+            Application.Run(new MainForm(file));
             return;
         }
-        ProjectState.Load(args[0]);
+        // With no project file MainForm2 reports that opening failed and shows no screen.
+        if (File.Exists(file))
+            ProjectState.Load(file);
         MainForm2 main = new MainForm2();
         if (!main.ValidateScreens())
         {
