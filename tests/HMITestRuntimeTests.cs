@@ -31,6 +31,8 @@ public class HMITestRuntimeTests : IDisposable
         project.VariablesInfo.Add("speed", ",INT");
         project.VariablesInfo.Add("run", ",BOOL");
         project.VariablesInfo.Add("lamp", "out.0.2,BOOL");
+        project.VariablesInfo.Add("count", "cnt.2,INT");
+        project.varCNT.Add("cnt.2", 1);
         project.OnLineVars.Add("speed", 0);
         project.OnLineVars.Add("run", 1);
 
@@ -44,6 +46,9 @@ public class HMITestRuntimeTests : IDisposable
         HMICtr lamp = Ctr("Label", "lblLamp");
         lamp.variable = "lamp";
         main.Add(lamp);
+        HMICtr count = Ctr("Label", "lblCount");
+        count.variable = "count";
+        main.Add(count);
         HMICtr button = Ctr("Button", "btnSet");
         button.variable = "speed";
         button.variableValue = "42";
@@ -103,6 +108,7 @@ public class HMITestRuntimeTests : IDisposable
         PumpUntil(() => screen.Controls["lblSpeed"].Text == "17");
         Assert.Equal("17", screen.Controls["lblSpeed"].Text);
         Assert.Equal("True", screen.Controls["lblLamp"].Text);
+        Assert.Equal("0", screen.Controls["lblCount"].Text);
     }
 
     [Fact]

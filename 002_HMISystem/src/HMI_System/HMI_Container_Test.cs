@@ -49,15 +49,23 @@ namespace HMI_System
             foreach (KeyValuePair<string, string> v in progData.VariablesInfo)
             {
                 string[] fields = v.Value.Split(',');
-                string[] address = fields[0].Split('.');
-                int a = Array.IndexOf(projectNames, address[0]);
-                if (a >= 0)
-                    address[0] = testNames[a];
                 int t = Array.IndexOf(projectNames, fields[1]);
-                EventCodes.EventCodes2[v.Key] = string.Join(".", address) + "," + (t < 0 ? fields[1] : testNames[t]);
+                EventCodes.EventCodes2[v.Key] = TestAddress(fields[0]) + "," + (t < 0 ? fields[1] : testNames[t]);
             }
             Load += new EventHandler(HMI_Container_Test_Load);
             FormClosing += new FormClosingEventHandler(HMI_Container_Test_FormClosing);
+        }
+
+        /// <summary>
+        /// A project address such as "cnt.2" in the name HMI_Test reads it under ("%SX.2").
+        /// </summary>
+        public static string TestAddress(string address)
+        {
+            string[] parts = address.Split('.');
+            int a = Array.IndexOf(projectNames, parts[0]);
+            if (a >= 0)
+                parts[0] = testNames[a];
+            return string.Join(".", parts);
         }
 
         private void HMI_Container_Test_Load(object sender, EventArgs e)

@@ -111,7 +111,10 @@ namespace HMI_System
                 ProgramDataLoader generator = new ProgramDataLoader();
                 ProgramData progData = generator.LoadProgramData(EventCodes.CurrentKey);
                 variablesRef = progData.OnLineVars;
-                varCNT = progData.varCNT;
+                // Counters are looked up by their address as HMI_Container_Test renames it.
+                varCNT = new Dictionary<string, int>();
+                foreach (KeyValuePair<string, int> counter in progData.varCNT)
+                    varCNT[HMI_Container_Test.TestAddress(counter.Key)] = counter.Value;
                 varTMR = progData.varTMR;
             }
             for (int i = 0; i < list.Count; i++) //Create controls
