@@ -144,7 +144,9 @@ public class DesignerTests
                 button.Location = new Point(40, 50);
                 ((CheckBoxCtr)Place(designer, typeof(CheckBox)).Tag).Checked = true;
                 Invoke(designer, "SendControlToBack");
-                Place(designer, typeof(TextBox));
+                // Both selected text boxes leave the surface and the saved screen.
+                Control text = Place(designer, typeof(TextBox));
+                ((ISelectionService)Field<IServiceProvider>(designer, "designServices").GetService(typeof(ISelectionService))).SetSelectedComponents(new object[] { text, Place(designer, typeof(TextBox)) });
                 Invoke(designer, "DeleteSelectedControl");
                 ProgressBarCtr progressCtr = (ProgressBarCtr)Place(designer, typeof(ProgressBar)).Tag;
                 progressCtr.Maximun = 50;

@@ -428,8 +428,8 @@ public sealed partial class EventsEditorWindow : DockableWindow
     }
 
     /// <summary>
-    /// Unlike OpenEventEditor, this adds both callbacks to every docked editor visited during the
-    /// search. It also gives a new editor the panel's Tag rather than the selected control's.
+    /// Unlike OpenEventEditor, this adds both callbacks, once each, to every docked editor visited
+    /// during the search.
     /// </summary>
     void OpenEventEditorAttachingHandlers(string cmd)
     {
@@ -446,7 +446,10 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 foreach (IDockableWindow win in DockContainer.Contents)
                 {
                     EventEditorWindow existingCodeEditor = win as EventEditorWindow;
+                    if (existingCodeEditor == null) continue;
+                    existingCodeEditor.ControlPropertiesChangedAction -= ApplyControlBounds;
                     existingCodeEditor.ControlPropertiesChangedAction += ApplyControlBounds;
+                    existingCodeEditor.InitControlAction -= ApplyControlProperties;
                     existingCodeEditor.InitControlAction += ApplyControlProperties;
                     if (existingCodeEditor.TabText == commonCtr.Name + ResourceStrings.ue(-444289870) + cmd)
                     {
@@ -464,7 +467,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
                     ce.Show(DockContainer);
                     ce.TabText = commonCtr.Name + ResourceStrings.ue(-444289870) + cmd;
                     ce.codeEditor.StartEditor(commonCtr.eventsCode[cmd]);
-                    ce.Tag = hmiPanel.Tag;
+                    ce.Tag = selCtr.Tag;
                 }
             }
         }
@@ -500,58 +503,61 @@ public sealed partial class EventsEditorWindow : DockableWindow
     }
 
     /// <summary>
-    /// Removes the first controlList entry whose name matches the first selected component, then
-    /// runs the designer's Delete command.
+    /// Removes, for each selected component, the first controlList entry whose name matches it,
+    /// then runs the designer's Delete command.
     /// </summary>
     void DeleteSelectedControl(object sender, EventArgs e)
     {
         ISelectionService selectionService = (ISelectionService)designServices.GetService(typeof(ISelectionService));
         if (selectionService.SelectionCount > 0)
         {
-            string name = string.Empty;
             object[] selComps = new object[selectionService.SelectionCount];
             selectionService.GetSelectedComponents().CopyTo(selComps, 0);
-            // A Timer is a component rather than a Control, so its CommonCtr is reached through
-            // the Timer's own Tag.
-            if (selComps[0] is System.Windows.Forms.Timer)
+            foreach (object selComp in selComps)
             {
-                System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)selComps[0];
-                if (timer.Tag != null)
+                string name = string.Empty;
+                // A Timer is a component rather than a Control, so its CommonCtr is reached through
+                // the Timer's own Tag.
+                if (selComp is System.Windows.Forms.Timer)
                 {
-                    CommonCtr timerCtr = (CommonCtr)timer.Tag;
-                    name = timerCtr.Name;
+                    System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)selComp;
+                    if (timer.Tag != null)
+                    {
+                        CommonCtr timerCtr = (CommonCtr)timer.Tag;
+                        name = timerCtr.Name;
+                    }
                 }
-            }
-            else
-            {
-                Control selCtr = (Control)selComps[0];
-                CommonCtr commonCtr = (CommonCtr)selCtr.Tag;
-                name = commonCtr.Name;
-            }
-
-            // Returning here also skips the designer Delete, so this control stays both in the
-            // list and on the surface.
-            if (name == ResourceStrings.ue(-444286836))
-            {
-                return;
-            }
-
-            bool found = false;
-            int index = -1;
-            for (int i = 0; i < controlList.Count; i++)
-            {
-                CommonCtr comp = controlList[i];
-                if (comp.Name == name)
+                else
                 {
-                    found = true;
-                    index = i;
-                    break;
+                    Control selCtr = (Control)selComp;
+                    CommonCtr commonCtr = (CommonCtr)selCtr.Tag;
+                    name = commonCtr.Name;
                 }
-            }
-            // Only the first entry with the matching name is removed.
-            if (found)
-            {
-                controlList.RemoveAt(index);
+
+                // Returning here also skips the designer Delete, so this control stays both in the
+                // list and on the surface.
+                if (name == ResourceStrings.ue(-444286836))
+                {
+                    return;
+                }
+
+                bool found = false;
+                int index = -1;
+                for (int i = 0; i < controlList.Count; i++)
+                {
+                    CommonCtr comp = controlList[i];
+                    if (comp.Name == name)
+                    {
+                        found = true;
+                        index = i;
+                        break;
+                    }
+                }
+                // Only the first entry with the matching name is removed.
+                if (found)
+                {
+                    controlList.RemoveAt(index);
+                }
             }
         }
         // This runs after controlList is updated, and also runs when nothing is selected.

@@ -394,6 +394,7 @@ namespace PelvaLin.HMI.Controls
 				try
 				{					
 					GraphComponents.BarGraph bg = (GraphComponents.BarGraph)this.Control;
+					if (bg.BackgroundImage != null) bg.BackgroundImage.Dispose();
 					bg.BackgroundImage = Image.FromFile(image);
 				}
 				catch
@@ -465,8 +466,7 @@ namespace PelvaLin.HMI.Controls
 			this.minimun = bg.MinimumValue;
 			this.showRangeLines = bg.ShowRangeLines;
 			this.showRangeValues =	bg.ShowRangeValues;
-			// Orientation is not read from the control; vertical is always recorded here.
-			this.vertical = true;
+			this.vertical = bg.BarOrientation != GraphComponents.Orientation.Horizontal;
 			this.imageLayout = bg.BackgroundImageLayout;			
 
 			// Reverse of the ValueAlignment mapping. An unlisted alignment keeps the previous

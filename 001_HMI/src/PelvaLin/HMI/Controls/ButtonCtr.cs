@@ -92,6 +92,7 @@ namespace PelvaLin.HMI.Controls
 				image = value;
 				try
 				{
+					if (((Button)Control).Image != null) ((Button)Control).Image.Dispose();
 					((Button)Control).Image = Image.FromFile(image);
 				}
 				catch

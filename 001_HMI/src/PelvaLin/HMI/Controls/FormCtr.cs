@@ -163,6 +163,7 @@ namespace PelvaLin.HMI.Controls
                 {
                     if (Control != null)
                     {
+                        if (((Form)Control).BackgroundImage != null) ((Form)Control).BackgroundImage.Dispose();
                         ((Form)Control).BackgroundImage = Image.FromFile(backgrounImage);
                     }
                 }

@@ -102,8 +102,8 @@ namespace PelvaLin.HMI.Controls
             }
             set
             {
+                ((VScrollBar)this.Control).Value = value;
                 this.value = value;
-                ((VScrollBar)this.Control).Value = this.value;
             }
         }
 

@@ -33,6 +33,8 @@ namespace PelvaLin.HMI.Script
             Params.ReferencedAssemblies.Add("System.Windows.Forms.dll");
             Params.ReferencedAssemblies.Add("System.dll");
             Params.ReferencedAssemblies.Add("System.Drawing.dll");
+            if (!string.IsNullOrEmpty(references))
+                Params.ReferencedAssemblies.Add(references);
 
                 // References come from the folder of this program, so the current directory does
                 // not change which copies are found.

@@ -120,13 +120,12 @@ namespace PelvaLin.HMI.Script
                 //
                 objTest = results.CompiledAssembly.CreateInstance("TestClass");
                 typTest = results.CompiledAssembly.GetType("TestClass");
-                MethodInfo method = typTest.GetMethod("Init");
-                // Init runs before set_HMI_Interface, so script code inside Init runs while hmi is
-                // still null. Only methods invoked later through Exec see the interface.
-                object[] pars = new object[] { form };
+                // set_HMI_Interface runs before Init, so script code inside Init can use hmi.
+                MethodInfo method = typTest.GetMethod("set_HMI_Interface");
+                object[] pars = new object[] { this };
                 method.Invoke(objTest, pars);
-                method = typTest.GetMethod("set_HMI_Interface");
-                pars = new object[] { this };
+                method = typTest.GetMethod("Init");
+                pars = new object[] { form };
                 method.Invoke(objTest, pars);
 
                 // Without inform, none of the message lists are touched. On success, errorList and
@@ -341,8 +340,7 @@ namespace PelvaLin.HMI.Script
                 chart.Series.Add(varName);
             }
             // FIFO window of numElems points. With numElems = 3 and points [a, b, c], a new value
-            // v drops a and gives [b, c, v]. The shift assumes the series holds exactly numElems
-            // points when it is full.
+            // v drops a and gives [b, c, v]. A series holding more points keeps only its last ones.
             double value = hmi_Test.ReadVariableDouble(varName);
             if (chart.Series[varName].Points.Count < numElems)
             {
@@ -351,9 +349,10 @@ namespace PelvaLin.HMI.Script
             else
             {
                 double[] vs = new double[numElems];
-                for (int i = 0; i < chart.Series[varName].Points.Count - 1; i++)
+                int first = chart.Series[varName].Points.Count - numElems + 1;
+                for (int i = 0; i < numElems - 1; i++)
                 {
-                    System.Windows.Forms.DataVisualization.Charting.DataPoint p = chart.Series[varName].Points[i + 1];
+                    System.Windows.Forms.DataVisualization.Charting.DataPoint p = chart.Series[varName].Points[first + i];
                     vs[i] = p.YValues[0];
                 }
                 vs[numElems - 1] = value;
@@ -444,24 +443,28 @@ namespace PelvaLin.HMI.Script
 
         public double KeyPad()
         {
-            KeypadDialog calc = new KeypadDialog();
-            // Cancelling the dialog returns 0.0, which cannot be told apart from an entered zero.
-            if (calc.ShowDialog() == DialogResult.OK)
+            using (KeypadDialog calc = new KeypadDialog())
             {
-                return calc.NumPad;
+                // Cancelling the dialog returns 0.0, which cannot be told apart from an entered zero.
+                if (calc.ShowDialog() == DialogResult.OK)
+                {
+                    return calc.NumPad;
+                }
+                return 0.0;
             }
-            return 0.0;
         }
 
         public string Keyboard()
         {
-            KeyboardDialog text = new KeyboardDialog();
-            // Cancelling the dialog returns an empty string.
-            if (text.ShowDialog() == DialogResult.OK)
+            using (KeyboardDialog text = new KeyboardDialog())
             {
-                return text.InputText;
+                // Cancelling the dialog returns an empty string.
+                if (text.ShowDialog() == DialogResult.OK)
+                {
+                    return text.InputText;
+                }
+                return "";
             }
-            return "";
         }
 
         public object ReadDB(int num, int element)
