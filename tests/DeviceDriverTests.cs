@@ -89,6 +89,15 @@ public class DeviceDriverTests : IDisposable
 		board.OpenDriver(0, new ArrayList { 15, 16, 0, 0, "1234567" });
 		board.Init();
 		Assert.True(board.Ready);
+		// The board opened by its serial number is both written and read.
+		File.AppendAllText(state, "usb_inputs 0x01 0 0\n");
+		bool[] outputs = new bool[16];
+		outputs[1] = true;
+		board.DigitalOutputs(outputs);
+		board.WriteAllDigitalOutputs();
+		Assert.Equal("2 0", Get("usb_outputs"));
+		board.ReadAllDigitalInputs();
+		Assert.True(board.DigitalInputs()[0]);
 		board.OpenDriver(0, new ArrayList { 15, 16, 0, 0, "7654321" });
 		board.Init();
 		Assert.False(board.Ready);

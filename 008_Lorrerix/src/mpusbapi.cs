@@ -2,7 +2,8 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// Wrapper over mpusbapi.dll that keeps one open handle. IsDeviceReady gates every read and write.
+/// Wrapper over mpusbapi.dll that keeps one open handle per direction. IsDeviceReady gates every
+/// read and write.
 /// </summary>
 internal sealed class MpusbApi
 {
@@ -40,6 +41,9 @@ internal sealed class MpusbApi
         string InEndpoint;
         uint InPipe;
 
+        // Handles of an earlier connect are closed first.
+        Disconnect();
+
         // Without a serial number the bare VID/PID and pipe 0 are used. With one, the serial
         // number is appended to the device path and pipe 1 is used.
         if (SerialNumber == "") {
@@ -55,14 +59,15 @@ internal sealed class MpusbApi
         // number, leave the device not ready.
         if (_MPUSBGetDeviceCount(InVIDPID) == 1)
         {
-            // The pipe number selects the endpoint name and is also passed as the direction
-            // argument.
+            // The pipe number selects the endpoint name. A handle serves one direction, so the
+            // endpoint is opened once for writing (0) and once for reading (1).
             InEndpoint = "\\MCHP_EP" + InPipe.ToString();
-            this.Handle = _MPUSBOpen(0, InVIDPID, InEndpoint, InPipe, 0);
+            this.Handle = _MPUSBOpen(0, InVIDPID, InEndpoint, 0, 0);
+            this.handleIn = _MPUSBOpen(0, InVIDPID, InEndpoint, 1, 0);
             // A handle of -1 means the open failed.
-            this.IsDeviceReady = this.Handle != -1;
+            this.IsDeviceReady = this.Handle != -1 && this.handleIn != -1;
 
-            if (Handle != -1)
+            if (IsDeviceReady)
             {
                 StatusMessage = "Connected!";
             }
@@ -83,11 +88,11 @@ internal sealed class MpusbApi
 
     public void Disconnect()
     {
-        // Close is skipped when no handle was opened.
-        if (this.IsDeviceReady)
-        {
-            _MPUSBClose(this.Handle);
-        }
+        // Close is skipped for a handle that was not opened; both are left closed and not ready.
+        if (this.Handle != -1) _MPUSBClose(this.Handle);
+        if (this.handleIn != -1) _MPUSBClose(this.handleIn);
+        this.Handle = this.handleIn = -1;
+        this.IsDeviceReady = false;
     }
 
 
@@ -98,7 +103,7 @@ internal sealed class MpusbApi
             // -1 when the device is not ready, otherwise the DLL result.
             int result = _MPUSBWrite(Handle, vOut, lengthOut, out lengthOut, timeOut1);
             if (result != 1) return result;
-            return _MPUSBRead(Handle, vIn, lengthIn, out lengthIn, timeOut2);
+            return _MPUSBRead(handleIn, vIn, lengthIn, out lengthIn, timeOut2);
         }
         return -1;
     }

@@ -5,18 +5,23 @@
      output bytes of the last 0xFF packet);
    - the 16x2 LCD (vid_04d8&pid_01ff): lcd (displays connected), lcd_serial (sent back for 0x79),
      lcd_text (0x80: count, characters), lcd_cursor (0x81: x, y), both reset by 0x82.
-   A write to a device no longer connected fails, and a read with no reply pending times out. */
+   A handle serves the one direction it was opened for (dwDir: 0 write, 1 read), as the real
+   library's does. A write to a device no longer connected fails, and a read with no reply
+   pending times out. */
 #include "devstate.h"
 
 #define BOARD 0
 #define LCD 1
 #define MAX_HANDLES 32
+#define MP_WRITE 0
+#define MP_READ 1
 
 static const char *vid_pid[2] = { "vid_04d8&pid_fa4b", "vid_04d8&pid_01ff" };
 static const char *count_key[2] = { "usb_board", "lcd" };
 static const char *serial_key[2] = { "usb_board_serial", "lcd_serial" };
 
 static int handles[MAX_HANDLES]; /* device + 1 of each open handle, 0 when free */
+static unsigned int dirs[MAX_HANDLES]; /* direction each handle was opened for */
 static unsigned char reply[2][64];
 static unsigned int reply_len[2];
 
@@ -60,6 +65,7 @@ int _MPUSBOpen(unsigned int instance, const char *pVID_PID, const char *pEP, uns
 	for (h = 0; h < MAX_HANDLES; h++) {
 		if (handles[h] == 0) {
 			handles[h] = d + 1;
+			dirs[h] = dwDir;
 			return h;
 		}
 	}
@@ -71,9 +77,9 @@ static int is_open(int handle)
 	return handle >= 0 && handle < MAX_HANDLES && handles[handle] != 0;
 }
 
-static int device_of_handle(int handle)
+static int device_of_handle(int handle, unsigned int dir)
 {
-	if (!is_open(handle))
+	if (!is_open(handle) || dirs[handle] != dir)
 		return -1;
 	if (state_int(count_key[handles[handle] - 1], 0) == 0)
 		return -1;
@@ -83,7 +89,7 @@ static int device_of_handle(int handle)
 int _MPUSBWrite(int handle, const unsigned char *pData, unsigned int dwLen, unsigned int *pLength, unsigned int dwMilliseconds)
 {
 	char val[64];
-	int d = device_of_handle(handle);
+	int d = device_of_handle(handle, MP_WRITE);
 	*pLength = 0;
 	if (d < 0 || dwLen == 0)
 		return 0;
@@ -125,7 +131,7 @@ int _MPUSBWrite(int handle, const unsigned char *pData, unsigned int dwLen, unsi
 
 int _MPUSBRead(int handle, unsigned char *pData, unsigned int dwLen, unsigned int *pLength, unsigned int dwMilliseconds)
 {
-	int d = device_of_handle(handle);
+	int d = device_of_handle(handle, MP_READ);
 	*pLength = 0;
 	if (d < 0 || reply_len[d] == 0)
 		return 0;
