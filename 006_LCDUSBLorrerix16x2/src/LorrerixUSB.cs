@@ -11,9 +11,9 @@ namespace LCD_USB_Lorrerix_16x2
         private static extern UInt32 _MPUSBGetDeviceCount(string pVID_PID);
         [DllImport("mpusbapi.dll", CharSet = CharSet.Ansi, EntryPoint = "_MPUSBOpen")]
         private static extern int _MPUSBOpen(UInt32 instance, string pVID_PID, string pEP, UInt32 dwDir, UInt32 dwReserved);
-        [DllImport("mpusbapi.dll", CharSet = CharSet.Ansi, EntryPoint = "_MPUSBRead")]
+        [DllImport("mpusbapi.dll", CharSet = CharSet.Ansi, EntryPoint = "_MPUSBRead", SetLastError = true)]
         private static extern int _MPUSBRead(int handle, Byte[] pData, UInt32 dwLen, out UInt32 pLength, UInt32 dwMilliseconds);
-        [DllImport("mpusbapi.dll", CharSet = CharSet.Ansi, EntryPoint = "_MPUSBWrite")]
+        [DllImport("mpusbapi.dll", CharSet = CharSet.Ansi, EntryPoint = "_MPUSBWrite", SetLastError = true)]
         private static extern int _MPUSBWrite(int handle, Byte[] pData, uint dwLen, out UInt32 pLength, uint dwMilliseconds);
         [DllImport("mpusbapi.dll", CharSet = CharSet.Ansi, EntryPoint = "_MPUSBReadInt")]
         private static extern int _MPUSBReadInt(int handle, string pData, UInt32 dwLen, string pLength, UInt32 dwMilliseconds);
@@ -132,8 +132,9 @@ namespace LCD_USB_Lorrerix_16x2
 
         public void OpenUsb(string code)
         {
-            // Handles are reset first so that values from an earlier open never pass the open
-            // check in Send or SendReceivePacket.
+            // Handles of an earlier open are closed and reset first so that their values never pass
+            // the open check in Send or SendReceivePacket.
+            CloseUsb();
             myInPipe = myOutPipe = INVALID_HANDLE_VALUE;
             UInt32 DevCount = (UInt32)_MPUSBGetDeviceCount(vid_pid);
 
@@ -149,6 +150,7 @@ namespace LCD_USB_Lorrerix_16x2
 
                 if ((myOutPipe == INVALID_HANDLE_VALUE) || (myInPipe == INVALID_HANDLE_VALUE))
                 {
+                    CloseUsb();
                     message = "Error conecting with LCD 16x2: Failed to open data pipes, Function OpenUsb";
                     ready = false;
                 }
@@ -171,6 +173,7 @@ namespace LCD_USB_Lorrerix_16x2
 
                     if ((myOutPipe == INVALID_HANDLE_VALUE) || (myInPipe == INVALID_HANDLE_VALUE))
                     {
+                        CloseUsb();
                         myInPipe = myOutPipe = INVALID_HANDLE_VALUE;
                     }
                     else
@@ -203,10 +206,12 @@ namespace LCD_USB_Lorrerix_16x2
                                 // set.
                                 _MPUSBClose(myOutPipe);
                                 _MPUSBClose(myInPipe);
+                                myInPipe = myOutPipe = INVALID_HANDLE_VALUE;
                             }
                         }
                         else
                         {
+                            CloseUsb();
                             this.ready = false;
                             this.message = "Error receiving serial number of device " + i;
                         }
