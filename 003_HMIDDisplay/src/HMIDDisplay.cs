@@ -109,6 +109,7 @@ namespace HMIDDisplay
                                        (ClientSize.Height - stringSize.Height) / 2);
                 }
             }
+            newFont.Dispose();
         }
 
         #region Métodos do componente
