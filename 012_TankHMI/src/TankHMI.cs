@@ -249,6 +249,8 @@ namespace TankHMI
         /// </summary>
         private void SetMotorImage()
         {
+            // Each image taken from a list is a new copy, so the one it replaces is disposed.
+            Image oldImage = this.BackgroundImage;
 
             if (TankTyp == TankType.Tank1)
             {
@@ -371,6 +373,8 @@ namespace TankHMI
                         break;
                 }
             }
+            if (oldImage != null && oldImage != this.BackgroundImage)
+                oldImage.Dispose();
         }
     }
 }
