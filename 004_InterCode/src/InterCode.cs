@@ -391,8 +391,14 @@ namespace InterCode
             {
                 System.Runtime.Serialization.IFormatter formatter = new BinaryFormatter();
                 Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None);
-                formatter.Serialize(stream, this);
-                stream.Close();
+                try
+                {
+                    formatter.Serialize(stream, this);
+                }
+                finally
+                {
+                    stream.Close();
+                }
             }
 
             catch (Exception ex)
