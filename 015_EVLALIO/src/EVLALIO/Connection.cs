@@ -62,6 +62,7 @@ namespace EVLALIO
 					readComplete(readArgs);
 					if (readArgs != null)
 					readArgs.Dispose();
+					readArgs = null;
 					NativeMethods.ApplyClose(connection, closeCompleteNative);
 				}
 			}
@@ -97,6 +98,7 @@ namespace EVLALIO
 						writeComplete(writeArgs);
 					if (writeArgs != null)
 					writeArgs.Dispose();
+					writeArgs = null;
 					NativeMethods.ApplyClose(connection, closeCompleteNative);
 				}
 			}
@@ -153,6 +155,7 @@ namespace EVLALIO
 						writeComplete(this.writeArgs);
 					if (this.writeArgs != null)
 					this.writeArgs.Dispose();
+					this.writeArgs = null;
 					NativeMethods.ApplyClose(connection, closeCompleteNative);
 				}
 			}
@@ -193,6 +196,7 @@ namespace EVLALIO
 					readComplete(this.readArgs);
 					if (this.readArgs != null)
 					this.readArgs.Dispose();
+					this.readArgs = null;
 					NativeMethods.ApplyClose(connection, closeCompleteNative);
 				}
 			}
@@ -220,9 +224,8 @@ namespace EVLALIO
 		{
 			get
 			{
-				// Stored as a signed byte and read back unsigned: setting -1 reads 255, setting
-				// 300 reads 44.
-				return (byte) connection->priority;
+				// Stored as a signed byte: setting -1 reads -1, setting 300 reads 44.
+				return connection->priority;
 			}
 			set
 			{
@@ -235,6 +238,8 @@ namespace EVLALIO
 		/// </summary>
 		protected virtual void  Dispose(Boolean disposing)
 		{
+			if (this.disposed)
+				return;
 			if (disposing)
 			{
 				this.disposed = true;

@@ -58,6 +58,8 @@ namespace EVLALIO
 		}
 		protected virtual void  Dispose(Boolean disposing)
 		{
+			if (this.disposed)
+				return;
 			if (disposing)
 			{
 				this.disposed = true;
