@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using HMITestAsm::HMI_System;
 using InterCode;
@@ -40,6 +41,14 @@ public class HMITestRuntimeTests : IDisposable
         HMICtr screen = Ctr("HMIScrStruct", "Main");
         screen.startUpPage = true;
         main.Add(screen);
+        // Bound bars ahead of the label: a value out of their range must not stop its refresh.
+        foreach (string type in new[] { "ProgressBar", "HScrollBar", "VScrollBar" })
+        {
+            HMICtr bar = Ctr(type, type);
+            bar.variable = "speed";
+            bar.maximun = 100;
+            main.Add(bar);
+        }
         HMICtr label = Ctr("Label", "lblSpeed");
         label.variable = "speed";
         main.Add(label);
@@ -129,6 +138,33 @@ public class HMITestRuntimeTests : IDisposable
         Assert.True(engine.Comm.varbool(1));
         Assert.Equal(2, container.MdiChildren.Length);
         Assert.Equal("Other", container.MdiChildren[1].Name);
+    }
+
+    [Fact]
+    public void ValueOutOfABarsRangeLeavesTheLaterControlsRefreshed()
+    {
+        engine.Comm.ForceIntVar(0, 150);
+        HMI_Test screen = Start();
+        PumpUntil(() => screen.Controls["lblSpeed"].Text == "150");
+        Assert.Equal("150", screen.Controls["lblSpeed"].Text);
+    }
+
+    [Fact]
+    public void ScrollBarWritesThePositionItMovesTo()
+    {
+        HMI_Test screen = Start();
+        foreach (string name in new[] { "HScrollBar", "VScrollBar" })
+        {
+            // A click on the bar's far arrow; the controller is read as the bar steps.
+            ScrollBar bar = (ScrollBar)screen.Controls[name];
+            bar.Size = new Size(100, 100);
+            int written = -1;
+            bar.Scroll += (s, e) => { if (e.Type == ScrollEventType.SmallIncrement) written = engine.Comm.varint(0); };
+            MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 95, 95, 0);
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { click });
+            typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { click });
+            Assert.Equal(1, written);
+        }
     }
 
     public void Dispose()

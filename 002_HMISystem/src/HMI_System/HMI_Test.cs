@@ -1132,7 +1132,7 @@ namespace HMI_System
             string variable = (string)(sender as VScrollBar).Tag;
             if (variable != null && variable != string.Empty)
             {
-                WriteVariablewithHMI(variable, (sender as VScrollBar).Value );
+                WriteVariablewithHMI(variable, e.NewValue );
             }
             if (scr == null)
                 return;
@@ -1145,7 +1145,7 @@ namespace HMI_System
             string variable = (string)(sender as HScrollBar).Tag;
             if (variable != null && variable != string.Empty)
             {
-                WriteVariablewithHMI(variable, (sender as HScrollBar).Value);
+                WriteVariablewithHMI(variable, e.NewValue);
             }
             if (scr == null)
                 return;
@@ -1471,9 +1471,9 @@ namespace HMI_System
         {
             if (!Visible || !EventCodes.IsBusy)
                 return;
-            try
+            foreach (Control ctr in updateCtrs)
             {
-                foreach (Control ctr in updateCtrs)
+                try
                 {
                     string name = (string)ctr.Tag;
                     if(ctr is Label || ctr is TextBox)
@@ -1539,10 +1539,10 @@ namespace HMI_System
                         (ctr as AGaugeApp.AGauge).Value = GetVariableFlt(name);
                     }
                 }
-            }
-            catch
-			{
-                //Ignore
+                catch
+			    {
+                    //Ignore
+                }
             }
         }
         /// <summary>
