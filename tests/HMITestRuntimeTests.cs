@@ -167,6 +167,17 @@ public class HMITestRuntimeTests : IDisposable
         }
     }
 
+    [Fact]
+    public void CompileErrorsNameTheLineOfTheScript()
+    {
+        Type engineType = typeof(HMI_Test).Assembly.GetType("HMI_System.ScriptEng");
+        object scr = Activator.CreateInstance(engineType, new object[] { null, null });
+        List<string> ext = new List<string> { "HMIDDisplay" };
+        engineType.GetMethod("Code").Invoke(scr, new object[] { "int a = 1;\r\nint b = ;", ext });
+        Assert.False((bool)engineType.GetMethod("Compile").Invoke(scr, new object[] { null, true, ext }));
+        Assert.Equal("2", ((List<string>)engineType.GetField("errorList").GetValue(scr))[0]);
+    }
+
     public void Dispose()
     {
         if (container != null)

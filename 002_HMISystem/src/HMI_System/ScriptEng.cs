@@ -30,9 +30,9 @@ namespace HMI_System
         /// <summary>
         /// Number of wrapper lines subtracted from compiler line numbers so that errors point into
         /// the user's code. Changing the header built in Code moves the user's code against this
-        /// offset. So does each extCtrls import, which adds one line.
+        /// offset. Each extCtrls import adds one more line, subtracted in Compile.
         /// </summary>
-        int lines = 10;
+        int lines = 23;
 
         CommUtils commUtilsHMI;
         
@@ -157,7 +157,7 @@ namespace HMI_System
 
                     if (!CompErr.IsWarning)
                     {
-                        int line2 = (CompErr.Line - lines);
+                        int line2 = (CompErr.Line - lines - extCtrls.Count);
                         this.errorList.Add(line2.ToString());
                         this.errorListDesc.Add(CompErr.ErrorText);
                     }
