@@ -178,6 +178,20 @@ public class HMITestRuntimeTests : IDisposable
         Assert.Equal("2", ((List<string>)engineType.GetField("errorList").GetValue(scr))[0]);
     }
 
+    [Fact]
+    public void GridTakesRowsBeforeItHasColumns()
+    {
+        DataCtr data = new DataCtr();
+        data.Control = new DataGridView();
+        data.Rows = 0;
+        data.Rows = 3;
+        HMICtr grid = Ctr("DataGridView", "grid");
+        grid.rows = 3;
+        HMI_Test screen = new HMI_Test();
+        Assert.True(screen.InitMHIPage(new List<HMICtr> { Ctr("HMIScrStruct", "Grid"), grid }, null, null));
+        screen.Dispose();
+    }
+
     public void Dispose()
     {
         if (container != null)

@@ -131,12 +131,13 @@ namespace HMI_System
             set
             {
                 // Replaces all rows with this many empty ones, for example 3 gives three blank
-                // rows. DataGridView rejects a count below 1.
+                // rows. DataGridView rejects a count below 1, and any rows before it has columns.
                 rows = value;
                 if (this.Control != null)
                 {
                     ((DataGridView)this.Control).Rows.Clear();
-                    ((DataGridView)this.Control).Rows.Add(rows);
+                    if (rows > 0 && ((DataGridView)this.Control).Columns.Count > 0)
+                        ((DataGridView)this.Control).Rows.Add(rows);
                 }
             }
         }
@@ -157,8 +158,8 @@ namespace HMI_System
                     ((DataGridView)ctr).Columns.Add(col, col);
                 }
             }
-            // Guard needed because Rows.Add(0) throws.
-            if (rows > 0)
+            // Guard needed because Rows.Add(0) throws, as does Rows.Add on a grid with no columns.
+            if (rows > 0 && ((DataGridView)ctr).Columns.Count > 0)
             {
                 ((DataGridView)ctr).Rows.Add(rows);
             }

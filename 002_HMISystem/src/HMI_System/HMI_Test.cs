@@ -215,8 +215,8 @@ namespace HMI_System
                             foreach (string item in c.items)
                                 dataGrid.Columns.Add(item, item);
                         // Rows.Add(count) appends that many empty rows. A DataGridView with no
-                        // columns throws InvalidOperationException on it.
-                        if (c.rows > 0)
+                        // columns throws InvalidOperationException on it, so it gets none.
+                        if (c.rows > 0 && dataGrid.Columns.Count > 0)
                             dataGrid.Rows.Add(c.rows);
                         this.Controls.Add(dataGrid);
                         SetCommonProperties2(dataGrid, c);
