@@ -137,7 +137,10 @@ namespace HMI_System
                 image = value;
 		try
                 {
+                    System.Drawing.Image old = ((Button)Control).Image;
                     ((Button)Control).Image = System.Drawing.Image.FromFile(image);
+                    if (old != null)
+                        old.Dispose();
                 }
                 catch
                 {

@@ -131,7 +131,10 @@ namespace HMI_System
                 {
                     if (this.Control != null)
                     {
+                        Image old = ((Form)this.Control).BackgroundImage;
                         ((Form)this.Control).BackgroundImage = Image.FromFile(backgrounImage);
+                        if (old != null)
+                            old.Dispose();
                     }
                 }
                 catch

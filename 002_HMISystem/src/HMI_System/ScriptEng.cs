@@ -395,11 +395,11 @@ namespace HMI_System
               chart.Series[varName].Points.AddY(value);
             }
             else {
-              // Assumes the series holds exactly numElems points and that numElems is at least 1.
-              // The oldest point is dropped by copying from index 1 onward.
+              // Assumes numElems is at least 1. The latest numElems - 1 points are kept, so the
+              // oldest ones are dropped however many the series holds.
               double [] values = new double[numElems];
-              for (int i = 0; i < chart.Series[varName].Points.Count-1; i++) {
-                DataPoint p = chart.Series[varName].Points[i + 1];
+              for (int i = 0; i < numElems-1; i++) {
+                DataPoint p = chart.Series[varName].Points[chart.Series[varName].Points.Count - numElems + 1 + i];
                 values[i] = p.YValues[0];
               }
               values[numElems-1] = value;
@@ -550,11 +550,13 @@ namespace HMI_System
         /// </summary>
         public double KeyPad()
         {
-          KeypadDialog frm = new KeypadDialog();
-          if (frm.ShowDialog() != DialogResult.OK)
-            return 0;
+          using (KeypadDialog frm = new KeypadDialog())
+          {
+            if (frm.ShowDialog() != DialogResult.OK)
+              return 0;
 
-          return frm.NumPad;
+            return frm.NumPad;
+          }
         }
 
         /// <summary>
@@ -562,11 +564,13 @@ namespace HMI_System
         /// </summary>
         public string Keyboard()
         {
-          KeyboardDialog frm = new KeyboardDialog();
-          if (frm.ShowDialog() != DialogResult.OK)
-            return string.Empty;
+          using (KeyboardDialog frm = new KeyboardDialog())
+          {
+            if (frm.ShowDialog() != DialogResult.OK)
+              return string.Empty;
 
-          return frm.InputText;
+            return frm.InputText;
+          }
         }
 
         /// <summary>
