@@ -144,5 +144,74 @@ public class ModbusDriverTests
         Assert.False(driver.Ready);
         Assert.NotEqual("Pronto para conectar.", driver.MessageStatus);
         Assert.NotEmpty(driver.MessageStatus);
+        // The engine's stop: reset and finish a driver that opened nothing.
+        driver.ResetDigitalOutputs();
+        driver.ResetAnalogicOutputs();
+        driver.Finish();
+
+        // Neither transport chosen: nothing is opened, so the driver is not ready either.
+        ArrayList none = TcpSettings(502);
+        none[13] = false;
+        ModBusDriver unconfigured = new ModBusDriver();
+        unconfigured.OpenDriver(0, none);
+        unconfigured.Init();
+        Assert.False(unconfigured.Ready);
+        unconfigured.ResetDigitalOutputs();
+        unconfigured.Finish();
+    }
+
+    [Fact]
+    public void OutputsReachDeviceAfterFailedWriteAndAfterModeSwitch()
+    {
+        // The first device resets the connection, so the writes of the changed outputs fail.
+        TcpListener first = new TcpListener(IPAddress.Loopback, 0);
+        first.Start();
+        int port = ((IPEndPoint)first.LocalEndpoint).Port;
+        ModBusDriver driver = new ModBusDriver();
+        driver.OpenDriver(0, TcpSettings(port));
+        driver.Init();
+        using (TcpClient device = first.AcceptTcpClient())
+        {
+            device.Client.LingerState = new LingerOption(true, 0);
+        }
+        first.Stop();
+        driver.DigitalOutputs(new[] { false, true, false });
+        driver.AnalogicOutputs(new[] { 0f, 321f });
+        Assert.ThrowsAny<Exception>(() => driver.WriteAllDigitalOutputs());
+        Assert.ThrowsAny<Exception>(() => driver.WriteAllAnalogicOutputs());
+
+        ModbusTcpSlave slave = new ModbusTcpSlave();
+        slave.Start(port);
+        try
+        {
+            driver.Finish();
+            driver.Init();
+            Assert.True(driver.Ready, driver.MessageStatus);
+            driver.WriteAllDigitalOutputs();
+            driver.WriteAllAnalogicOutputs();
+            Assert.True(slave.Coils[31]);
+            Assert.Equal(321, slave.HoldingRegisters[41]);
+
+            // Serial chosen in the settings while connected: reset and finish still use the
+            // open connection.
+            driver.ConfigChanged += delegate { };
+            driver.Configure();
+            ModBusCnfFrm form = null;
+            foreach (Form f in Application.OpenForms)
+            {
+                form = f as ModBusCnfFrm ?? form;
+            }
+            form.radioButton1.Checked = true;
+            form.button_ok.PerformClick();
+            driver.ResetDigitalOutputs();
+            driver.ResetAnalogicOutputs();
+            Assert.False(slave.Coils[31]);
+            Assert.Equal(0, slave.HoldingRegisters[41]);
+        }
+        finally
+        {
+            driver.Finish();
+            slave.Stop();
+        }
     }
 }

@@ -202,8 +202,8 @@ namespace Lorrerix.ExternalDriver
             //Inicializa o driver 
             try
             {
-                // Only one transport is opened. If neither flag is set, no master is created, yet
-                // Ready still becomes true.
+                // Only one transport is opened. If neither flag is set, no master is created and
+                // Ready stays false.
                 if (useRtu)
                 {
                     //Comunicação serial com o PLC
@@ -257,7 +257,7 @@ namespace Lorrerix.ExternalDriver
                     messageStatus = "Conectado em porta serial.";
 
                     //Timer para leitura dos dados do dispositivo
-                    write_timer.Interval = 2000;
+                    write_timer.Interval = intervalCycleRead;
                     write_timer.Tick += new System.EventHandler(this.write_task);
                     write_timer.Start();
                 }
@@ -274,7 +274,7 @@ namespace Lorrerix.ExternalDriver
                 }
                 
                 
-                totalReady = true;
+                totalReady = useRtu || useTcpIp;
 
             }
             catch (Exception ex)
@@ -292,10 +292,9 @@ namespace Lorrerix.ExternalDriver
         /// </summary>
         public void Finish()
         {
-            // Finish relies on the flags still matching the objects that Init created. If the
-            // flags were changed in the settings window after Init, or Init failed, the fields may
-            // be null.
-            if (useRtu)
+            // Finish closes the masters that Init created, whatever the flags say now; a master
+            // that Init did not create is null.
+            if (rtuModbusMaster != null)
             {
                 //Fecha a porta serial
                 write_timer.Stop();
@@ -305,7 +304,7 @@ namespace Lorrerix.ExternalDriver
                 serialPort1.Close();
                 rtuModbusMaster.Dispose();
             }
-            else if (useTcpIp)
+            if (ipModbusMaster != null)
             {
                 //Fecha a porta Ethernet
                 tcpIpConnection.Close();
@@ -388,12 +387,15 @@ namespace Lorrerix.ExternalDriver
             strUnitId = formConfig.textBox4.Text;
             strPort = formConfig.textBox3.Text;
             // TryParse writes 0 on failure, so a bad entry sets the value to zero instead of
-            // keeping the old one. The same holds for every TryParse below.
+            // keeping the old one. The same holds for every TryParse below but the unit id's,
+            // which falls back to 1.
             int.TryParse(formConfig.textBox13.Text, out intervalCycleRead);
 
             //Atualiza a parametrização de leitura digital
-            unitIdPlc = 1;
-            byte.TryParse(strUnitId, out unitIdPlc);
+            if (!byte.TryParse(strUnitId, out unitIdPlc))
+            {
+                unitIdPlc = 1;
+            }
             ushort.TryParse(formConfig.textBox5.Text, out readFirstDigitalInputs);
             ushort.TryParse(formConfig.textBox6.Text, out ReadNumDigitalInputs);
 
@@ -472,14 +474,14 @@ namespace Lorrerix.ExternalDriver
                     DigitalOutputsCurrent[i] = false;
                 }
 
-                // Any mode other than RTU goes to the IP master, which is null when TCP was never
-                // opened.
-                if (useRtu)
+                // The outputs are reset through the master that Init opened; with none open, only
+                // the arrays are cleared.
+                if (rtuModbusMaster != null)
                 {
                     //Reset das saídas pela porta serial
                     rtuModbusMaster.WriteMultipleCoils(unitIdPlc, writeFirstDigitalOutputs, digitalOutputs);
                 }
-                else
+                else if (ipModbusMaster != null)
                 {
                     //Reset das saídas pela porta Ethernet
                     ipModbusMaster.WriteMultipleCoils(writeFirstDigitalOutputs, digitalOutputs);
@@ -513,11 +515,11 @@ namespace Lorrerix.ExternalDriver
                     outsW[k] = (ushort)(analogicOutputs[k]);
                 }
 
-                if (useRtu)
+                if (rtuModbusMaster != null)
                 {
                     rtuModbusMaster.WriteMultipleRegisters(unitIdPlc, writeFirstAnalogicOutputs, outsW);
                 }
-                else
+                else if (ipModbusMaster != null)
                 {
                     ipModbusMaster.WriteMultipleRegisters(writeFirstAnalogicOutputs, outsW);
                 }
@@ -588,13 +590,15 @@ namespace Lorrerix.ExternalDriver
                         // throws here, and a longer one sends more coils than configured.
                         if (DigitalOutputsCurrent[i] != digitalOutputs[i])
                         {
-                            DigitalOutputsCurrent[i] = digitalOutputs[i];
                             pm = true;
                         }
                     }
                     if (pm)
                     {
                         ipModbusMaster.WriteMultipleCoils(writeFirstDigitalOutputs, digitalOutputs); 
+                        // The last sent copy follows only a write that succeeded, so a failed one is
+                        // sent again on the next scan.
+                        Array.Copy(digitalOutputs, DigitalOutputsCurrent, driverTotalDigitalOutputs);
                     }
                    
                 }
@@ -620,7 +624,6 @@ namespace Lorrerix.ExternalDriver
                         // write, though the cast below may send the same integer again.
                         if (AnalogicOutputsCurrent[i] != analogicOutputs[i])
                         {
-                            AnalogicOutputsCurrent[i] = analogicOutputs[i];
                             pm = true;
                         }
                     }
@@ -634,6 +637,7 @@ namespace Lorrerix.ExternalDriver
                             outs[k] = (ushort)(analogicOutputs[k]);
                         }
                         ipModbusMaster.WriteMultipleRegisters(writeFirstAnalogicOutputs, outs);  
+                        Array.Copy(analogicOutputs, AnalogicOutputsCurrent, driverTotalAnalogicOutputs);
                     }
                   
 
@@ -680,13 +684,13 @@ namespace Lorrerix.ExternalDriver
                 {
                     if (DigitalOutputsCurrent[i] != digitalOutputs[i])
                     {
-                        DigitalOutputsCurrent[i] = digitalOutputs[i];
                         pm = true;
                     }
                 }
                 if (pm)
                 {
                     rtuModbusMaster.WriteMultipleCoils(unitIdPlc, writeFirstDigitalOutputs, digitalOutputs);
+                    Array.Copy(digitalOutputs, DigitalOutputsCurrent, driverTotalDigitalOutputs);
                     System.Threading.Thread.Sleep(100);
                 }
 
@@ -701,7 +705,6 @@ namespace Lorrerix.ExternalDriver
                 {
                     if (AnalogicOutputsCurrent[i] != analogicOutputs[i])
                     {
-                        AnalogicOutputsCurrent[i] = analogicOutputs[i];
                         pm = true;
                     }
                 }
@@ -718,6 +721,7 @@ namespace Lorrerix.ExternalDriver
                     if (useRtu)
                     {
                         rtuModbusMaster.WriteMultipleRegisters(unitIdPlc, writeFirstAnalogicOutputs, outs);
+                        Array.Copy(analogicOutputs, AnalogicOutputsCurrent, driverTotalAnalogicOutputs);
                     }
                 }
             }
@@ -739,7 +743,8 @@ namespace Lorrerix.ExternalDriver
         /// </summary>
         public bool Ready
         {
-            // True only after Init completes without an exception. It is never reset by Finish.
+            // True only after Init opens a transport without an exception. It is never reset by
+            // Finish.
             get { return totalReady; }
 
         }
