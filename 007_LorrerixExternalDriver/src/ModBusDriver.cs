@@ -653,77 +653,85 @@ namespace Lorrerix.ExternalDriver
         /// </summary>
         private void write_task(object sender, EventArgs e)
         {
-            //Realiza a leitura das entradas
-            if (ReadNumDigitalInputs > 0)
+            try
             {
-                // This runs on the UI thread, so each Modbus call and every 100 ms pause below
-                // blocks the interface. An exception here is not caught.
-                digitalInputs = rtuModbusMaster.ReadInputs(unitIdPlc, readFirstDigitalInputs, ReadNumDigitalInputs);
-                // This 100 ms pause separates consecutive RTU requests on the shared serial line.
-                System.Threading.Thread.Sleep(100);
-            }
-
-            if (ReadNumAnalogicInputs > 0)
-            {
-                ushort[] outp = rtuModbusMaster.ReadHoldingRegisters(unitIdPlc, readFirstAnalogicInputs, ReadNumAnalogicInputs);
-
-                for (int i = 0; i < outp.Length; i++)
+                //Realiza a leitura das entradas
+                if (ReadNumDigitalInputs > 0)
                 {
-                    analogicInputs[i] = outp[i];
-                }
-                System.Threading.Thread.Sleep(100);
-            }
-
-            //Escreve as saídas de forma não sincronizada
-            if (WriteNumDigitalOutputs > 0)
-            {
-                // Outputs follow the inputs within the same tick, so one cycle takes at most four
-                // requests plus their pauses.
-                bool pm = false;
-                for (int i = 0; i < driverTotalDigitalOutputs; i++)
-                {
-                    if (DigitalOutputsCurrent[i] != digitalOutputs[i])
-                    {
-                        pm = true;
-                    }
-                }
-                if (pm)
-                {
-                    rtuModbusMaster.WriteMultipleCoils(unitIdPlc, writeFirstDigitalOutputs, digitalOutputs);
-                    Array.Copy(digitalOutputs, DigitalOutputsCurrent, driverTotalDigitalOutputs);
+                    // This runs on the UI thread, so each Modbus call and every 100 ms pause below
+                    // blocks the interface. An exception here ends the tick and goes to
+                    // MessageStatus.
+                    digitalInputs = rtuModbusMaster.ReadInputs(unitIdPlc, readFirstDigitalInputs, ReadNumDigitalInputs);
+                    // This 100 ms pause separates consecutive RTU requests on the shared serial line.
                     System.Threading.Thread.Sleep(100);
                 }
 
+                if (ReadNumAnalogicInputs > 0)
+                {
+                    ushort[] outp = rtuModbusMaster.ReadHoldingRegisters(unitIdPlc, readFirstAnalogicInputs, ReadNumAnalogicInputs);
 
+                    for (int i = 0; i < outp.Length; i++)
+                    {
+                        analogicInputs[i] = outp[i];
+                    }
+                    System.Threading.Thread.Sleep(100);
+                }
+
+                //Escreve as saídas de forma não sincronizada
+                if (WriteNumDigitalOutputs > 0)
+                {
+                    // Outputs follow the inputs within the same tick, so one cycle takes at most four
+                    // requests plus their pauses.
+                    bool pm = false;
+                    for (int i = 0; i < driverTotalDigitalOutputs; i++)
+                    {
+                        if (DigitalOutputsCurrent[i] != digitalOutputs[i])
+                        {
+                            pm = true;
+                        }
+                    }
+                    if (pm)
+                    {
+                        rtuModbusMaster.WriteMultipleCoils(unitIdPlc, writeFirstDigitalOutputs, digitalOutputs);
+                        Array.Copy(digitalOutputs, DigitalOutputsCurrent, driverTotalDigitalOutputs);
+                        System.Threading.Thread.Sleep(100);
+                    }
+
+
+                }
+
+                if (WriteNumAnalogicOutputs > 0)
+                {
+
+                    bool pm = false;
+                    for (int i = 0; i < driverTotalAnalogicOutputs; i++)
+                    {
+                        if (AnalogicOutputsCurrent[i] != analogicOutputs[i])
+                        {
+                            pm = true;
+                        }
+                    }
+                    if (pm)
+                    {
+                        //Escreve as saídas analógicas no driver
+                        ushort[] outs = new ushort[analogicOutputs.Length];
+                        for (int k = 0; k < outs.Length; k++)
+                        {
+                            outs[k] = (ushort)(analogicOutputs[k]);
+                        }
+
+                        // This check is always true here, because the timer only starts in RTU mode.
+                        if (useRtu)
+                        {
+                            rtuModbusMaster.WriteMultipleRegisters(unitIdPlc, writeFirstAnalogicOutputs, outs);
+                            Array.Copy(analogicOutputs, AnalogicOutputsCurrent, driverTotalAnalogicOutputs);
+                        }
+                    }
+                }
             }
-
-            if (WriteNumAnalogicOutputs > 0)
+            catch (Exception ex)
             {
-
-                bool pm = false;
-                for (int i = 0; i < driverTotalAnalogicOutputs; i++)
-                {
-                    if (AnalogicOutputsCurrent[i] != analogicOutputs[i])
-                    {
-                        pm = true;
-                    }
-                }
-                if (pm)
-                {
-                    //Escreve as saídas analógicas no driver
-                    ushort[] outs = new ushort[analogicOutputs.Length];
-                    for (int k = 0; k < outs.Length; k++)
-                    {
-                        outs[k] = (ushort)(analogicOutputs[k]);
-                    }
-
-                    // This check is always true here, because the timer only starts in RTU mode.
-                    if (useRtu)
-                    {
-                        rtuModbusMaster.WriteMultipleRegisters(unitIdPlc, writeFirstAnalogicOutputs, outs);
-                        Array.Copy(analogicOutputs, AnalogicOutputsCurrent, driverTotalAnalogicOutputs);
-                    }
-                }
+                messageStatus = ex.Message;
             }
         }
         
