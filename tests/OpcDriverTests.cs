@@ -42,6 +42,9 @@ public class OpcDriverTests
         try
         {
             host.Load(pd);
+            // Started again after Finish, the driver reads each item once.
+            host.Drivers[0].Finish();
+            host.Drivers[0].Init();
             Assert.True(host.Drivers[0].Ready, host.Drivers[0].MessageStatus);
             // A read completes through its callback, so the values reach the image a scan later.
             Stopwatch watch = Stopwatch.StartNew();

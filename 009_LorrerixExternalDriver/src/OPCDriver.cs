@@ -133,6 +133,9 @@ namespace Lorrerix.ExternalDriver
                 sub = (Subscription)Servidor.CreateSubscription(SubState1);
                 sub2 = (Subscription)Servidor.CreateSubscription(SubState2);
                 
+                // The item lists are filled anew on each Init, so a second Init adds no item twice.
+                _digitalInputs.Clear();
+                _analogInputs.Clear();
                 // DInpList and AInpList must be set by OpenDriver or the form before Init runs; if
                 // either is null, the loop throws and is caught below, so Ready stays false.
                 foreach(string a in DInpList){
