@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Lorrerix.ExternalDriver;
 using Xunit;
 
@@ -46,6 +47,11 @@ public class TcpIpDriverTests
 				Assert.Equal(0x02, frame[0]);
 				Assert.Equal(0x81, frame[1]);
 			}
+			// The device has closed the connection: the driver is no longer ready.
+			for (int wait = 0; wait < 250 && driver.Ready; wait++)
+				Thread.Sleep(20);
+			Assert.False(driver.Ready);
+			Assert.Equal("Inoperante", driver.MessageStatus);
 		}
 		finally
 		{
@@ -68,6 +74,25 @@ public class TcpIpDriverTests
 		driver.WriteAllDigitalOutputs();
 		Assert.Equal(new int[0], On(driver.DigitalInputs()));
 		driver.Finish();
+	}
+
+	[Fact]
+	public void ClientSettingsKeepCountAndPortForNonIntegerText()
+	{
+		TCPIPClient driver = new TCPIPClient();
+		driver.OpenDriver(0, new ArrayList { 16, 16, 0, 0, "127.0.0.1", 8080 });
+		ArrayList settings = null;
+		driver.ConfigChanged += delegate(object sender, EventArgs e) { settings = (ArrayList) sender; };
+		driver.Configure();
+		Form form = null;
+		foreach (Form f in Application.OpenForms)
+			if (f.GetType().Assembly == typeof(TCPIPClient).Assembly)
+				form = f;
+		form.Controls["cb_inputs"].Text = "16.5";
+		form.Controls["cb_output"].Text = "24";
+		form.Controls["tb_port"].Text = "9,090";
+		((Button) form.Controls["bt_cancela"]).PerformClick();
+		Assert.Equal(new ArrayList { 16, 24, 0, 0, "127.0.0.1", 8080 }, settings);
 	}
 
 	static int[] On(bool[] states)

@@ -33,8 +33,8 @@ namespace Lorrerix.ExternalDriver
 
         public void SendMessage(byte[] data)
         {
-            // Sends are silently dropped until Connect has succeeded, and any write failure is
-            // swallowed.
+            // Sends are silently dropped until Connect has succeeded; a write failure leaves the
+            // client not connected.
             if (!conected) return;
 
             try
@@ -43,7 +43,11 @@ namespace Lorrerix.ExternalDriver
                 ns.Write(data, 0, data.Length);
                 ns.Flush();
             }
-            catch { }
+            catch
+            {
+                conected = false;
+                _status = "Inoperante";
+            }
         }
 
         public bool Connect()
@@ -90,7 +94,8 @@ namespace Lorrerix.ExternalDriver
 
         /// <summary>
         /// Each read overwrites byteData in place, so Message always holds the latest chunk; bytes
-        /// past rx keep stale values from earlier reads.
+        /// past rx keep stale values from earlier reads. When the connection ends, the client is no
+        /// longer connected.
         /// </summary>
         private void ReceiveLoopTCP()
         {
@@ -109,6 +114,9 @@ namespace Lorrerix.ExternalDriver
                     break;
                 }
             } while (rx != 0);
+
+            conected = false;
+            _status = "Inoperante";
         }
     }
 }

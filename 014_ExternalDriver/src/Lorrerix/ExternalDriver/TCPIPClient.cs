@@ -96,10 +96,10 @@ namespace Lorrerix.ExternalDriver
 
         private bool IsNumeric(string st)
         {
-            double retNum;
-            // Double.TryParse accepts values such as "16.5" that Int32.Parse then rejects, so
-            // IsNumeric alone does not guarantee the parse succeeds.
-            bool isNum = Double.TryParse(st, System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out retNum);
+            int retNum;
+            // The same test as the Int32.Parse that follows it, so "16.5" or "8,080" keeps the
+            // previous value.
+            bool isNum = Int32.TryParse(st, out retNum);
             return isNum;
         }
         #endregion
