@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -148,5 +149,33 @@ public class TcpIpDriverTests
 			driver.Finish();
 		}
 		Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", port));
+	}
+
+	static T Field<T>(object o, string name)
+	{
+		return (T) o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+	}
+
+	/// <summary>
+	/// The count lists hold empty entries (hidden strings), so counts are typed.
+	/// </summary>
+	[Fact]
+	public void HtmlServerSettingsTakeTypedCountAndKeepPortForNonIntegerText()
+	{
+		TCPIP_HTML_Server driver = new TCPIP_HTML_Server();
+		driver.OpenDriver(0, new ArrayList { 2, 1, 0, 0, 8090, new Point(120, 30),
+			new List<string> { "Start", "Stop" }, new List<string> { "Motor" } });
+		ArrayList settings = null;
+		driver.ConfigChanged += delegate(object sender, EventArgs e) { settings = (ArrayList) sender; };
+		driver.Configure();
+		Form form = null;
+		foreach (Form f in Application.OpenForms)
+			if (f.GetType().Assembly == typeof(TCPIP_HTML_Server).Assembly)
+				form = f;
+		Field<ComboBox>(form, "InputCountComboBox").Text = "4";
+		Field<TextBox>(form, "ValueTextBox").Text = "8091.5";
+		Field<Button>(form, "ConfirmButton").PerformClick();
+		Assert.Equal(new ArrayList { 4, 1, 0, 0, 8090, new Point(120, 30),
+			new List<string> { "Start", "Stop", "2", "3" }, new List<string> { "Motor" } }, settings);
 	}
 }

@@ -227,8 +227,14 @@ namespace Lorrerix.ExternalDriver
         {
             int height = 25;
             int width = 100;
-            int.TryParse(HeightTextBox.Text, out height);
-            int.TryParse(WidthTextBox.Text, out width);
+            if (!int.TryParse(HeightTextBox.Text, out height))
+            {
+                height = 25;
+            }
+            if (!int.TryParse(WidthTextBox.Text, out width))
+            {
+                width = 100;
+            }
             SizeTestButton.Height = height;
             SizeTestButton.Width = width;
         }
@@ -572,8 +578,14 @@ namespace Lorrerix.ExternalDriver
             }
             int height = 25;
             int width = 100;
-            int.TryParse(configForm.HeightTextBox.Text, out height);
-            int.TryParse(configForm.WidthTextBox.Text, out width);
+            if (!int.TryParse(configForm.HeightTextBox.Text, out height))
+            {
+                height = 25;
+            }
+            if (!int.TryParse(configForm.WidthTextBox.Text, out width))
+            {
+                width = 100;
+            }
             buttonSize.X = width;
             buttonSize.Y = height;
             inputNames.Clear();
@@ -581,12 +593,28 @@ namespace Lorrerix.ExternalDriver
             int inputIndex;
             for (inputIndex = 0; inputIndex < inputCount; inputIndex++)
             {
-                inputNames.Add(configForm.InputsGrid.Rows[inputIndex].Cells[1].Value.ToString());
+                // A typed count larger than the rows shown names the rows past them as they are
+                // named by default.
+                if (inputIndex < configForm.InputsGrid.Rows.Count && !configForm.InputsGrid.Rows[inputIndex].IsNewRow)
+                {
+                    inputNames.Add(configForm.InputsGrid.Rows[inputIndex].Cells[1].Value.ToString());
+                }
+                else
+                {
+                    inputNames.Add(StringTable.aa(356531013) + inputIndex.ToString());
+                }
             }
             int outputIndex;
             for (outputIndex = 0; outputIndex < outputCount; outputIndex++)
             {
-                outputNames.Add(configForm.OutputsGrid.Rows[outputIndex].Cells[1].Value.ToString());
+                if (outputIndex < configForm.OutputsGrid.Rows.Count && !configForm.OutputsGrid.Rows[outputIndex].IsNewRow)
+                {
+                    outputNames.Add(configForm.OutputsGrid.Rows[outputIndex].Cells[1].Value.ToString());
+                }
+                else
+                {
+                    outputNames.Add(StringTable.aa(356531018) + outputIndex.ToString());
+                }
             }
             configForm.Close();
             configForm.Dispose();
@@ -605,8 +633,8 @@ namespace Lorrerix.ExternalDriver
         private bool IsNumeric(string text)
         {
             bool result;
-            double value;
-            result = double.TryParse(text, System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out value);
+            int value;
+            result = int.TryParse(text, out value);
             return result;
         }
 
@@ -721,11 +749,11 @@ namespace Lorrerix.ExternalDriver
                     outputCount = 8;
                 }
             }
-            for (int inputIndex = 0; inputIndex < inputCount; inputIndex++)
+            for (int inputIndex = inputNames.Count; inputIndex < inputCount; inputIndex++)
             {
                 inputNames.Add(StringTable.aa(356531013) + inputIndex.ToString());
             }
-            for (int outputIndex = 0; outputIndex < outputCount; outputIndex++)
+            for (int outputIndex = outputNames.Count; outputIndex < outputCount; outputIndex++)
             {
                 outputNames.Add(StringTable.aa(356531018) + outputIndex.ToString());
             }
