@@ -293,7 +293,7 @@ namespace Lorrerix.ExternalDriver
         public void Finish()
         {
             // Finish closes the masters that Init created, whatever the flags say now; a master
-            // that Init did not create is null.
+            // that Init did not create, or that Finish closed, is null.
             if (rtuModbusMaster != null)
             {
                 //Fecha a porta serial
@@ -303,12 +303,14 @@ namespace Lorrerix.ExternalDriver
                 write_timer.Dispose();
                 serialPort1.Close();
                 rtuModbusMaster.Dispose();
+                rtuModbusMaster = null;
             }
             if (ipModbusMaster != null)
             {
                 //Fecha a porta Ethernet
                 tcpIpConnection.Close();
                 ipModbusMaster.Dispose();
+                ipModbusMaster = null;
             }
         }
 
