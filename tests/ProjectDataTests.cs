@@ -1,5 +1,8 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using InterCode;
 using Xunit;
@@ -33,5 +36,27 @@ public class ProjectDataTests
         Assert.True(ctrs[0].startUpPage);
         Assert.Equal("Motor", ctrs[1].variable);
         Assert.Equal("x = 1;", ctrs[1].eventsCode["label1_Click"]);
+    }
+
+    [Fact]
+    public void ProgramFileLoadsOnlyWhatProgramDataHolds()
+    {
+        string file = Path.GetTempFileName();
+        try
+        {
+            ProgramData pd = new ProgramData();
+            pd.DriversData.Add(0, new ArrayList { 8, "127.0.0.1", new List<string> { "in0" } });
+            pd.SaveProgramData(file);
+            Assert.Equal("in0", ((List<string>)new ProgramDataLoader().LoadProgramData(file).DriversData[0][2])[0]);
+
+            // A type that program data does not hold is refused.
+            pd.DriversData[0].Add(new Version(1, 0));
+            pd.SaveProgramData(file);
+            Assert.Throws<SerializationException>(() => new ProgramDataLoader().LoadProgramData(file));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
     }
 }
