@@ -83,7 +83,7 @@ public class HMIRuntimeTests : IDisposable
         main.ConnectToPlc();
         main.OpenStartUpScreen();
         main.Show();
-        // The work mode watcher ticks after 1.5 s; the engine stand-in is IDLE, the mode the
+        // The work mode watcher ticks after 1.5 s; the engine stand-in is in RUN, the mode the
         // runtime refreshes and forces in.
         Pump(() => main.GetRunMode());
         return (MainScreen)main.MdiChildren[0];
@@ -139,6 +139,10 @@ public class HMIRuntimeTests : IDisposable
         server.Comm.ForceIntVar(0, 42);
         server.Comm.ForceBoolVar(1, true, true);
         Pump(() => screen.Controls["lblSpeed"].Text == "42" && ((CheckBox)screen.Controls["chkRun"]).Checked);
+
+        // Only RUN is the run mode: an idle engine (no ladder program running) is not.
+        server.Comm.SetWorkMode(WorkMode.IDLE);
+        Pump(() => !main.GetRunMode());
     }
 
     [Fact]

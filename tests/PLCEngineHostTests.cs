@@ -33,9 +33,9 @@ public class PLCEngineHostTests
                 "tcp://" + saved.projectProperties[5] + ":" + saved.projectProperties[6] + "/PLCSysMonitor");
             cu.ForceIntVar(1, 42);
             Assert.Equal(42, cu.varInt(1));
-            Assert.Equal(WorkMode.IDLE, cu.ReadWorkMode());
-            cu.SetWorkMode(WorkMode.RUN);
             Assert.Equal(WorkMode.RUN, cu.ReadWorkMode());
+            cu.SetWorkMode(WorkMode.IDLE);
+            Assert.Equal(WorkMode.IDLE, cu.ReadWorkMode());
         }
         finally
         {

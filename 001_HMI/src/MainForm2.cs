@@ -275,12 +275,12 @@ public sealed partial class MainForm2 : System.Windows.Forms.Form
             if (curMode == WorkMode.IDLE)
             {
                 msg = "总线已就绪，但用户梯形图没有运行";
-                programRun = true;
+                programRun = false;
             }
             else if (curMode == WorkMode.RUN)
             {
                 msg = "LDRunning...... ......";
-                programRun = false;
+                programRun = true;
             }
             else if (curMode == WorkMode.STOP)
             {

@@ -1,6 +1,7 @@
 // Stand-in: the PLC engine's state (variables, counters, timers, data blocks, IO images, work
 // mode), which the real PLC runtime keeps and which is not in the code. Held in memory; it runs
-// no ladder or grafcet program, so it stays in the work mode set (IDLE at start).
+// no ladder or grafcet program and stays in the work mode set (RUN at start: it scans its
+// drivers, and the HMI runtime refreshes and forces only in RUN).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -23,7 +24,7 @@ namespace PLCEngineHost
 
 		private ProgramData program;
 		private string programName;
-		private WorkMode workMode = WorkMode.IDLE;
+		private WorkMode workMode = WorkMode.RUN;
 		private object[] variables;
 		private long[] counters;
 		private bool[] timers;
