@@ -178,9 +178,9 @@ public sealed partial class MainForm2 : System.Windows.Forms.Form
 
         try
         {
-            // The channel is registered only outside debug mode; FormClosing unregisters under the
-            // same condition.
-            if (!ProjectState.IsDebug)
+            // The channel is registered only outside debug mode, and once: a later call (after a
+            // lost connection) keeps it. FormClosing unregisters it under the same condition.
+            if (!ProjectState.IsDebug && eventConsumer == null)
             {
                 eventConsumer = new TcpChannel();
                 ChannelServices.RegisterChannel(eventConsumer, false);

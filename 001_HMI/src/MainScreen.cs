@@ -1819,17 +1819,16 @@ public sealed class MainScreen : Form
         // interval comes from the screen definition; it is 500 ms until BuildScreen replaces it.
         if (Visible == true && MainForm.GetRunMode() == true)
         {
-            // One exception from any control is swallowed here and skips every control after it
-            // for this tick. A Value outside a bar's Minimum..Maximum range is one such exception.
-            // The next tick starts again from the first control.
-            try
+            // An exception from a control is swallowed here and skips that control only for this
+            // tick. A Value outside a bar's Minimum..Maximum range is one such exception.
+            foreach (Control component in frmHMIControls)
             {
-                foreach (Control component in frmHMIControls)
+                try
                 {
                     // Tag holds a variable name for every control in this list. Button and
                     // ToggleButton keep their whole HMICtr in Tag instead, so they must never be
-                    // added here. If one were, this cast would throw and the catch below would end
-                    // the pass.
+                    // added here. If one were, this cast would throw and the catch below would skip
+                    // it.
                     string varName = (string)component.Tag;
                     if ((component is Label) || (component is TextBox))
                     {
@@ -1906,9 +1905,9 @@ public sealed class MainScreen : Form
                         myAGauge.Value = ReadVariableFloat(varName);
                     }
                 }
+                catch
+                { }
             }
-            catch
-            { }
         }
     }
 
