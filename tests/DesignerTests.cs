@@ -204,6 +204,53 @@ public class DesignerTests
     }
 
     [Fact]
+    public void RangesAndDeletionsReachTheSavedScreen()
+    {
+        string file = Path.GetTempFileName();
+        File.Delete(file);
+        try
+        {
+            using (MainForm shell = new MainForm(file))
+            {
+                EventsEditorWindow designer = Field<EventsEditorWindow>(shell, "designer");
+                // A range set past the position moves it, and the position saved is the bar's.
+                VscrollCtr vertical = (VscrollCtr)Place(designer, typeof(VScrollBar)).Tag;
+                vertical.Value = 50;
+                vertical.Maximun = 20;
+                HscrollCtr horizontal = (HscrollCtr)Place(designer, typeof(HScrollBar)).Tag;
+                horizontal.Value = 10;
+                horizontal.Minimun = 30;
+                ((CommonCtr)Place(designer, typeof(ToggleButton.ToggleButton)).Tag).Text = "Pump";
+                ((CommonCtr)Place(designer, typeof(ToggleButton.ToggleButton)).Tag).Text = "Pump";
+                designer.Save();
+                shell.Close();
+            }
+            // Reopened, two toggle buttons of one caption are told apart: the second is deleted.
+            using (MainForm shell = new MainForm(file))
+            {
+                EventsEditorWindow designer = Field<EventsEditorWindow>(shell, "designer");
+                ISelectionService selection = (ISelectionService)Field<IServiceProvider>(designer, "designServices").GetService(typeof(ISelectionService));
+                selection.SetSelectedComponents(new object[] { Field<List<CommonCtr>>(designer, "controlList")[4].Control });
+                Invoke(designer, "DeleteSelectedControl");
+                designer.Save();
+                shell.Close();
+            }
+            List<HMICtr> saved = Load(file).HMIScreens["HMI"];
+            Assert.Equal(new string[] { "screen", "vScrollBar1", "hScrollBar1", "toggleButton1" }, saved.ConvertAll(h => h.name).ToArray());
+            using (MainScreen screen = new MainScreen())
+            {
+                Assert.True(screen.BuildScreen(saved, null, null));
+                Assert.Equal(30, ((HScrollBar)screen.Controls["hScrollBar1"]).Value);
+                screen.Close();
+            }
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void TimerCodeWrittenInTheDesignerRunsOnTheBuiltScreen()
     {
         string file = Path.GetTempFileName();

@@ -283,7 +283,7 @@ namespace PelvaLin.HMI
             else if(e.Control is ToggleButton.ToggleButton)
             {
              ToggleButtonCtr tg = new ToggleButtonCtr();
-             tg.SetName(e.Control.Text);
+             tg.SetName(e.Control.Name);
              tg.CreateProperties(e.Control);
              e.Control.Tag = tg;
              tg.ChangeEvent +=new ToggleButtonCtr.ChangeDelegator(Tg_ChangeEvent);

@@ -110,7 +110,9 @@ namespace PelvaLin.HMI.Controls
                 if (Control != null)
                 {
                     ((DataGridView)Control).Rows.Clear();
-                    ((DataGridView)Control).Rows.Add(rows);
+                    // Rows.Add(int) needs a count of at least one, so zero leaves the grid empty.
+                    if (rows > 0)
+                        ((DataGridView)Control).Rows.Add(rows);
                 }
             }
         }
@@ -121,7 +123,8 @@ namespace PelvaLin.HMI.Controls
         public override void LoadProperties(System.Windows.Forms.Control ctr)
         {
             // Columns go in before rows, because a DataGridView with no columns refuses new rows.
-            foreach (string name in columns)
+            // columns stays null until the Columns property is set.
+            foreach (string name in columns ?? new string[0])
             {
                 ((DataGridView)ctr).Columns.Add(name, name);
             }

@@ -67,6 +67,8 @@ namespace PelvaLin.HMI.Controls {
             set {
                 maximun = value;
                 ((HScrollBar)Control).Maximum = maximun;
+                // The bar moves its position into the new range; the stored value follows it.
+                this.value = ((HScrollBar)Control).Value;
             }
             get {
                 return maximun;
@@ -76,6 +78,7 @@ namespace PelvaLin.HMI.Controls {
             set {
                 minimun = value;
                 ((HScrollBar)Control).Minimum = minimun;
+                this.value = ((HScrollBar)Control).Value;
             }
             get {
                 return minimun;

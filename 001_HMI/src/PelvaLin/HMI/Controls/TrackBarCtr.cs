@@ -78,6 +78,8 @@ namespace PelvaLin.HMI.Controls
 			set{
 				this.maximun = value;
 				((System.Windows.Forms.TrackBar)Control).Maximum = this.maximun;
+				// The bar moves its position into the new range; the stored value follows it.
+				this.value = ((System.Windows.Forms.TrackBar)Control).Value;
 			}
 		}
 		
@@ -86,6 +88,7 @@ namespace PelvaLin.HMI.Controls
 			set{
 				this.minimun = value;
 				((System.Windows.Forms.TrackBar)Control).Minimum = this.minimun;
+				this.value = ((System.Windows.Forms.TrackBar)Control).Value;
 			}
 		}
 		

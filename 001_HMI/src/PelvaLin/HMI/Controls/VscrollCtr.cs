@@ -78,6 +78,8 @@ namespace PelvaLin.HMI.Controls
             {
                 this.maximun = value;
                 ((VScrollBar)this.Control).Maximum = maximun;
+                // The bar moves its position into the new range; the stored value follows it.
+                this.value = ((VScrollBar)this.Control).Value;
             }
         }
 
@@ -91,6 +93,7 @@ namespace PelvaLin.HMI.Controls
             {
                 this.minimun = value;
                 ((VScrollBar)this.Control).Minimum = minimun;
+                this.value = ((VScrollBar)this.Control).Value;
             }
         }
 
