@@ -360,9 +360,11 @@ public sealed partial class EventsEditorWindow : DockableWindow
             // On failure, the errors are loaded into the editor that asked for the compile.
             if (!sucess)
             {
+                // Script lines count from the start of the screen script; the editor's from its own code.
+                int first = hmiCoords.Substring(0, hmiCoords.IndexOf(((EventEditorWindow)sender).codeEditor.Code)).Split('\n').Length - 1;
                 for (int k = 0; k < ec.Count; k++)
                 {
-                    int num = 0;
+                    int num = int.Parse(ec[k]) - first;
                     ec[k] = num.ToString();
                 }
                 ((EventEditorWindow)sender).codeEditor.LoadCompileErrors(scriptEngine.errorListDesc, ec, scriptEngine.errorColList);
