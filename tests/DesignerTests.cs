@@ -88,6 +88,12 @@ public class DesignerTests
             ctr.SetEvents(CheckBoxCtr.EvenType.CheckedChanged);
             Assert.Equal(new List<string> { "CheckedChanged", "CheckedChanged" }, changes);
             Assert.Equal("Console.Write(button1.Text + checkBox1.Text + progressBar1.Value + barGraph1.Name);", ctr.eventsCode["CheckedChanged"]);
+
+            // A grid given no rows is left empty.
+            DataGridView grid = new DataGridView();
+            hmi.Controls.Add(grid);
+            ((DataCtr)grid.Tag).Rows = 0;
+            Assert.Equal(0, grid.Rows.Count);
         }
     }
 
@@ -247,6 +253,24 @@ public class DesignerTests
         finally
         {
             File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void CompileErrorsNameTheLineOfTheEventCode()
+    {
+        string file = Path.GetTempFileName();
+        File.Delete(file);
+        using (MainForm shell = new MainForm(file))
+        {
+            EventsEditorWindow designer = Field<EventsEditorWindow>(shell, "designer");
+            ((CommonCtr)Place(designer, typeof(Button)).Tag).CodeEvents("Click", "int a = 1;\nint b = ;");
+            typeof(EventsEditorWindow).GetMethod("OpenEventEditor", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(designer, new object[] { "Click" });
+            EventEditorWindow editor = (EventEditorWindow)designer.DockContainer.Contents[designer.DockContainer.Contents.Count - 1];
+            typeof(EventEditorWindow).GetMethod("CompileClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { null, EventArgs.Empty });
+            object engine = Field<object>(designer, "scriptEngine");
+            Assert.Contains("2", (List<string>)engine.GetType().GetField("errorList").GetValue(engine));
+            shell.Close();
         }
     }
 

@@ -123,7 +123,9 @@ public class HMIRuntimeTests : IDisposable
         HMICtr track = Ctr("TrackBar", "trkLevel", "Level");
         track.maximun = 100;
         Dictionary<string, List<HMICtr>> screens = new Dictionary<string, List<HMICtr>>();
-        screens.Add("Main", Screen("Main", true, Ctr("Label", "lblSpeed", "Speed"), button, Ctr("CheckBox", "chkRun", "Run"), track));
+        HMICtr bar = Ctr("ProgressBar", "barLevel", "Level");
+        bar.maximun = 100;
+        screens.Add("Main", Screen("Main", true, bar, Ctr("Label", "lblSpeed", "Speed"), button, Ctr("CheckBox", "chkRun", "Run"), track));
         screens.Add("Second", Screen("Second", false));
         return screens;
     }
@@ -136,6 +138,8 @@ public class HMIRuntimeTests : IDisposable
         Assert.Equal("Main", screen.Text);
         Assert.IsType<TrackBar>(screen.Controls["trkLevel"]);
 
+        // A Level outside the bar's range skips the bar alone; the controls after it refresh.
+        server.Comm.ForceIntVar(2, 150);
         server.Comm.ForceIntVar(0, 42);
         server.Comm.ForceBoolVar(1, true, true);
         Pump(() => screen.Controls["lblSpeed"].Text == "42" && ((CheckBox)screen.Controls["chkRun"]).Checked);
@@ -143,6 +147,10 @@ public class HMIRuntimeTests : IDisposable
         // Only RUN is the run mode: an idle engine (no ladder program running) is not.
         server.Comm.SetWorkMode(WorkMode.IDLE);
         Pump(() => !main.GetRunMode());
+        // Connecting again keeps watching the engine.
+        main.ConnectToPlc();
+        server.Comm.SetWorkMode(WorkMode.RUN);
+        Pump(() => main.GetRunMode());
     }
 
     [Fact]

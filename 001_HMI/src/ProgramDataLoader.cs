@@ -13,10 +13,11 @@ public sealed class ProgramDataLoader
         try
         {
             IFormatter formatter = new BinaryFormatter() { Binder = new ProgramDataBinder() };
-            Stream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-            ProgramData data = (ProgramData)formatter.Deserialize(stream);
-            stream.Close();
-            return data;
+            using (Stream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                ProgramData data = (ProgramData)formatter.Deserialize(stream);
+                return data;
+            }
         }
         catch when (!File.Exists(fileName))
         {
