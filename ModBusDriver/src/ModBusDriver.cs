@@ -581,7 +581,7 @@ namespace Lorrerix.ExternalDriver
             {
                 if (WriteNumDigitalOutputs > 0)
                 {
-                    bool pm = false;
+                    bool changed = false;
                     // Comparing each value with its last sent copy means the coils are written
                     // only when at least one value differs. All coils are then sent in one
                     // request, not just the changed ones.
@@ -592,10 +592,10 @@ namespace Lorrerix.ExternalDriver
                         // throws here, and a longer one sends more coils than configured.
                         if (DigitalOutputsCurrent[i] != digitalOutputs[i])
                         {
-                            pm = true;
+                            changed = true;
                         }
                     }
-                    if (pm)
+                    if (changed)
                     {
                         ipModbusMaster.WriteMultipleCoils(writeFirstDigitalOutputs, digitalOutputs); 
                         // The last sent copy follows only a write that succeeded, so a failed one is
@@ -619,17 +619,17 @@ namespace Lorrerix.ExternalDriver
             {
                 if (WriteNumAnalogicOutputs > 0)
                 {
-                    bool pm = false;
+                    bool changed = false;
                     for (int i = 0; i < driverTotalAnalogicOutputs; i++)
                     {
                         // Exact float comparison: any change, even in the fraction, triggers a
                         // write, though the cast below may send the same integer again.
                         if (AnalogicOutputsCurrent[i] != analogicOutputs[i])
                         {
-                            pm = true;
+                            changed = true;
                         }
                     }
-                    if (pm)
+                    if (changed)
                     {
                         //Escreve as saídas analógicas no driver
                         ushort[] outs = new ushort[analogicOutputs.Length];
@@ -684,15 +684,15 @@ namespace Lorrerix.ExternalDriver
                 {
                     // Outputs follow the inputs within the same tick, so one cycle takes at most four
                     // requests plus their pauses.
-                    bool pm = false;
+                    bool changed = false;
                     for (int i = 0; i < driverTotalDigitalOutputs; i++)
                     {
                         if (DigitalOutputsCurrent[i] != digitalOutputs[i])
                         {
-                            pm = true;
+                            changed = true;
                         }
                     }
-                    if (pm)
+                    if (changed)
                     {
                         rtuModbusMaster.WriteMultipleCoils(unitIdPlc, writeFirstDigitalOutputs, digitalOutputs);
                         Array.Copy(digitalOutputs, DigitalOutputsCurrent, driverTotalDigitalOutputs);
@@ -705,15 +705,15 @@ namespace Lorrerix.ExternalDriver
                 if (WriteNumAnalogicOutputs > 0)
                 {
 
-                    bool pm = false;
+                    bool changed = false;
                     for (int i = 0; i < driverTotalAnalogicOutputs; i++)
                     {
                         if (AnalogicOutputsCurrent[i] != analogicOutputs[i])
                         {
-                            pm = true;
+                            changed = true;
                         }
                     }
-                    if (pm)
+                    if (changed)
                     {
                         //Escreve as saídas analógicas no driver
                         ushort[] outs = new ushort[analogicOutputs.Length];
