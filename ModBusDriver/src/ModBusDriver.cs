@@ -898,8 +898,7 @@ namespace Lorrerix.ExternalDriver
         {
             get
             {
-                string descrip = "Driver Lorrerix para hardware/CLP com protocolo ModBus";
-                return descrip;
+                return "Driver Lorrerix para hardware/CLP com protocolo ModBus";
             }
         }
 
