@@ -454,8 +454,7 @@ namespace Lorrerix.ExternalDriver
         {
             get
             {
-                string texto = "O driver OPCDriver foi desenvolvido para efetuar comunicação com o dispositivo.";
-                return texto;
+                return "O driver OPCDriver foi desenvolvido para efetuar comunicação com o dispositivo.";
             }
         }
 
