@@ -136,7 +136,7 @@ namespace LCD_USB_Lorrerix_16x2
             // the open check in Send or SendReceivePacket.
             CloseUsb();
             myInPipe = myOutPipe = INVALID_HANDLE_VALUE;
-            UInt32 DevCount = (UInt32)_MPUSBGetDeviceCount(vid_pid);
+            UInt32 DevCount = _MPUSBGetDeviceCount(vid_pid);
 
             if (DevCount == 0)
             {
