@@ -157,8 +157,7 @@ namespace Lorrerix.ExternalDriver
         public string Description
         {
             get {
-                string sDescription = Resources2.INTRL_PERIFEXTNIRTEC;
-                return sDescription;
+                return Resources2.INTRL_PERIFEXTNIRTEC;
             }
         }
 
