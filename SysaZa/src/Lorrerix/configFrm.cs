@@ -62,7 +62,7 @@ namespace Lorrerix
             this.button1.UseVisualStyleBackColor = true;
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x175, 0x76);
+            base.ClientSize = new Size(373, 118);
 
             base.Controls.Add(this.button1);
             base.Controls.Add(this.textBox1);
