@@ -9,7 +9,7 @@ namespace Lorrerix.PLCEngine
 	/// </summary>
 	public class Cache
 	{
-		private static Cache bs;
+		private static Cache instance;
 
 		/// <summary>
 		/// Shared by all callers and replaced by each Attach call. Until Attach runs this is null,
@@ -38,11 +38,11 @@ namespace Lorrerix.PLCEngine
 		/// </summary>
 		public static Cache GetInstance()
 		{
-			if (Cache.bs == null)
+			if (Cache.instance == null)
 			{
-				Cache.bs = new Cache();
+				Cache.instance = new Cache();
 			}
-			return Cache.bs;
+			return Cache.instance;
 		}
 		public void Connect()
 		{
