@@ -407,16 +407,16 @@ namespace InterCode
             }
         }
 
-        public void ChangeProperties(int id, string num)
+        public void ChangeProperties(int id, string value)
         {
             try
             {
-                this.projectProperties.Add(id, num);
+                this.projectProperties.Add(id, value);
             }
             catch
             {
                 this.projectProperties.Remove(id);
-                this.projectProperties.Add(id, num);
+                this.projectProperties.Add(id, value);
             }
         }
 
