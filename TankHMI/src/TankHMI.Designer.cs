@@ -114,7 +114,7 @@ namespace TankHMI
             this.DoubleBuffered = true;
             this.Name = "TankHMI";
             this.Size = new System.Drawing.Size(131, 88);
-            this.Load += new System.EventHandler(this.MotorHMI_Load);
+            this.Load += new System.EventHandler(this.TankHMI_Load);
             this.ResumeLayout(false);
 
         }

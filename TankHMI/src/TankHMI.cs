@@ -87,7 +87,7 @@ namespace TankHMI
             set
             {
                 val = value;
-                SetMotorImage();
+                SetTankImage();
             }
         }
 
@@ -129,7 +129,7 @@ namespace TankHMI
                     this.Size = new System.Drawing.Size(103, 214);
                 else if (value == TankType.Tank5)
                     this.Size = new System.Drawing.Size(182, 214);
-                SetMotorImage();
+                SetTankImage();
             }
         }
 
@@ -151,7 +151,7 @@ namespace TankHMI
             set
             {
                 tankCol = value;
-                SetMotorImage();
+                SetTankImage();
             }
         }
 
@@ -237,9 +237,9 @@ namespace TankHMI
         /// The constructor does not pick an image, so the first background is set here from the
         /// current shape and colour.
         /// </summary>
-        private void MotorHMI_Load(object sender, EventArgs e)
+        private void TankHMI_Load(object sender, EventArgs e)
         {
-            SetMotorImage();
+            SetTankImage();
         }
 
         /// <summary>
@@ -247,7 +247,7 @@ namespace TankHMI
         /// matching the key names set in the designer. Adding or reordering colours requires the
         /// image lists to follow.
         /// </summary>
-        private void SetMotorImage()
+        private void SetTankImage()
         {
             // Each image taken from a list is a new copy, so the one it replaces is disposed.
             Image oldImage = this.BackgroundImage;
