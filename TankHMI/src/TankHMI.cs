@@ -30,17 +30,17 @@ namespace TankHMI
         /// </summary>
         public System.Collections.ArrayList GetControlProperties()
         {
-            System.Collections.ArrayList a = new System.Collections.ArrayList();
-            a.Add(Value);
-            a.Add(Location);
-            a.Add(Size);
-            a.Add(Text);
-            a.Add(TextColor);
-            a.Add(TankTyp);
-            a.Add(TextSize);
-            a.Add(TankCol);
+            System.Collections.ArrayList lista = new System.Collections.ArrayList();
+            lista.Add(Value);
+            lista.Add(Location);
+            lista.Add(Size);
+            lista.Add(Text);
+            lista.Add(TextColor);
+            lista.Add(TankTyp);
+            lista.Add(TextSize);
+            lista.Add(TankCol);
 
-            return a;
+            return lista;
         }
         /// <summary>
         /// Empty until assigned, and nothing in this class reads it.
