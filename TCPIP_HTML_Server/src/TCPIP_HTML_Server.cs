@@ -23,7 +23,7 @@ internal static partial class DriverState
     /// <summary>
     /// Stops serving the page.
     /// </summary>
-    public static void n()
+    public static void Stop()
     {
         if (server != null)
         {
@@ -37,7 +37,7 @@ internal static partial class DriverState
     /// Serves on port a page of buttons, one for each input, and lamps, one for each output.
     /// The page holds {i} where the colour of input i goes and {inputs + o} for output o.
     /// </summary>
-    public static void n(int port, int inputs, int outputs, Point buttonSize, List<string> inputNames, List<string> outputNames)
+    public static void Start(int port, int inputs, int outputs, Point buttonSize, List<string> inputNames, List<string> outputNames)
     {
         inputCount = inputs;
         outputCount = outputs;
@@ -138,12 +138,12 @@ internal sealed partial class ResourceStrings
         }
     }
 
-    internal static System.Drawing.Icon s()
+    internal static System.Drawing.Icon CategoryIcon()
     {
         return (System.Drawing.Icon) ResourceManager.GetObject("s", resourceCulture);
     }
 
-    internal static System.Drawing.Icon bp()
+    internal static System.Drawing.Icon DriverIcon()
     {
         return (System.Drawing.Icon) ResourceManager.GetObject("bp", resourceCulture);
     }
@@ -675,7 +675,7 @@ namespace Lorrerix.ExternalDriver
         public void Finish()
         {
             ready = false;
-            DriverState.n();
+            DriverState.Stop();
         }
 
         public string IdValue
@@ -690,7 +690,7 @@ namespace Lorrerix.ExternalDriver
         {
             get
             {
-                return ResourceStrings.s();
+                return ResourceStrings.CategoryIcon();
             }
         }
 
@@ -698,13 +698,13 @@ namespace Lorrerix.ExternalDriver
         {
             get
             {
-                return ResourceStrings.bp();
+                return ResourceStrings.DriverIcon();
             }
         }
 
         public void Init()
         {
-			DriverState.n(port , inputCount , outputCount , buttonSize , inputNames , outputNames );
+            DriverState.Start(port, inputCount, outputCount, buttonSize, inputNames, outputNames);
             ready = true;
         }
 
