@@ -632,10 +632,8 @@ namespace Lorrerix.ExternalDriver
 
         private bool IsNumeric(string text)
         {
-            bool result;
             int value;
-            result = int.TryParse(text, out value);
-            return result;
+            return int.TryParse(text, out value);
         }
 
         public string Description
