@@ -464,7 +464,6 @@ namespace Lorrerix.ExternalDriver
 
     public class TCPIP_HTML_Server : IExternalDriver
     {
-        // Fields
         private bool ready;
         private int driverNumber;
         private ConfigFrm configForm;
@@ -476,12 +475,10 @@ namespace Lorrerix.ExternalDriver
         private int outputCount = 8;
         private int port = 80;
 
-        // Methods
         public TCPIP_HTML_Server()
         {
         }
 
-        // Properties
         public bool AnalogicDevice
         {
             get
@@ -490,7 +487,6 @@ namespace Lorrerix.ExternalDriver
             }
         }
 
-        // Methods
         public float[] AnalogicInputs()
         {
             return null;
@@ -706,7 +702,6 @@ namespace Lorrerix.ExternalDriver
             ready = true;
         }
 
-        // Properties
         public string MessageStatus
         {
             get
