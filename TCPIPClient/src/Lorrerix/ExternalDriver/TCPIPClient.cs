@@ -14,7 +14,7 @@ namespace Lorrerix.ExternalDriver
 
         int numPinsIn = 8;
         int numPinsOut = 8;
-        string hostIP = string.Empty;
+        string statusMessage = string.Empty;
         int port = 8080;
 
         string ip = "127.0.0.1";
@@ -47,7 +47,7 @@ namespace Lorrerix.ExternalDriver
             dlg.inputsComboBox.Text = numPinsIn.ToString();
             dlg.outputsComboBox.Text = numPinsOut.ToString();
 
-            dlg.applyButton.Click += cancelar_Click;
+            dlg.applyButton.Click += applyButton_Click;
             dlg.Show();
         }
 
@@ -55,7 +55,7 @@ namespace Lorrerix.ExternalDriver
         /// Runs when the save button is clicked; non-numeric fields keep their previous values
         /// rather than failing.
         /// </summary>
-        private void cancelar_Click(object sender, EventArgs e)
+        private void applyButton_Click(object sender, EventArgs e)
         {
             if (IsNumeric(dlg.inputsComboBox.Text))
             {
@@ -137,10 +137,10 @@ namespace Lorrerix.ExternalDriver
         {
             get
             {
-                if (client != null) hostIP = client.Status;
-                else hostIP = "Inoperante";
+                if (client != null) statusMessage = client.Status;
+                else statusMessage = "Inoperante";
 
-                return hostIP;
+                return statusMessage;
             }
         }
         #endregion
