@@ -42,7 +42,7 @@ namespace Lorrerix.ExternalDriver
             dlg = new ConfigFrm();
             dlg.Tag = indexDriver;
 
-            dlg.addressTextBox.Text = ip.ToString();
+            dlg.addressTextBox.Text = ip;
             dlg.portTextBox.Text = port.ToString();
             dlg.inputsComboBox.Text = numPinsIn.ToString();
             dlg.outputsComboBox.Text = numPinsOut.ToString();
@@ -99,8 +99,7 @@ namespace Lorrerix.ExternalDriver
             int retNum;
             // The same test as the Int32.Parse that follows it, so "16.5" or "8,080" keeps the
             // previous value.
-            bool isNum = Int32.TryParse(st, out retNum);
-            return isNum;
+            return Int32.TryParse(st, out retNum);
         }
         #endregion
 
