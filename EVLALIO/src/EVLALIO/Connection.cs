@@ -84,7 +84,7 @@ namespace EVLALIO
 			// Cleared before the callback, so a write repeats only when the callback sets Repeat.
 			writeArgs.Repeat = false;
 			writeArgs.Bytes = bytes;
-			if (writeComplete != (null))
+			if (writeComplete != null)
 				writeComplete(writeArgs);
 			OperationArgs resultArgs = writeArgs;
 			// Cleanup
@@ -94,7 +94,7 @@ namespace EVLALIO
 					this.writeCompleteNative) < 0)
 				{
 					writeArgs.Bytes = 0;
-					if (writeComplete != (null))
+					if (writeComplete != null)
 						writeComplete(writeArgs);
 					if (writeArgs != null)
 					writeArgs.Dispose();
@@ -104,7 +104,7 @@ namespace EVLALIO
 			}
 			else
 			{ // Just dispose OperationArgs and skip new WriteAsync operation
-				if (resultArgs != (null))
+				if (resultArgs != null)
 				resultArgs.Dispose();
 				// Clearing writeArgs lets the busy check in WriteAsync accept the next write.
 				writeArgs = null;
@@ -121,14 +121,14 @@ namespace EVLALIO
 			{
 				throw new ObjectDisposedException("Connection");
 			}
-			if (buffer == (null))
+			if (buffer == null)
 			{
 				throw new System.ArgumentNullException("buffer");
 			}
 			OperationArgs currentReadArgs = this.readArgs;
 			// Rejects the buffer a pending read is filling, so a write never sends memory being
 			// read into.
-			if (currentReadArgs != (null) && buffer == currentReadArgs.Buffer)
+			if (currentReadArgs != null && buffer == currentReadArgs.Buffer)
 			{
 				throw new System.ArgumentException("Invalid buffer. This buffer is already used for ReadAsync operation.");
 			}
@@ -137,7 +137,7 @@ namespace EVLALIO
 				throw new System.ArgumentException("Buffer size is less than the requested data size");
 			}
 			// Only one write may be pending per connection.
-			if (this.writeArgs != (null))
+			if (this.writeArgs != null)
 			{
 				throw new AsyncOperationException();
 			}
@@ -151,7 +151,7 @@ namespace EVLALIO
 					this.writeCompleteNative) < 0)
 				{
 					this.writeArgs.Bytes = 0;
-					if (writeComplete != (null))
+					if (writeComplete != null)
 						writeComplete(this.writeArgs);
 					if (this.writeArgs != null)
 					this.writeArgs.Dispose();
@@ -167,12 +167,12 @@ namespace EVLALIO
 			{
 				throw new ObjectDisposedException("Connection");
 			}
-			if (buffer == (null))
+			if (buffer == null)
 			{
 				throw new System.ArgumentNullException("buffer");
 			}
 			// Required because ReadComplete invokes it without a null check.
-			if (readComplete == (null))
+			if (readComplete == null)
 			{
 				throw new System.ArgumentNullException("readComplete");
 			}
@@ -180,7 +180,7 @@ namespace EVLALIO
 			{
 				throw new System.ArgumentException("Buffer size is less then the requested data size");
 			}
-			if (this.readArgs != (null))
+			if (this.readArgs != null)
 			{
 				throw new AsyncOperationException();
 			}

@@ -67,7 +67,7 @@ namespace EVLALIO
 				unsafe
 				{
 					// The native teardown is skipped when no native server pointer is set.
-					if (server != (null))
+					if (server != null)
 					{
 						NativeMethods.StopListen(server);
 						NativeMethods.delete(server);
@@ -79,7 +79,7 @@ namespace EVLALIO
 				unsafe
 				{
 					connectNativeHandle.Free();
-					if (server != (null))
+					if (server != null)
 					{
 						NativeMethods.StopListen(server);
 						NativeMethods.delete(server);
