@@ -253,7 +253,6 @@ namespace EVLALIO
 				readCompleteHandle.Free();
 				closeCompleteHandle.Free();
 			}
-			return ;
 		}
 		public  void Dispose()
 		{

@@ -83,7 +83,6 @@ namespace EVLALIO
 					this.bufferAddr = (sbyte *) 0;
 				}
 			}
-			return ;
 		}
 		public  void Dispose()
 		{

@@ -86,7 +86,6 @@ namespace EVLALIO
 					}
 				}
 			}
-			return ;
 		}
 		public  void Dispose()
 		{
