@@ -44,7 +44,7 @@ namespace EVLALIO
 		unsafe private void ReadComplete (int bytes)
 		{
 			// A completion of zero bytes is taken as a closed connection.
-			Boolean closeSocket = (bytes == 0)?true:false;
+			Boolean closeSocket = bytes == 0;
 			readArgs.Bytes = bytes;
 			// Runs before cleanup so the callback can inspect Buffer, change Bytes or clear Repeat
 			// to stop further reads.
@@ -80,7 +80,7 @@ namespace EVLALIO
 		}
 		unsafe private void WriteComplete (int bytes)
 		{
-			Boolean closeSocket = (bytes == 0)?true:false;
+			Boolean closeSocket = bytes == 0;
 			// Cleared before the callback, so a write repeats only when the callback sets Repeat.
 			writeArgs.Repeat = false;
 			writeArgs.Bytes = bytes;
