@@ -31,8 +31,7 @@ public class MockOperationQueueManager
         MockOperation result = null;
         // A null pointer means the native queue has nothing current, and the method returns null.
         var ptr = new IntPtr(CppInterface.OpQueueManagerGetCurrentOperation(manager));
-        var ptrNull = new IntPtr(0);
-        if (ptr == ptrNull)
+        if (ptr == IntPtr.Zero)
         {
             return result;
         }
