@@ -12,14 +12,14 @@ namespace PelvaLin.HMI.Controls
             CheckedChanged = 1,
             Click = 2
         }
-        public delegate void ChangeDelegator(string p0);
+        public delegate void ChangeDelegator(string ev);
         private ContentAlignment textAlligment;
         private bool check;
         /// <summary>
         /// Listeners are not stored with the element, so none are attached after deserialization.
         /// </summary>
         [NonSerialized]
-        private ChangeDelegator du;
+        private ChangeDelegator change;
         private EventType events;
         public RadioButtonCtr() : base(StringDecryptor.DecodeString(1547293))
         {
@@ -30,12 +30,12 @@ namespace PelvaLin.HMI.Controls
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                du += value;
+                change += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                du -= value;
+                change -= value;
             }
         }
         [Browsable(false)]
@@ -53,9 +53,9 @@ namespace PelvaLin.HMI.Controls
         public void OnChangeEvent(string ev)
         {
             // The check skips the call when nobody has subscribed.
-            if (du != null)
+            if (change != null)
             {
-                du(ev);
+                change(ev);
             }
         }
         public EventType Events
