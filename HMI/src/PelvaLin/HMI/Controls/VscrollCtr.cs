@@ -7,7 +7,7 @@ namespace PelvaLin.HMI.Controls
 {
     public class VscrollCtr : CommonCtr
     {
-        public delegate void ScrollChangeHandler(string p);
+        public delegate void ScrollChangeHandler(string ev);
 
         int maximun;
         int minimun;
