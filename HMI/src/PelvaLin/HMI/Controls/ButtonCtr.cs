@@ -107,8 +107,8 @@ namespace PelvaLin.HMI.Controls
 		#region Methods
 		public override void CreateProperties(Control ctr)
 		{
-			Button rd = (Button)ctr;
-			this.textAlligment = rd.TextAlign;
+			Button button = (Button)ctr;
+			this.textAlligment = button.TextAlign;
 			// The picture path starts empty, so an image already on the button is not recorded.
 			this.image = string.Empty;
 			base.CreateProperties(ctr);
@@ -116,8 +116,8 @@ namespace PelvaLin.HMI.Controls
 
 		public override void LoadProperties(Control ctr)
 		{
-			Button rd = (Button)ctr;
-			rd.TextAlign = this.textAlligment;
+			Button button = (Button)ctr;
+			button.TextAlign = this.textAlligment;
 			base.LoadProperties(ctr);
 
 			try
@@ -125,13 +125,13 @@ namespace PelvaLin.HMI.Controls
 				// A null or empty path leaves the button's current image untouched.
 				if (this.image != null && this.image != string.Empty)
 				{
-					rd.Image = Image.FromFile(image);
+					button.Image = Image.FromFile(image);
 				}
 				
 			}
 			catch
 			{
-				rd.Image = null;
+				button.Image = null;
 			}
 		} 
 		#endregion Methods
