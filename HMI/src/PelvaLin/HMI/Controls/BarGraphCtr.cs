@@ -625,7 +625,7 @@ namespace PelvaLin.HMI.Controls
 
 		/// <summary>
 		/// VariableValue, Text and ForeColor are hidden from the property grid for this control.
-		/// Their behaviour is unchanged.
+		/// Their get and set pass straight to the base.
 		/// </summary>
 		[Browsable(false)]
 		public override string VariableValue
