@@ -59,6 +59,6 @@ public static class ProjectState
             variables[v.Key] = v.Value;
             ha[v.Key] = fields[0] + "," + (type < 0 ? fields[1] : clrTypes[type]);
         }
-        EventCodes.EventCodes2 = variables;
+        EventCodes.Variables = variables;
     }
 }

@@ -53,8 +53,8 @@ public sealed class VariableConverter : StringConverter
     {
         // The array is sized from Count so CopyTo fits exactly; an empty dictionary gives an empty
         // list. Keys come in dictionary order, not sorted.
-        string[] strResult = new string[EventCodes.EventCodes2.Count];
-        EventCodes.EventCodes2.Keys.CopyTo(strResult, 0);
+        string[] strResult = new string[EventCodes.Variables.Count];
+        EventCodes.Variables.Keys.CopyTo(strResult, 0);
         return new System.ComponentModel.TypeConverter.StandardValuesCollection(strResult);
     }
 }
@@ -69,7 +69,7 @@ public static class EventCodes
     /// Keys feed the VariableConverter drop-down. These static fields are shared across all
     /// editors in the process.
     /// </summary>
-    public static Dictionary<string, string> EventCodes2 = new Dictionary<string, string>();
+    public static Dictionary<string, string> Variables = new Dictionary<string, string>();
     public static bool IsBusy = false;
     #endregion
 

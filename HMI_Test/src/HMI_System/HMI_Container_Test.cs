@@ -45,12 +45,12 @@ namespace HMI_System
             ClientSize = new System.Drawing.Size(800, 600);
             EventCodes.CurrentKey = projectFile;
             progData = new ProgramDataLoader().LoadProgramData(projectFile);
-            EventCodes.EventCodes2 = new Dictionary<string, string>();
+            EventCodes.Variables = new Dictionary<string, string>();
             foreach (KeyValuePair<string, string> v in progData.VariablesInfo)
             {
                 string[] fields = v.Value.Split(',');
                 int t = Array.IndexOf(projectNames, fields[1]);
-                EventCodes.EventCodes2[v.Key] = TestAddress(fields[0]) + "," + (t < 0 ? fields[1] : testNames[t]);
+                EventCodes.Variables[v.Key] = TestAddress(fields[0]) + "," + (t < 0 ? fields[1] : testNames[t]);
             }
             Load += new EventHandler(HMI_Container_Test_Load);
             FormClosing += new FormClosingEventHandler(HMI_Container_Test_FormClosing);

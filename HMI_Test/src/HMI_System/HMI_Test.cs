@@ -1291,8 +1291,8 @@ namespace HMI_System
         {
         }
         /// <summary>
-        /// Writes happen only while EventCodes.IsBusy is true and EventCodes2 has the name;
-        /// otherwise nothing is sent. An EventCodes2 entry is comma-separated: field 0 is the
+        /// Writes happen only while EventCodes.IsBusy is true and EventCodes.Variables has the
+        /// name; otherwise nothing is sent. A Variables entry is comma-separated: field 0 is the
         /// address, field 1 the type. A failed parse, such as bool.Parse("1") or int.Parse("abc"),
         /// is caught here and the write is dropped. bool.Parse ignores case, so "TRUE" and "true"
         /// both work.
@@ -1301,11 +1301,11 @@ namespace HMI_System
         {
             try
             {
-                if (EventCodes.EventCodes2.ContainsKey(varName) && EventCodes.IsBusy)
+                if (EventCodes.Variables.ContainsKey(varName) && EventCodes.IsBusy)
                 {
                     if (variablesRef.ContainsKey(varName))
                     {
-                        string[] strs = EventCodes.EventCodes2[varName].Split(',');
+                        string[] strs = EventCodes.Variables[varName].Split(',');
                         // A type with no case writes nothing.
                         switch (strs[1]) //variable type
                         {
@@ -1333,7 +1333,7 @@ namespace HMI_System
                     else
                     {
                         //forçage sortie
-                        string[] strs1 = EventCodes.EventCodes2[varName].Split(',');
+                        string[] strs1 = EventCodes.Variables[varName].Split(',');
                         string[] strs2 = strs1[0].Split('.');
                         if (strs2[0] == "%QX")
                         {
@@ -1357,11 +1357,11 @@ namespace HMI_System
         /// </summary>
         private void WriteVariablewithHMI(string varName, bool varValue)
         {
-            if (EventCodes.EventCodes2.ContainsKey(varName) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(varName) && EventCodes.IsBusy)
             {
                 if (variablesRef.ContainsKey(varName))
                 {
-                    string[] strs = EventCodes.EventCodes2[varName].Split(',');
+                    string[] strs = EventCodes.Variables[varName].Split(',');
                     switch (strs[1]) //variable type
                     {
                         case "BOOL":
@@ -1394,7 +1394,7 @@ namespace HMI_System
                 else
                 {
                     //forçage sortie
-                    string[] strs1 = EventCodes.EventCodes2[varName].Split(',');
+                    string[] strs1 = EventCodes.Variables[varName].Split(',');
                     string[] strs2 = strs1[0].Split('.');
                     if (strs2[0] == "%QX")
                     {
@@ -1416,11 +1416,11 @@ namespace HMI_System
         /// </summary>
         private void WriteVariablewithHMI(string varName, int varValue)
         {
-            if (EventCodes.EventCodes2.ContainsKey(varName) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(varName) && EventCodes.IsBusy)
             {
                 if (variablesRef.ContainsKey(varName))
                 {
-                    string[] strs = EventCodes.EventCodes2[varName].Split(',');
+                    string[] strs = EventCodes.Variables[varName].Split(',');
                     switch (strs[1]) //variable type
                     {
                         case "INT":
@@ -1443,7 +1443,7 @@ namespace HMI_System
                 else
                 {
                     //forçage sortie
-                    string[] strs1 = EventCodes.EventCodes2[varName].Split(',');
+                    string[] strs1 = EventCodes.Variables[varName].Split(',');
                     string[] strs2 = strs1[0].Split('.');
                     if (strs2[0] == "%QX")
                     {
@@ -1551,11 +1551,11 @@ namespace HMI_System
         /// </summary>
         private string GetVariable(string name)
 		{
-            if (EventCodes.EventCodes2.ContainsKey(name) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsBusy)
             {
                 if (variablesRef.ContainsKey(name))
                 {
-                    string[] strs = EventCodes.EventCodes2[name].Split(',');
+                    string[] strs = EventCodes.Variables[name].Split(',');
                     switch (strs[1]) //variable type
                     {
                         case "BOOL":
@@ -1588,7 +1588,7 @@ namespace HMI_System
                 }
                 else
                 {
-                    string[] strs1 = EventCodes.EventCodes2[name].Split(',');
+                    string[] strs1 = EventCodes.Variables[name].Split(',');
                     string[] strs2 = strs1[0].Split('.');
                     int n, m;
                     // The prefix of field 0 chooses the reader. %IX uses varInp, %QX varOut, %IW
@@ -1639,11 +1639,11 @@ namespace HMI_System
         /// </summary>
         private bool GetVariableBool(string name)
 		{
-            if (EventCodes.EventCodes2.ContainsKey(name) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsBusy)
             {
                 if (variablesRef.ContainsKey(name))
                 {
-                    string[] strs = EventCodes.EventCodes2[name].Split(',');
+                    string[] strs = EventCodes.Variables[name].Split(',');
                     switch (strs[1]) //variable type
                     {
                         case "BOOL":
@@ -1672,7 +1672,7 @@ namespace HMI_System
                 }
                 else
                 {
-                    string[] strs1 = EventCodes.EventCodes2[name].Split(',');
+                    string[] strs1 = EventCodes.Variables[name].Split(',');
                     string[] strs2 = strs1[0].Split('.');
                     int n, m;
                     switch (strs2[0])
@@ -1699,11 +1699,11 @@ namespace HMI_System
         /// </summary>
         private int GetVariableInt(string name)
 		{
-            if (EventCodes.EventCodes2.ContainsKey(name) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsBusy)
             {
                 if (variablesRef.ContainsKey(name))
                 {
-                    string[] strs = EventCodes.EventCodes2[name].Split(',');
+                    string[] strs = EventCodes.Variables[name].Split(',');
                     switch (strs[1]) //variable type
                     {
                         case "INT":
@@ -1726,7 +1726,7 @@ namespace HMI_System
                 }
                 else
                 {
-                    string[] strs1 = EventCodes.EventCodes2[name].Split(',');
+                    string[] strs1 = EventCodes.Variables[name].Split(',');
                     string[] strs2 = strs1[0].Split('.');
                     switch (strs2[0]) //system item type
                     {
@@ -1782,11 +1782,11 @@ namespace HMI_System
         /// </summary>
         public double GetVariableDbl(string name)
         {
-            if (EventCodes.EventCodes2.ContainsKey(name) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsBusy)
             {
                 if (variablesRef.ContainsKey(name))
                 {
-                    string[] strs = EventCodes.EventCodes2[name].Split(',');
+                    string[] strs = EventCodes.Variables[name].Split(',');
                     switch (strs[1]) //variable type
                     {
                         case "INT":
@@ -1809,7 +1809,7 @@ namespace HMI_System
                 }
                 else
                 {
-                    string[] strs1 = EventCodes.EventCodes2[name].Split(',');
+                    string[] strs1 = EventCodes.Variables[name].Split(',');
                     string[] strs2 = strs1[0].Split('.');
                     switch (strs2[0]) //system item type
                     {
@@ -1862,11 +1862,11 @@ namespace HMI_System
         /// </summary>
         public float GetVariableFlt(string name)
         {
-            if (EventCodes.EventCodes2.ContainsKey(name) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsBusy)
             {
                 if (variablesRef.ContainsKey(name))
                 {
-                    string[] strs = EventCodes.EventCodes2[name].Split(',');
+                    string[] strs = EventCodes.Variables[name].Split(',');
                     switch (strs[1]) //variable type
                     {
                         case "INT":
@@ -1889,7 +1889,7 @@ namespace HMI_System
                 }
                 else
                 {
-                    string[] strs1 = EventCodes.EventCodes2[name].Split(',');
+                    string[] strs1 = EventCodes.Variables[name].Split(',');
                     string[] strs2 = strs1[0].Split('.');
                     switch (strs2[0]) //system item type
                     {

@@ -205,12 +205,12 @@ namespace HMI_System
         {
             try
             {
-                // The name must be known to both EventCodes2 and variablesRef. The EventCodes2
+                // The name must be known to both EventCodes.Variables and variablesRef. Its Variables
                 // entry is comma-separated, and its second field is the type name as HMI_Test
                 // reads it; a type not listed below returns null.
-                if (EventCodes.EventCodes2.ContainsKey(name) && variablesRef.ContainsKey(name))
+                if (EventCodes.Variables.ContainsKey(name) && variablesRef.ContainsKey(name))
                 {
-                    string refName = EventCodes.EventCodes2[name];
+                    string refName = EventCodes.Variables[name];
                     string[] line = refName.Split(',');
 
                     switch (line[1])
@@ -247,9 +247,9 @@ namespace HMI_System
         /// </summary>
         public void WriteVariable(string name, object value)
         {
-            if (EventCodes.EventCodes2.ContainsKey(name) && variablesRef.ContainsKey(name))
+            if (EventCodes.Variables.ContainsKey(name) && variablesRef.ContainsKey(name))
             {
-                string refName = EventCodes.EventCodes2[name];
+                string refName = EventCodes.Variables[name];
                 string[] line = refName.Split(',');
 
                 switch (line[1])
