@@ -93,7 +93,7 @@ public class HMITestRuntimeTests : IDisposable
         container = new HMI_Container_Test(projectFile);
         container.Show();
         Application.DoEvents();
-        Assert.True(HMITestAsm::EventCodes.IsBusy);
+        Assert.True(HMITestAsm::EventCodes.IsConnected);
         Assert.Single(container.MdiChildren);
         return (HMI_Test)container.MdiChildren[0];
     }
@@ -201,8 +201,8 @@ public class HMITestRuntimeTests : IDisposable
         }
         engine.Stop();
         Cache.Attach(before);
-        HMITestAsm::EventCodes.CurrentKey = null;
-        HMITestAsm::EventCodes.IsBusy = false;
+        HMITestAsm::EventCodes.ProjectFile = null;
+        HMITestAsm::EventCodes.IsConnected = false;
         File.Delete(projectFile);
     }
 }

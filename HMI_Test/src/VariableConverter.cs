@@ -62,7 +62,7 @@ public sealed class VariableConverter : StringConverter
 public static class EventCodes
 {
     #region Params
-    public static string CurrentKey;
+    public static string ProjectFile;
     public static string CurrentValue;
     public static bool IsEnabled = false;
     /// <summary>
@@ -70,7 +70,7 @@ public static class EventCodes
     /// editors in the process.
     /// </summary>
     public static Dictionary<string, string> Variables = new Dictionary<string, string>();
-    public static bool IsBusy = false;
+    public static bool IsConnected = false;
     #endregion
 
 }

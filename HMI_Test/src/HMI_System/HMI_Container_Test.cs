@@ -43,7 +43,7 @@ namespace HMI_System
             Name = "HMI_Container_Test";
             Text = Intercode.HMI;
             ClientSize = new System.Drawing.Size(800, 600);
-            EventCodes.CurrentKey = projectFile;
+            EventCodes.ProjectFile = projectFile;
             progData = new ProgramDataLoader().LoadProgramData(projectFile);
             EventCodes.Variables = new Dictionary<string, string>();
             foreach (KeyValuePair<string, string> v in progData.VariablesInfo)
@@ -84,7 +84,7 @@ namespace HMI_System
         /// </summary>
         public void ConnectToPlc()
         {
-            EventCodes.IsBusy = false;
+            EventCodes.IsConnected = false;
             try
             {
                 channel = new TcpChannel();
@@ -92,7 +92,7 @@ namespace HMI_System
                 commUtils = (CommUtils)Activator.GetObject(typeof(CommUtils),
                     "tcp://" + progData.projectProperties[5] + ":" + progData.projectProperties[6] + "/PLCSysMonitor");
                 commUtils.ReadWorkMode();
-                EventCodes.IsBusy = true;
+                EventCodes.IsConnected = true;
             }
             catch
             {

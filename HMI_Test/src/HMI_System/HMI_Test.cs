@@ -106,10 +106,10 @@ namespace HMI_System
             commUtilsHMI = comm;
             updateCtrs = new List<Control>();
             //Getting user varaibles from ast file.
-            if (EventCodes.CurrentKey != null) 
+            if (EventCodes.ProjectFile != null) 
             {
                 ProgramDataLoader generator = new ProgramDataLoader();
-                ProgramData progData = generator.LoadProgramData(EventCodes.CurrentKey);
+                ProgramData progData = generator.LoadProgramData(EventCodes.ProjectFile);
                 variablesRef = progData.OnLineVars;
                 // Counters are looked up by their address as HMI_Container_Test renames it.
                 varCNT = new Dictionary<string, int>();
@@ -1291,7 +1291,7 @@ namespace HMI_System
         {
         }
         /// <summary>
-        /// Writes happen only while EventCodes.IsBusy is true and EventCodes.Variables has the
+        /// Writes happen only while EventCodes.IsConnected is true and EventCodes.Variables has the
         /// name; otherwise nothing is sent. A Variables entry is comma-separated: field 0 is the
         /// address, field 1 the type. A failed parse, such as bool.Parse("1") or int.Parse("abc"),
         /// is caught here and the write is dropped. bool.Parse ignores case, so "TRUE" and "true"
@@ -1301,7 +1301,7 @@ namespace HMI_System
         {
             try
             {
-                if (EventCodes.Variables.ContainsKey(varName) && EventCodes.IsBusy)
+                if (EventCodes.Variables.ContainsKey(varName) && EventCodes.IsConnected)
                 {
                     if (variablesRef.ContainsKey(varName))
                     {
@@ -1357,7 +1357,7 @@ namespace HMI_System
         /// </summary>
         private void WriteVariablewithHMI(string varName, bool varValue)
         {
-            if (EventCodes.Variables.ContainsKey(varName) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(varName) && EventCodes.IsConnected)
             {
                 if (variablesRef.ContainsKey(varName))
                 {
@@ -1416,7 +1416,7 @@ namespace HMI_System
         /// </summary>
         private void WriteVariablewithHMI(string varName, int varValue)
         {
-            if (EventCodes.Variables.ContainsKey(varName) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(varName) && EventCodes.IsConnected)
             {
                 if (variablesRef.ContainsKey(varName))
                 {
@@ -1469,7 +1469,7 @@ namespace HMI_System
         //---
         private void timer1_Tick(object sender, System.EventArgs e)
         {
-            if (!Visible || !EventCodes.IsBusy)
+            if (!Visible || !EventCodes.IsConnected)
                 return;
             foreach (Control ctr in updateCtrs)
             {
@@ -1546,12 +1546,12 @@ namespace HMI_System
             }
         }
         /// <summary>
-        /// Returns the text "Error" when the controller is not busy, the name is unknown, the type
-        /// has no case, or a %SX item has no counter entry.
+        /// Returns the text "Error" when the PLC engine is not connected, the name is unknown, the
+        /// type has no case, or a %SX item has no counter entry.
         /// </summary>
         private string GetVariable(string name)
 		{
-            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsConnected)
             {
                 if (variablesRef.ContainsKey(name))
                 {
@@ -1639,7 +1639,7 @@ namespace HMI_System
         /// </summary>
         private bool GetVariableBool(string name)
 		{
-            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsConnected)
             {
                 if (variablesRef.ContainsKey(name))
                 {
@@ -1699,7 +1699,7 @@ namespace HMI_System
         /// </summary>
         private int GetVariableInt(string name)
 		{
-            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsConnected)
             {
                 if (variablesRef.ContainsKey(name))
                 {
@@ -1782,7 +1782,7 @@ namespace HMI_System
         /// </summary>
         public double GetVariableDbl(string name)
         {
-            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsConnected)
             {
                 if (variablesRef.ContainsKey(name))
                 {
@@ -1862,7 +1862,7 @@ namespace HMI_System
         /// </summary>
         public float GetVariableFlt(string name)
         {
-            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsBusy)
+            if (EventCodes.Variables.ContainsKey(name) && EventCodes.IsConnected)
             {
                 if (variablesRef.ContainsKey(name))
                 {

@@ -45,13 +45,13 @@ namespace HMI_System
           commUtilsHMI = comm;
           variablesRef = new Dictionary<string, int>();
           hmi_Test = frm;
-          // Without a current key, variablesRef stays empty, so every ReadVariable returns null
+          // Without a project file, variablesRef stays empty, so every ReadVariable returns null
           // and every WriteVariable does nothing.
-          if (EventCodes.CurrentKey != null)
+          if (EventCodes.ProjectFile != null)
           {
 
             ProgramDataLoader sPLC = new ProgramDataLoader();
-            ProgramData prog = sPLC.LoadProgramData(EventCodes.CurrentKey);
+            ProgramData prog = sPLC.LoadProgramData(EventCodes.ProjectFile);
 
             variablesRef = prog.OnLineVars;
           }
