@@ -85,7 +85,7 @@ namespace HMI_System
         //-------------------------------------------------------------
         // delegates and events
         //-------------------------------------------------------------
-        public delegate void ScreenCallDelegate(string p0);
+        public delegate void ScreenCallDelegate(string name);
         /// <summary>
         /// Raised when a screen script asks for another screen. The name comes from scr through
         /// scr_ScreenCallEvent.
@@ -175,7 +175,7 @@ namespace HMI_System
                         but.Tag = c;
                         this.Controls.Add(but);
                         //set after adding
-                        SetCommonProperties2(but, c);
+                        ReapplySizeAndLocation(but, c);
                         break;
                     case Intercode.CheckBox:
                         CheckBox che = new CheckBox();
@@ -188,7 +188,7 @@ namespace HMI_System
                         // finds no variable name yet and scr is still null.
                         che.Checked = c.check;
                         this.Controls.Add(che);
-                        SetCommonProperties2(che, c);
+                        ReapplySizeAndLocation(che, c);
                         if(c.variable != string.Empty)
                         {
                             che.Tag = c.variable;
@@ -203,7 +203,7 @@ namespace HMI_System
                         if (c.items != null)
                             com.Items.AddRange(c.items);
                         this.Controls.Add(com);
-                        SetCommonProperties2(com, c);
+                        ReapplySizeAndLocation(com, c);
                         break;
                     case Intercode.DataGridView:
                         DataGridView dataGrid = new DataGridView();
@@ -219,7 +219,7 @@ namespace HMI_System
                         if (c.rows > 0 && dataGrid.Columns.Count > 0)
                             dataGrid.Rows.Add(c.rows);
                         this.Controls.Add(dataGrid);
-                        SetCommonProperties2(dataGrid, c);
+                        ReapplySizeAndLocation(dataGrid, c);
                         break;
                     case Intercode.HScrollBar:
                         HScrollBar hsc = new HScrollBar();
@@ -233,7 +233,7 @@ namespace HMI_System
                         hsc.Value = c.value;
                         this.Controls.Add(hsc);
                         //set after adding
-                        SetCommonProperties2(hsc, c);
+                        ReapplySizeAndLocation(hsc, c);
                         if (c.variable != string.Empty)
                         {
                             hsc.Tag = c.variable;
@@ -256,7 +256,7 @@ namespace HMI_System
                         lab.TextAlign = c.textAlligment;
                         lab.BorderStyle = c.borderStyle;
                         this.Controls.Add(lab);
-                        SetCommonProperties2(lab, c);
+                        ReapplySizeAndLocation(lab, c);
                         if (c.variable != string.Empty)
                         {
                             lab.Tag = c.variable;
@@ -272,7 +272,7 @@ namespace HMI_System
                         if (c.items != null)
                             lis.Items.AddRange(c.items);
                         this.Controls.Add(lis);
-                        SetCommonProperties2(lis, c);
+                        ReapplySizeAndLocation(lis, c);
                         break;
                     case Intercode.PictureBox:
                         PictureBox pic = new PictureBox();
@@ -300,7 +300,7 @@ namespace HMI_System
                         }
                         this.Controls.Add(pic);
                         //set after adding
-                        SetCommonProperties2(pic, c);
+                        ReapplySizeAndLocation(pic, c);
                         break;
                     case Intercode.ProgressBar:
                         ProgressBar pro = new ProgressBar();
@@ -312,7 +312,7 @@ namespace HMI_System
                         pro.Value = c.value;
                         this.Controls.Add(pro);
                         //set after adding
-                        SetCommonProperties2(pro, c);
+                        ReapplySizeAndLocation(pro, c);
                         if (c.variable != string.Empty)
                         {
                             pro.Tag = c.variable;
@@ -327,7 +327,7 @@ namespace HMI_System
                         rad.TextAlign = c.textAlligment;
                         rad.Checked = c.check;
                         this.Controls.Add(rad);
-                        SetCommonProperties2(rad, c);
+                        ReapplySizeAndLocation(rad, c);
                         if (c.variable != string.Empty)
                         {
                             rad.Tag = c.variable;
@@ -344,7 +344,7 @@ namespace HMI_System
                         rich.BorderStyle = c.borderStyle;
                         rich.Text = c.text;
                         this.Controls.Add(rich);
-                        SetCommonProperties2(rich, c);
+                        ReapplySizeAndLocation(rich, c);
                         break;
                     case Intercode.TextBox:
                         TextBox text = new TextBox();
@@ -361,7 +361,7 @@ namespace HMI_System
                         // script runs either.
                         text.Text = c.text;
                         this.Controls.Add(text);
-                        SetCommonProperties2(text, c);
+                        ReapplySizeAndLocation(text, c);
                         if (c.variable != string.Empty)
                         {
                             text.Tag = c.variable;
@@ -381,7 +381,7 @@ namespace HMI_System
                         track.TickStyle = c.tickstyle;
                         track.TickFrequency = c.tickFreq;
                         this.Controls.Add(track);
-                        SetCommonProperties2(track, c);
+                        ReapplySizeAndLocation(track, c);
                         if (c.variable != string.Empty)
                         {
                             track.Tag = c.variable;
@@ -396,7 +396,7 @@ namespace HMI_System
                         vsc.Minimum = c.minimun;
                         vsc.Value = c.value;
                         this.Controls.Add(vsc);
-                        SetCommonProperties2(vsc, c);
+                        ReapplySizeAndLocation(vsc, c);
                         if (c.variable != string.Empty)
                         {
                             vsc.Tag = c.variable;
@@ -414,7 +414,7 @@ namespace HMI_System
                         chart.ChartAreas.Clear();
                         chart.ChartAreas.Add("Area1");
                         this.Controls.Add(chart);
-                        SetCommonProperties2(chart, c);
+                        ReapplySizeAndLocation(chart, c);
                         if (c.variable != string.Empty)
                         {
                             chart.Series.Add(c.variable);
@@ -429,7 +429,7 @@ namespace HMI_System
                         led.On = c.check;
                         led.Click += new System.EventHandler(this.led_Click);
                         this.Controls.Add(led);
-                        SetCommonProperties2(led, c);
+                        ReapplySizeAndLocation(led, c);
                         if (c.variable != string.Empty)
                         {
                             led.Tag = c.variable;
@@ -445,7 +445,7 @@ namespace HMI_System
                         tog.OnMyClickDown += new System.EventHandler(this.togle_OnMyClickDown);
                         tog.OnMyClickUp += new System.EventHandler(this.togle_OnMyClickUp);
                         this.Controls.Add(tog);
-                        SetCommonProperties2(tog, c);
+                        ReapplySizeAndLocation(tog, c);
                         if (c.variable != string.Empty)
                         {
                             // A toggle's Tag is the HMICtr itself and the toggle is never added to
@@ -528,7 +528,7 @@ namespace HMI_System
                                 break;
                         }
                         this.Controls.Add(bar);
-                        SetCommonProperties2(bar, c);
+                        ReapplySizeAndLocation(bar, c);
                         if (c.variable != string.Empty)
                         {
                             bar.Tag = c.variable;
@@ -549,7 +549,7 @@ namespace HMI_System
                         dd.BackColor_1 = (System.Drawing.Color)c.listaProp[2];
                         dd.BackColor_2 = (System.Drawing.Color)c.listaProp[3];
                         this.Controls.Add(dd);
-                        SetCommonProperties2(dd, c);
+                        ReapplySizeAndLocation(dd, c);
                         if (c.variable != string.Empty)
                         {
                             dd.Tag = c.variable;
@@ -603,7 +603,7 @@ namespace HMI_System
                         gauge.ScaleNumbersStepScaleLines = (int)c.listaProp[38];
                         gauge.Value = (float)c.listaProp[39];
                         this.Controls.Add(gauge);
-                        SetCommonProperties2(gauge, c);
+                        ReapplySizeAndLocation(gauge, c);
                         if (c.variable != string.Empty)
                         {
                             gauge.Tag = c.variable;
@@ -631,7 +631,7 @@ namespace HMI_System
                         shape.UseGradient = (bool)c.listaProp[6];
                         shape.Text = c.text;
                         this.Controls.Add(shape);
-                        SetCommonProperties2(shape, c);
+                        ReapplySizeAndLocation(shape, c);
                         break;
                     case Intercode.ExtControl: //Control faits par le client en language Dotnet C#
                         // The assembly is loaded from the program's folder, where the script
@@ -962,7 +962,7 @@ namespace HMI_System
             ctr.Anchor = com.anchor;
             ctr.Dock = com.dock;
         }
-        private void SetCommonProperties2(Control ctr, HMICtr com)
+        private void ReapplySizeAndLocation(Control ctr, HMICtr com)
         {
             ctr.Size = com.size;
             ctr.Location = com.location;
@@ -1521,8 +1521,8 @@ namespace HMI_System
                         }
                         else
                         {
-                            var arr = chart.Series[name].Points[chart.Series[name].Points.Count - 1];
-                            if (arr == null || arr.YValues[0] != GetVariableDbl(name))
+                            var lastPoint = chart.Series[name].Points[chart.Series[name].Points.Count - 1];
+                            if (lastPoint == null || lastPoint.YValues[0] != GetVariableDbl(name))
                                 scr.ChartPoint(name, chart.Name, true, 0);
                         }
                     }
