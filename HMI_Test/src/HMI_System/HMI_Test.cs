@@ -129,8 +129,7 @@ namespace HMI_System
                         this.Size = c.size;
                         this.BackColor = c.backColor;
                         this.ForeColor = c.foreColor;
-                        Font fn = new System.Drawing.Font(c.fontName, c.fontSize, c.fontStyle);
-                        this.Font = fn;
+                        this.Font = new System.Drawing.Font(c.fontName, c.fontSize, c.fontStyle);
                         // A missing or unreadable image file is ignored and leaves the background
                         // unchanged. All other image loads below follow the same rule.
                         try
@@ -1370,24 +1369,19 @@ namespace HMI_System
                             break;
                         case "INT":
                             // true is sent as 1 and false as 0.
-                            int t = varValue == true ? 1 : 0;
-                            commUtilsHMI.ForceIntVar(variablesRef[varName], t);
+                            commUtilsHMI.ForceIntVar(variablesRef[varName], varValue == true ? 1 : 0);
                             break;
                         case "LONG":
-                            long t1 = varValue == true ? 1 : 0;
-                            commUtilsHMI.ForceLongVar(variablesRef[varName], t1);
+                            commUtilsHMI.ForceLongVar(variablesRef[varName], varValue == true ? 1 : 0);
                             break;
                         case "FLOAT":
-                            float t2 = varValue == true ? 1 : 0;
-                            commUtilsHMI.ForceFloatVar(variablesRef[varName], t2);
+                            commUtilsHMI.ForceFloatVar(variablesRef[varName], varValue == true ? 1 : 0);
                             break;
                         case "DOUBLE":
-                            double t3 = varValue == true ? 1 : 0;
-                            commUtilsHMI.ForceDoubleVar(variablesRef[varName], t3);
+                            commUtilsHMI.ForceDoubleVar(variablesRef[varName], varValue == true ? 1 : 0);
                             break;
                         case "STRING":
-                            string t4 = varValue == true ? "TRUE" : "FALSE";
-                            commUtilsHMI.ForceStringVar(variablesRef[varName], t4);
+                            commUtilsHMI.ForceStringVar(variablesRef[varName], varValue == true ? "TRUE" : "FALSE");
                             break;
                     }
                 }
@@ -1564,26 +1558,22 @@ namespace HMI_System
                             string[] s = strs[0].Split('.');
                             if (s[0] == string.Empty)
                             {
-                                bool b = (bool)commUtilsHMI.varBool(variablesRef[name]);
-                                return b.ToString();
+                                return commUtilsHMI.varBool(variablesRef[name]).ToString();
                             }
                             else
                             {
-                                bool b = (bool)commUtilsHMI.varTMR(variablesRef[name]);
-                                return b.ToString();
+                                return commUtilsHMI.varTMR(variablesRef[name]).ToString();
                             }
                         case "INT":
-                            return ((int)commUtilsHMI.varInt(variablesRef[name])).ToString();
+                            return commUtilsHMI.varInt(variablesRef[name]).ToString();
                         case "LONG":
-                            long l = (long)commUtilsHMI.varLong(variablesRef[name]);
-                            return l.ToString();
+                            return commUtilsHMI.varLong(variablesRef[name]).ToString();
                         case "FLOAT":
-                            float f = (float)commUtilsHMI.varFloat(variablesRef[name]);
-                            return f.ToString();
+                            return commUtilsHMI.varFloat(variablesRef[name]).ToString();
                         case "DOUBLE":
-                            return ((double)commUtilsHMI.varDouble(variablesRef[name])).ToString();
+                            return commUtilsHMI.varDouble(variablesRef[name]).ToString();
                         case "STRING":
-                            return (string)commUtilsHMI.varString(variablesRef[name]);
+                            return commUtilsHMI.varString(variablesRef[name]);
                     }
                 }
                 else
@@ -1600,21 +1590,19 @@ namespace HMI_System
                         case "%IX":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            bool t = (bool)commUtilsHMI.varInp(n, m);
-                            return t.ToString();
+                            return commUtilsHMI.varInp(n, m).ToString();
                         case "%QX":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            return ((bool)commUtilsHMI.varOut(n , m)).ToString();
+                            return commUtilsHMI.varOut(n, m).ToString();
                         case "%IW":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            float f = (float)commUtilsHMI.varAInp(n, m);
-                            return f.ToString();
+                            return commUtilsHMI.varAInp(n, m).ToString();
                         case "%QW":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            return ((float)commUtilsHMI.varAOut(n, m)).ToString();
+                            return commUtilsHMI.varAOut(n, m).ToString();
                         case "%SX":
                             n = int.Parse(strs2[1]);
                             if (varCNT.ContainsKey(strs1[0]))
@@ -1650,24 +1638,20 @@ namespace HMI_System
                             string[] s = strs[0].Split('.');
                             if (s[0] == string.Empty)
                             {
-                                return (bool)commUtilsHMI.varBool(variablesRef[name]);
+                                return commUtilsHMI.varBool(variablesRef[name]);
                             }
                             else
                             {
-                                return (bool)commUtilsHMI.varTMR(variablesRef[name]);
+                                return commUtilsHMI.varTMR(variablesRef[name]);
                             }
                         case "INT":
-                            bool a = ((int)commUtilsHMI.varInt(variablesRef[name]) == 0 ? false : true);
-                            return a;
+                            return commUtilsHMI.varInt(variablesRef[name]) == 0 ? false : true;
                         case "LONG":
-                            bool b = ((long)commUtilsHMI.varLong(variablesRef[name]) == 0L ? false : true);
-                            return b;
+                            return commUtilsHMI.varLong(variablesRef[name]) == 0L ? false : true;
                         case "FLOAT":
-                            bool c = ((float)commUtilsHMI.varFloat(variablesRef[name]) == 0 ? false : true);
-                            return c;
+                            return commUtilsHMI.varFloat(variablesRef[name]) == 0 ? false : true;
                         case "DOUBLE":
-                            bool d = ((double)commUtilsHMI.varDouble(variablesRef[name]) == 0 ? false : true);
-                            return d;
+                            return commUtilsHMI.varDouble(variablesRef[name]) == 0 ? false : true;
                     }
                 }
                 else
@@ -1680,11 +1664,11 @@ namespace HMI_System
                         case "%IX":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            return (bool)commUtilsHMI.varInp(n, m);
+                            return commUtilsHMI.varInp(n, m);
                         case "%QX":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            return (bool)commUtilsHMI.varOut(n, m);
+                            return commUtilsHMI.varOut(n, m);
                     }
                 }
             }
@@ -1707,20 +1691,16 @@ namespace HMI_System
                     switch (strs[1]) //variable type
                     {
                         case "INT":
-                            int b = (int)commUtilsHMI.varInt(variablesRef[name]);
-                            return b;
+                            return commUtilsHMI.varInt(variablesRef[name]);
                         case "LONG":
-                            long c = (long)commUtilsHMI.varLong(variablesRef[name]);
-                            return (int)c;
+                            return (int)commUtilsHMI.varLong(variablesRef[name]);
                         case "FLOAT":
-                            float d = (float)commUtilsHMI.varFloat(variablesRef[name]);
-                            return (int)d;
+                            return (int)commUtilsHMI.varFloat(variablesRef[name]);
                         case "DOUBLE":
-                            double h = (double)commUtilsHMI.varDouble(variablesRef[name]);
-                            return (int)h;
+                            return (int)commUtilsHMI.varDouble(variablesRef[name]);
                         case "STRING":
                             int t = 0;
-                            int.TryParse( (string)commUtilsHMI.varString(variablesRef[name]), out t);
+                            int.TryParse(commUtilsHMI.varString(variablesRef[name]), out t);
                             return t;
                     }
                 }
@@ -1733,7 +1713,7 @@ namespace HMI_System
                         case "%IX":
                             int n = int.Parse(strs2[1]);
                             int m = int.Parse(strs2[2]);
-                            bool i = (bool)commUtilsHMI.varInp(n, m);
+                            bool i = commUtilsHMI.varInp(n, m);
                             if (i == true)
                                 return 1;
                             else
@@ -1741,7 +1721,7 @@ namespace HMI_System
                         case "%QX":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            bool k = (bool)commUtilsHMI.varOut(n, m);
+                            bool k = commUtilsHMI.varOut(n, m);
                             if (k == true)
                                 return 1;
                             else
@@ -1749,11 +1729,11 @@ namespace HMI_System
                         case "%IW":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            return (int)(float)commUtilsHMI.varAInp(n , m);
+                            return (int)commUtilsHMI.varAInp(n, m);
                         case "%QW":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            return (int)(float)commUtilsHMI.varAOut(n , m);
+                            return (int)commUtilsHMI.varAOut(n, m);
                         case "%SX":
                             n = int.Parse(strs2[1]);
                             if (varCNT.ContainsKey(strs1[0]))
@@ -1790,20 +1770,16 @@ namespace HMI_System
                     switch (strs[1]) //variable type
                     {
                         case "INT":
-                            int b = (int)commUtilsHMI.varInt(variablesRef[name]);
-                            return b;
+                            return commUtilsHMI.varInt(variablesRef[name]);
                         case "LONG":
-                            long c = (long)commUtilsHMI.varLong(variablesRef[name]);
-                            return c;
+                            return commUtilsHMI.varLong(variablesRef[name]);
                         case "FLOAT":
-                            float d = (float)commUtilsHMI.varFloat(variablesRef[name]);
-                            return d;
+                            return commUtilsHMI.varFloat(variablesRef[name]);
                         case "DOUBLE":
-                            double h = (double)commUtilsHMI.varDouble(variablesRef[name]);
-                            return h;
+                            return commUtilsHMI.varDouble(variablesRef[name]);
                         case "STRING":
                             double t = 0;
-                            double.TryParse((string)commUtilsHMI.varString(variablesRef[name]), out t);
+                            double.TryParse(commUtilsHMI.varString(variablesRef[name]), out t);
                             return t;
                     }
                 }
@@ -1816,7 +1792,7 @@ namespace HMI_System
                         case "%IX":
                             int n = int.Parse(strs2[1]);
                             int m = int.Parse(strs2[2]);
-                            bool i = (bool)commUtilsHMI.varInp(n, m);
+                            bool i = commUtilsHMI.varInp(n, m);
                             if (i == true)
                                 return 1.0;
                             else
@@ -1824,7 +1800,7 @@ namespace HMI_System
                         case "%QX":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            bool k = (bool)commUtilsHMI.varOut(n, m);
+                            bool k = commUtilsHMI.varOut(n, m);
                             if (k == true)
                                 return 1.0;
                             else
@@ -1832,17 +1808,17 @@ namespace HMI_System
                         case "%IW":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            return (float)commUtilsHMI.varAInp(n, m);
+                            return commUtilsHMI.varAInp(n, m);
                         case "%QW":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            return (float)commUtilsHMI.varAOut(n, m);
+                            return commUtilsHMI.varAOut(n, m);
                         case "%SX":
                             n = int.Parse(strs2[1]);
                             if (varCNT.ContainsKey(strs1[0]))
                             {
                                 int address = varCNT[strs1[0]];
-                                return (double)commUtilsHMI.varCNT(address);
+                                return commUtilsHMI.varCNT(address);
                             }
                             break;
                         case "%MW":
@@ -1870,20 +1846,16 @@ namespace HMI_System
                     switch (strs[1]) //variable type
                     {
                         case "INT":
-                            int b = (int)commUtilsHMI.varInt(variablesRef[name]);
-                            return b;
+                            return commUtilsHMI.varInt(variablesRef[name]);
                         case "LONG":
-                            long c = (long)commUtilsHMI.varLong(variablesRef[name]);
-                            return c;
+                            return commUtilsHMI.varLong(variablesRef[name]);
                         case "FLOAT":
-                            float d = (float)commUtilsHMI.varFloat(variablesRef[name]);
-                            return d;
+                            return commUtilsHMI.varFloat(variablesRef[name]);
                         case "DOUBLE":
-                            double h = (double)commUtilsHMI.varDouble(variablesRef[name]);
-                            return (float)h;
+                            return (float)commUtilsHMI.varDouble(variablesRef[name]);
                         case "STRING":
                             float t = 0;
-                            float.TryParse((string)commUtilsHMI.varString(variablesRef[name]), out t);
+                            float.TryParse(commUtilsHMI.varString(variablesRef[name]), out t);
                             return t;
                     }
                 }
@@ -1896,7 +1868,7 @@ namespace HMI_System
                         case "%IX":
                             int n = int.Parse(strs2[1]);
                             int m = int.Parse(strs2[2]);
-                            bool i = (bool)commUtilsHMI.varInp(n, m);
+                            bool i = commUtilsHMI.varInp(n, m);
                             if (i == true)
                                 return 1.0f;
                             else
@@ -1904,7 +1876,7 @@ namespace HMI_System
                         case "%QX":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            bool k = (bool)commUtilsHMI.varOut(n, m);
+                            bool k = commUtilsHMI.varOut(n, m);
                             if (k == true)
                                 return 1.0f;
                             else
@@ -1912,11 +1884,11 @@ namespace HMI_System
                         case "%IW":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            return (float)commUtilsHMI.varAInp(n, m);
+                            return commUtilsHMI.varAInp(n, m);
                         case "%QW":
                             n = int.Parse(strs2[1]);
                             m = int.Parse(strs2[2]);
-                            return (float)commUtilsHMI.varAOut(n, m);
+                            return commUtilsHMI.varAOut(n, m);
                         case "%SX":
                             n = int.Parse(strs2[1]);
                             if (varCNT.ContainsKey(strs1[0]))
