@@ -225,14 +225,14 @@ namespace HMI_System
             this.location = ((Control)sender).Location;
         }
 
-        public void SetSize(Size siz)
+        public void SetSize(Size size)
         {
-            this.size = siz;
+            this.size = size;
         }        
         
-        public void SetLocation(Point poin)
+        public void SetLocation(Point location)
         {
-            this.location = poin;
+            this.location = location;
         }        
 
         /// <summary>
