@@ -11,9 +11,9 @@ public class WireRouterTests
     private static WireEndpoint Block(PictureBox canvas, int x, int y)
     {
         WireEndpoint block = new WireEndpoint();
-        block.bab = new Button();
-        block.bab.SetBounds(x, y, 40, 30);
-        canvas.Controls.Add(block.bab);
+        block.BlockControl = new Button();
+        block.BlockControl.SetBounds(x, y, 40, 30);
+        canvas.Controls.Add(block.BlockControl);
         return block;
     }
 
@@ -47,7 +47,7 @@ public class WireRouterTests
             Assert.Equal(new Point(120, 130), down[0].Location);
             Assert.Equal(500, down[2].Bottom);
 
-            b.bab.Top = 20;
+            b.BlockControl.Top = 20;
             wire.RedrawSegments();
             Assert.Equal(5, Visible(canvas).Count);
             Assert.True(arrow.Visible);
@@ -65,8 +65,8 @@ public class WireRouterTests
             WireEndpoint a = Block(canvas, 100, 100);
             WireEndpoint b = Block(canvas, 300, 500);
             WireEndpoint c = Block(canvas, 500, 500);
-            a.bak.Add(b); b.bal.Add(a);
-            a.bak.Add(c); c.bal.Add(a);
+            a.Targets.Add(b); b.Sources.Add(a);
+            a.Targets.Add(c); c.Sources.Add(a);
             ComponentHost host = new ComponentHost();
             WireRouter ab = new WireRouter(host, canvas, a, b);
             WireRouter ac = new WireRouter(host, canvas, a, c);
@@ -80,8 +80,8 @@ public class WireRouterTests
 
             int before = canvas.Controls.Count;
             ac.Detach();
-            Assert.Equal(new List<WireEndpoint> { b }, a.bak);
-            Assert.Empty(c.bal);
+            Assert.Equal(new List<WireEndpoint> { b }, a.Targets);
+            Assert.Empty(c.Sources);
             Assert.Equal(before - 6, canvas.Controls.Count);
         }
     }

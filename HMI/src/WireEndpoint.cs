@@ -9,11 +9,11 @@ public sealed class WireEndpoint
 	/// <summary>
 	/// The block's control on the canvas.
 	/// </summary>
-	public Control bab;
+	public Control BlockControl;
 
 	/// <summary>
 	/// The endpoints this block's wires lead to, and those whose wires lead here.
 	/// </summary>
-	public List<WireEndpoint> bak = new List<WireEndpoint>();
-	public List<WireEndpoint> bal = new List<WireEndpoint>();
+	public List<WireEndpoint> Targets = new List<WireEndpoint>();
+	public List<WireEndpoint> Sources = new List<WireEndpoint>();
 }

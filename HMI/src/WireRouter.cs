@@ -70,11 +70,11 @@ public sealed class WireRouter
 
 	public void RedrawSegments()
 	{
-		Point sourcePos = this.source.bab.Location;
-		Point targetPos = this.target.bab.Location;
-		int left = sourcePos.X + this.source.bab.Width / 2;
-		int left2 = sourcePos.Y + this.source.bab.Height;
-		int left3 = targetPos.X + this.target.bab.Width / 2;
+		Point sourcePos = this.source.BlockControl.Location;
+		Point targetPos = this.target.BlockControl.Location;
+		int left = sourcePos.X + this.source.BlockControl.Width / 2;
+		int left2 = sourcePos.Y + this.source.BlockControl.Height;
+		int left3 = targetPos.X + this.target.BlockControl.Width / 2;
 		int top = targetPos.Y;
 		// Line thickness comes from integer division, floored at 1. For example, a canvas 900 high
 		// gives 0, which becomes 1.
@@ -115,7 +115,7 @@ public sealed class WireRouter
 		{
 			// Target above source: the route loops sideways by 1.5 times the wider endpoint.
 			// Widths 40 and 60 give a 90 px detour.
-			float num = (float)((this.source.bab.Width <= this.target.bab.Width) ? this.target.bab.Width : this.source.bab.Width);
+			float num = (float)((this.source.BlockControl.Width <= this.target.BlockControl.Width) ? this.target.BlockControl.Width : this.source.BlockControl.Width);
 			num *= 1.5f;
 			if (left <= left3)
 			{
@@ -124,10 +124,10 @@ public sealed class WireRouter
 				num2 = Math.Max(num2, 1);
 				this.segments[0].Left = left;
 				this.segments[0].Top = left2;
-				this.segments[0].Height = this.source.bab.Height / 2;
+				this.segments[0].Height = this.source.BlockControl.Height / 2;
 				this.segments[0].Width = val;
 				this.segments[1].Left = left3;
-				this.segments[1].Top = top - this.target.bab.Height / 2;
+				this.segments[1].Top = top - this.target.BlockControl.Height / 2;
 				this.segments[1].Height = top - this.segments[1].Top;
 				this.segments[1].Width = val;
 				this.segments[2].Left = num2;
@@ -155,10 +155,10 @@ public sealed class WireRouter
 				}
 				this.segments[0].Left = left;
 				this.segments[0].Top = left2;
-				this.segments[0].Height = this.source.bab.Height / 2;
+				this.segments[0].Height = this.source.BlockControl.Height / 2;
 				this.segments[0].Width = val;
 				this.segments[1].Left = left3;
-				this.segments[1].Top = top - this.target.bab.Height / 2;
+				this.segments[1].Top = top - this.target.BlockControl.Height / 2;
 				this.segments[1].Height = top - this.segments[1].Top;
 				this.segments[1].Width = val;
 				this.segments[2].Left = left;
@@ -227,8 +227,8 @@ public sealed class WireRouter
 	/// </summary>
 	public void Detach()
 	{
-		this.source.bak.Remove(this.target);
-		this.target.bal.Remove(this.source);
+		this.source.Targets.Remove(this.target);
+		this.target.Sources.Remove(this.source);
 		this.active = false;
 		this.canvas.Controls.Remove(this.arrow);
 		this.arrow.Dispose();
