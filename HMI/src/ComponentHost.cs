@@ -11,7 +11,7 @@ public sealed class ComponentHost
 	/// Clears the selection: every active wire turns inactive. WireRouter.SetActive calls it before
 	/// it marks its own wire active.
 	/// </summary>
-	public void aqp()
+	public void ClearSelection()
 	{
 		foreach (WireRouter wire in this.Wires)
 		{

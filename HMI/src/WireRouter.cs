@@ -191,7 +191,7 @@ public sealed class WireRouter
 	}
 
 	/// <summary>
-	/// Active wires turn gold after host.aqp() is called. Inactive wires are red when faulted and
+	/// Active wires turn gold after host.ClearSelection() is called. Inactive wires are red when faulted and
 	/// blue otherwise.
 	/// </summary>
 	public void SetActive(bool value)
@@ -199,7 +199,7 @@ public sealed class WireRouter
 		this.active = value;
 		if (this.active)
 		{
-			this.host.aqp();
+			this.host.ClearSelection();
 			this.active = true;
 			for (int i = 0; i < 5; i++)
 			{
