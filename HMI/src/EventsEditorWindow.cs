@@ -567,7 +567,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
     }
 
     /// <summary>
-    /// Enables the events button on every selection change. ProjectState.hl is replaced only when
+    /// Enables the events button on every selection change. ProjectState.SelectedComponents is replaced only when
     /// something is selected, so clearing the selection leaves the previous array in place.
     /// </summary>
     void UpdateSelectionState(object sender, EventArgs e)
@@ -576,8 +576,8 @@ public sealed partial class EventsEditorWindow : DockableWindow
         ISelectionService selectionService = (ISelectionService)designServices.GetService(typeof(ISelectionService));
         if (selectionService.SelectionCount > 0)
         {
-            ProjectState.hl = new object[selectionService.SelectionCount];
-            selectionService.GetSelectedComponents().CopyTo(ProjectState.hl, 0);
+            ProjectState.SelectedComponents = new object[selectionService.SelectionCount];
+            selectionService.GetSelectedComponents().CopyTo(ProjectState.SelectedComponents, 0);
         }
     }
 

@@ -29,14 +29,14 @@ public static class ProjectState
     /// <summary>
     /// Set while the block editor is busy; wires then ignore clicks.
     /// </summary>
-    public static bool hb;
+    public static bool IsBlockEditorBusy;
 
     public static string Database;
 
     /// <summary>
     /// The components selected on the design surface.
     /// </summary>
-    public static object[] hl;
+    public static object[] SelectedComponents;
 
     private static readonly string[] plcTypes = { "BOOL", "INT", "LINT", "REAL", "LREAL", "STRING" };
     private static readonly string[] clrTypes = { "System.Boolean", "System.Int16", "System.Int32", "System.Single", "System.Double", "System.String" };

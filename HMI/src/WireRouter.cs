@@ -60,8 +60,8 @@ public sealed class WireRouter
 
 	private void Segment_Click(object sender, EventArgs e)
 	{
-		// Clicks are ignored while ProjectState.hb is set.
-		if (ProjectState.hb)
+		// Clicks are ignored while ProjectState.IsBlockEditorBusy is set.
+		if (ProjectState.IsBlockEditorBusy)
 		{
 			return;
 		}
