@@ -476,11 +476,11 @@ public sealed partial class EventsEditorWindow : DockableWindow
     }
 
     /// <summary>
-    /// Runs only when ProjectState.gh is set; otherwise it shows a message.
+    /// Runs only when ProjectState.ProjectFilePath is set; otherwise it shows a message.
     /// </summary>
     void ShowTagSelector(object sender, EventArgs e)
     {
-        if (ProjectState.gh != null)
+        if (ProjectState.ProjectFilePath != null)
         {
             List<string> filesList = new List<string>();
             // The distinct ProductNames of the panel's controls become the screens the preview

@@ -122,13 +122,13 @@ public sealed class MainScreen : Form
         frmHMIControls = new List<Control>();
         MainForm = MainFormIn;
 
-        // The three maps are reloaded only when ProjectState.gh is set. Otherwise they keep what
+        // The three maps are reloaded only when ProjectState.ProjectFilePath is set. Otherwise they keep what
         // they held before, which is null on a fresh form. SetVar and the readers dereference
-        // myOnLineVars as soon as ProjectState.ha holds the requested name.
-        if (ProjectState.gh != null)
+        // myOnLineVars as soon as ProjectState.clrVariables holds the requested name.
+        if (ProjectState.ProjectFilePath != null)
         {
             ProgramDataLoader from = new ProgramDataLoader();
-            ProgramData program = from.LoadProgramData(ProjectState.gh);
+            ProgramData program = from.LoadProgramData(ProjectState.ProjectFilePath);
 
             myOnLineVars = program.OnLineVars;
             myVarCNT = program.varCNT;
@@ -1565,7 +1565,7 @@ public sealed class MainScreen : Form
     }
 
     /// <summary>
-    /// Does nothing outside run mode or for names absent from ProjectState.ha. Each ha value has
+    /// Does nothing outside run mode or for names absent from ProjectState.clrVariables. Each value has
     /// the form "&lt;address&gt;,&lt;CLR type name&gt;". On-line variables are forced according to
     /// that type; other variables are forced only when their address starts with "out". Types not
     /// listed are ignored.
@@ -1577,7 +1577,7 @@ public sealed class MainScreen : Form
             return;
         }
 
-        if (ProjectState.ha.ContainsKey(varName))
+        if (ProjectState.clrVariables.ContainsKey(varName))
         {
             if (myOnLineVars.ContainsKey(varName))
             {
@@ -1585,7 +1585,7 @@ public sealed class MainScreen : Form
                 // event handler. bool.Parse accepts only "True" or "False", in any case. The
                 // numeric parses follow the current culture. "1" for a Boolean throws, and so does
                 // "1.5" under a comma-decimal culture.
-                string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                 switch (valueStr[1])
                 {
                     case "System.Boolean":
@@ -1632,7 +1632,7 @@ public sealed class MainScreen : Form
             {
                 // An address such as "out.2.5" gives module 2 and point 5, and "out2_5" is looked
                 // up in the on-line map for the rung. Without an entry the rung passed is -1.
-                string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                 string[] valueStr2 = valueStr[0].Split('.');
                 if (valueStr2[0] == "out")
                 {
@@ -1657,11 +1657,11 @@ public sealed class MainScreen : Form
             return;
         }
 
-        if (ProjectState.ha.ContainsKey(varName))
+        if (ProjectState.clrVariables.ContainsKey(varName))
         {
             if (myOnLineVars.ContainsKey(varName))
             {
-                string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                 switch (valueStr[1])
                 {
                     case "System.Boolean":
@@ -1714,7 +1714,7 @@ public sealed class MainScreen : Form
             }
             else
             {
-                string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                 string[] valueStr2 = valueStr[0].Split('.');
                 if (valueStr2[0] == "out")
                 {
@@ -1742,11 +1742,11 @@ public sealed class MainScreen : Form
         {
             return;
         }
-        if (ProjectState.ha.ContainsKey(varName))
+        if (ProjectState.clrVariables.ContainsKey(varName))
         {
             if (myOnLineVars.ContainsKey(varName))
             {
-                string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                 switch (valueStr[1])
                 {
                     case "System.Int16":
@@ -1784,7 +1784,7 @@ public sealed class MainScreen : Form
             }
             else
             {
-                string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                 string[] valueStr2 = valueStr[0].Split('.');
                 if (valueStr2[0] == "out")
                 {
@@ -1919,13 +1919,13 @@ public sealed class MainScreen : Form
     /// </summary>
     private string GetVar(string varName)
     {
-        if (ProjectState.ha.ContainsKey(varName))
+        if (ProjectState.clrVariables.ContainsKey(varName))
         {
             if (MainForm.GetRunMode() == true)
             {
                 if (myOnLineVars.ContainsKey(varName))
                 {
-                    string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                     switch (valueStr[1])
                     {
                         case "System.Boolean":
@@ -1978,7 +1978,7 @@ public sealed class MainScreen : Form
                 {
                     // Not on-line: the part of the address before the first dot selects the read,
                     // as in "inp.<mod>.<point>". If a segment is absent, int.Parse throws.
-                    string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                     string[] valueStr2 = valueStr[0].Split('.');
                     switch (valueStr2[0])
                     {
@@ -2048,13 +2048,13 @@ public sealed class MainScreen : Form
     /// </summary>
     private bool GetVarBool(string varName)
     {
-        if (ProjectState.ha.ContainsKey(varName))
+        if (ProjectState.clrVariables.ContainsKey(varName))
         {
             if (MainForm.GetRunMode() == true)
             {
                 if (myOnLineVars.ContainsKey(varName))
                 {
-                    string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                     switch (valueStr[1])
                     {
                         case "System.Boolean":
@@ -2101,7 +2101,7 @@ public sealed class MainScreen : Form
                 }
                 else
                 {
-                    string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                     string[] valueStr2 = valueStr[0].Split('.');
                     switch (valueStr2[0])
                     {
@@ -2130,13 +2130,13 @@ public sealed class MainScreen : Form
     /// </summary>
     private int GetVarInt(string varName)
     {
-        if (ProjectState.ha.ContainsKey(varName))
+        if (ProjectState.clrVariables.ContainsKey(varName))
         {
             if (MainForm.GetRunMode() == true)
             {
                 if (myOnLineVars.ContainsKey(varName))
                 {
-                    string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                     switch (valueStr[1])
                     {
                         case "System.Int16":
@@ -2175,7 +2175,7 @@ public sealed class MainScreen : Form
                 }
                 else
                 {
-                    string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                     string[] valueStr2 = valueStr[0].Split('.');
                     switch (valueStr2[0])
                     {
@@ -2256,13 +2256,13 @@ public sealed class MainScreen : Form
     /// </summary>
     public double ReadVariableDouble(string varName)
     {
-        if (ProjectState.ha.ContainsKey(varName))
+        if (ProjectState.clrVariables.ContainsKey(varName))
         {
             if (MainForm.GetRunMode() == true)
             {
                 if (myOnLineVars.ContainsKey(varName))
                 {
-                    string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                     switch (valueStr[1])
                     {
                         case "System.Int16":
@@ -2298,7 +2298,7 @@ public sealed class MainScreen : Form
                 }
                 else
                 {
-                    string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                     string[] valueStr2 = valueStr[0].Split('.');
                     switch (valueStr2[0])
                     {
@@ -2378,13 +2378,13 @@ public sealed class MainScreen : Form
     /// </summary>
     public float ReadVariableFloat(string varName)
     {
-        if (ProjectState.ha.ContainsKey(varName))
+        if (ProjectState.clrVariables.ContainsKey(varName))
         {
             if (MainForm.GetRunMode() == true)
             {
                 if (myOnLineVars.ContainsKey(varName))
                 {
-                    string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                     switch (valueStr[1])
                     {
                         case "System.Int16":
@@ -2422,7 +2422,7 @@ public sealed class MainScreen : Form
                 }
                 else
                 {
-                    string[] valueStr = ((string)(ProjectState.ha[varName])).Split(',');
+                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
                     string[] valueStr2 = valueStr[0].Split('.');
                     switch (valueStr2[0])
                     {

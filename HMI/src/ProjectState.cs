@@ -11,14 +11,14 @@ public static class ProjectState
     /// The project file, under the three names its readers use.
     /// </summary>
     public static string TempFilePath;
-    public static string gh;
+    public static string ProjectFilePath;
     public static string projFile;
 
     /// <summary>
-    /// Variables by name as "address,type": ha in the CLR type names that MainScreen parses,
+    /// Variables by name as "address,type": clrVariables in the CLR type names that MainScreen parses,
     /// variables in the PLC type names that ScriptEng parses.
     /// </summary>
-    public static Dictionary<string, string> ha = new Dictionary<string, string>();
+    public static Dictionary<string, string> clrVariables = new Dictionary<string, string>();
     public static Dictionary<string, string> variables = new Dictionary<string, string>();
 
     /// <summary>
@@ -48,16 +48,16 @@ public static class ProjectState
     /// </summary>
     public static void Load(string projectFile)
     {
-        TempFilePath = gh = projFile = projectFile;
+        TempFilePath = ProjectFilePath = projFile = projectFile;
         ProgramData data = new ProgramDataLoader().LoadProgramData(projectFile);
-        ha = new Dictionary<string, string>();
+        clrVariables = new Dictionary<string, string>();
         variables = new Dictionary<string, string>();
         foreach (KeyValuePair<string, string> v in data.VariablesInfo)
         {
             string[] fields = v.Value.Split(',');
             int type = Array.IndexOf(plcTypes, fields[1]);
             variables[v.Key] = v.Value;
-            ha[v.Key] = fields[0] + "," + (type < 0 ? fields[1] : clrTypes[type]);
+            clrVariables[v.Key] = fields[0] + "," + (type < 0 ? fields[1] : clrTypes[type]);
         }
         EventCodes.Variables = variables;
     }
