@@ -134,7 +134,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
         this.propertiesMenu = new ToolStripMenuItem("E&vents");
         this.toolStrip = new ToolStrip();
         this.eventsToolButton = new ToolStripButton("Event editors", null, new EventHandler(OpenEventEditors));
-        this.previewToolButton = new ToolStripButton("Preview", null, new EventHandler(ShowTagSelector));
+        this.previewToolButton = new ToolStripButton("Preview", null, new EventHandler(ShowScreenPreview));
         this.splitContainer = new SplitContainer();
         this.editorTabs = new TabControl();
         this.toolbox = new ToolboxList();

@@ -54,7 +54,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
             {
                 toolboxMode = 2;
                 toolbox.Items.Clear();
-                this.EventsActions((IToolboxService)toolbox);
+                this.LoadPlugInControls((IToolboxService)toolbox);
                 toolbox.Enabled = true;
             }
         }

@@ -478,7 +478,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
     /// <summary>
     /// Runs only when ProjectState.ProjectFilePath is set; otherwise it shows a message.
     /// </summary>
-    void ShowTagSelector(object sender, EventArgs e)
+    void ShowScreenPreview(object sender, EventArgs e)
     {
         if (ProjectState.ProjectFilePath != null)
         {
@@ -665,7 +665,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
     /// <summary>
     /// Plug-in controls: every IHMIControl in the DLLs beside the program.
     /// </summary>
-    void EventsActions(IToolboxService toolboxService)
+    void LoadPlugInControls(IToolboxService toolboxService)
     {
         foreach (string dll in System.IO.Directory.GetFiles(System.Windows.Forms.Application.StartupPath, "*.dll"))
         {
