@@ -42,19 +42,19 @@ public sealed partial class EventsEditorWindow : DockableWindow
             {
                 toolboxMode = 0;
                 toolbox.Items.Clear();
-                this.ToolboxsvrcLoadToolboxItems((IToolboxService) toolbox);
+                this.ToolboxsvrcLoadToolboxItems(toolbox);
             }
             else if (tabText == ResourceStrings.GetString(-444289957))
             {
                 toolboxMode = 1;
                 toolbox.Items.Clear();
-                this.Toolboxsvrc_Load_Miscellaneous((IToolboxService) toolbox);
+                this.Toolboxsvrc_Load_Miscellaneous(toolbox);
             }
             else if (tabText == ResourceStrings.GetString(-444289919))
             {
                 toolboxMode = 2;
                 toolbox.Items.Clear();
-                this.LoadPlugInControls((IToolboxService)toolbox);
+                this.LoadPlugInControls(toolbox);
                 toolbox.Enabled = true;
             }
         }

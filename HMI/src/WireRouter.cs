@@ -50,8 +50,8 @@ public sealed class WireRouter
 		this.arrow = new PictureBox();
 		// The arrow scales with the canvas. For example, a 1500 x 2000 canvas gives an arrow 8 px
 		// wide and 2 px high.
-		this.arrow.Width = (int)((float)this.canvas.Width / 187.5f);
-		this.arrow.Height = (int)((float)this.canvas.Height / 666.7f);
+		this.arrow.Width = (int)(this.canvas.Width / 187.5f);
+		this.arrow.Height = (int)(this.canvas.Height / 666.7f);
 		this.arrow.SizeMode = PictureBoxSizeMode.StretchImage;
 		this.arrow.Image = ImageResources.GetBitmap01();
 		this.canvas.Controls.Add(this.arrow);
@@ -115,11 +115,11 @@ public sealed class WireRouter
 		{
 			// Target above source: the route loops sideways by 1.5 times the wider endpoint.
 			// Widths 40 and 60 give a 90 px detour.
-			float num = (float)((this.source.BlockControl.Width <= this.target.BlockControl.Width) ? this.target.BlockControl.Width : this.source.BlockControl.Width);
+			float num = (this.source.BlockControl.Width <= this.target.BlockControl.Width) ? this.target.BlockControl.Width : this.source.BlockControl.Width;
 			num *= 1.5f;
 			if (left <= left3)
 			{
-				int num2 = (int)((float)left - num);
+				int num2 = (int)(left - num);
 				// Keeps the left detour from going past the left edge of the canvas.
 				num2 = Math.Max(num2, 1);
 				this.segments[0].Left = left;
@@ -147,7 +147,7 @@ public sealed class WireRouter
 			}
 			else
 			{
-				int num3 = (int)((float)left + num);
+				int num3 = (int)(left + num);
 				// Keeps the right detour inside the canvas width.
 				if (num3 > this.canvas.Width)
 				{
@@ -174,8 +174,8 @@ public sealed class WireRouter
 				this.segments[4].Height = this.segments[2].Top - this.segments[3].Top;
 				this.segments[4].Width = val;
 			}
-			this.arrow.Width = (int)((float)this.canvas.Width / 187.5f);
-			this.arrow.Height = (int)((float)this.canvas.Height / 666.7f);
+			this.arrow.Width = (int)(this.canvas.Width / 187.5f);
+			this.arrow.Height = (int)(this.canvas.Height / 666.7f);
 			// Centres the arrow on segment 4 at half its height.
 			this.arrow.Left = this.segments[4].Left - this.arrow.Width / 2 + 1;
 			this.arrow.Top = this.segments[4].Top + this.segments[4].Height / 2;
