@@ -73,38 +73,38 @@ public sealed class WireRouter
 		Point sourcePos = this.source.BlockControl.Location;
 		Point targetPos = this.target.BlockControl.Location;
 		int left = sourcePos.X + this.source.BlockControl.Width / 2;
-		int left2 = sourcePos.Y + this.source.BlockControl.Height;
-		int left3 = targetPos.X + this.target.BlockControl.Width / 2;
+		int sourceBottom = sourcePos.Y + this.source.BlockControl.Height;
+		int targetLeft = targetPos.X + this.target.BlockControl.Width / 2;
 		int top = targetPos.Y;
 		// Line thickness comes from integer division, floored at 1. For example, a canvas 900 high
 		// gives 0, which becomes 1.
-		int val = this.canvas.Height / 3000;
-		val = Math.Max(val, 1);
+		int thickness = this.canvas.Height / 3000;
+		thickness = Math.Max(thickness, 1);
 		// Target at or below source: the route goes down, across, then down. Segment 0 drops an
 		// eighth of the gap, so source Y 100 and target Y 500 give 50 px.
 		if (sourcePos.Y <= targetPos.Y)
 		{
 			int height = (targetPos.Y - sourcePos.Y) / 8;
 			this.segments[0].Left = left;
-			this.segments[0].Top = left2;
+			this.segments[0].Top = sourceBottom;
 			this.segments[0].Height = height;
-			this.segments[0].Width = val;
-			this.segments[2].Left = left3;
+			this.segments[0].Width = thickness;
+			this.segments[2].Left = targetLeft;
 			this.segments[2].Top = this.segments[0].Top + this.segments[0].Height;
 			this.segments[2].Height = top - this.segments[2].Top;
-			this.segments[2].Width = val;
-			if (left <= left3)
+			this.segments[2].Width = thickness;
+			if (left <= targetLeft)
 			{
 				this.segments[1].Left = left;
 				this.segments[1].Top = this.segments[0].Top + this.segments[0].Height;
-				this.segments[1].Height = val;
+				this.segments[1].Height = thickness;
 				this.segments[1].Width = this.segments[2].Left - this.segments[0].Left;
 			}
 			else
 			{
-				this.segments[1].Left = left3;
+				this.segments[1].Left = targetLeft;
 				this.segments[1].Top = this.segments[0].Top + this.segments[0].Height;
-				this.segments[1].Height = val;
+				this.segments[1].Height = thickness;
 				this.segments[1].Width = this.segments[0].Left - this.segments[2].Left + 1;
 			}
 			this.segments[3].Visible = false;
@@ -117,33 +117,33 @@ public sealed class WireRouter
 			// Widths 40 and 60 give a 90 px detour.
 			float num = (this.source.BlockControl.Width <= this.target.BlockControl.Width) ? this.target.BlockControl.Width : this.source.BlockControl.Width;
 			num *= 1.5f;
-			if (left <= left3)
+			if (left <= targetLeft)
 			{
 				int num2 = (int)(left - num);
 				// Keeps the left detour from going past the left edge of the canvas.
 				num2 = Math.Max(num2, 1);
 				this.segments[0].Left = left;
-				this.segments[0].Top = left2;
+				this.segments[0].Top = sourceBottom;
 				this.segments[0].Height = this.source.BlockControl.Height / 2;
-				this.segments[0].Width = val;
-				this.segments[1].Left = left3;
+				this.segments[0].Width = thickness;
+				this.segments[1].Left = targetLeft;
 				this.segments[1].Top = top - this.target.BlockControl.Height / 2;
 				this.segments[1].Height = top - this.segments[1].Top;
-				this.segments[1].Width = val;
+				this.segments[1].Width = thickness;
 				this.segments[2].Left = num2;
 				this.segments[2].Top = this.segments[0].Top + this.segments[0].Height;
-				this.segments[2].Height = val;
+				this.segments[2].Height = thickness;
 				this.segments[2].Width = left - num2;
 				this.segments[3].Left = num2;
 				this.segments[3].Top = this.segments[1].Top;
-				this.segments[3].Height = val;
-				this.segments[3].Width = left3 - num2;
+				this.segments[3].Height = thickness;
+				this.segments[3].Width = targetLeft - num2;
 				this.segments[4].Left = num2;
 				this.segments[4].Top = this.segments[3].Top;
 				// Segment 4 is the riser joining segment 3 up to segment 2. Its height is positive
 				// because the target lies above the source.
 				this.segments[4].Height = this.segments[2].Top - this.segments[3].Top;
-				this.segments[4].Width = val;
+				this.segments[4].Width = thickness;
 			}
 			else
 			{
@@ -154,25 +154,25 @@ public sealed class WireRouter
 					num3 = this.canvas.Width - 1;
 				}
 				this.segments[0].Left = left;
-				this.segments[0].Top = left2;
+				this.segments[0].Top = sourceBottom;
 				this.segments[0].Height = this.source.BlockControl.Height / 2;
-				this.segments[0].Width = val;
-				this.segments[1].Left = left3;
+				this.segments[0].Width = thickness;
+				this.segments[1].Left = targetLeft;
 				this.segments[1].Top = top - this.target.BlockControl.Height / 2;
 				this.segments[1].Height = top - this.segments[1].Top;
-				this.segments[1].Width = val;
+				this.segments[1].Width = thickness;
 				this.segments[2].Left = left;
 				this.segments[2].Top = this.segments[0].Top + this.segments[0].Height;
-				this.segments[2].Height = val;
+				this.segments[2].Height = thickness;
 				this.segments[2].Width = num3 - left;
-				this.segments[3].Left = left3;
+				this.segments[3].Left = targetLeft;
 				this.segments[3].Top = this.segments[1].Top;
-				this.segments[3].Height = val;
-				this.segments[3].Width = num3 - left3;
+				this.segments[3].Height = thickness;
+				this.segments[3].Width = num3 - targetLeft;
 				this.segments[4].Left = num3;
 				this.segments[4].Top = this.segments[3].Top;
 				this.segments[4].Height = this.segments[2].Top - this.segments[3].Top;
-				this.segments[4].Width = val;
+				this.segments[4].Width = thickness;
 			}
 			this.arrow.Width = (int)(this.canvas.Width / 187.5f);
 			this.arrow.Height = (int)(this.canvas.Height / 666.7f);
