@@ -220,7 +220,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
     /// </summary>
     void CompileScreenScript(object sender)
     {
-        string hmiCoords = string.Empty;
+        string screenScript = string.Empty;
         int n = controlList.Count;
         // This starts at 1 because entry 0 of controlList is the screen itself, which is read
         // separately below.
@@ -230,11 +230,11 @@ public sealed partial class EventsEditorWindow : DockableWindow
             // Timers get their own declaration form, and ExterCtr entries get none.
             if (comp.Type == ResourceStrings.ue(-444286064))
             {
-                hmiCoords = hmiCoords + ResourceStrings.ue(-444289161) + comp.Name + ResourceStrings.ue(-444289148);
+                screenScript = screenScript + ResourceStrings.ue(-444289161) + comp.Name + ResourceStrings.ue(-444289148);
             }
             else if (!(comp is ExterCtr))
             {
-                hmiCoords = hmiCoords + comp.Type + ResourceStrings.ue(-444289138) + comp.Name + ResourceStrings.ue(-444289148);
+                screenScript = screenScript + comp.Type + ResourceStrings.ue(-444289138) + comp.Name + ResourceStrings.ue(-444289148);
             }
         }
 
@@ -248,7 +248,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 // this control.
                 c.Name = p.NameId;
 
-                hmiCoords = hmiCoords + c.ProductName + ResourceStrings.ue(-444289870) + c.ProductName + ResourceStrings.ue(-444289138) + p.NameId + ResourceStrings.ue(-444289148);
+                screenScript = screenScript + c.ProductName + ResourceStrings.ue(-444289870) + c.ProductName + ResourceStrings.ue(-444289138) + p.NameId + ResourceStrings.ue(-444289148);
                 // Each ProductName is kept once; this list goes to both Code and Compile.
                 if (!controlTypeList.Contains(c.ProductName))
                 {
@@ -256,7 +256,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 }
             }
         }
-        hmiCoords += ResourceStrings.ue(-444289130);
+        screenScript += ResourceStrings.ue(-444289130);
 
         CommonCtr commonCtr = (CommonCtr)((EventEditorWindow)sender).Tag;
 
@@ -267,19 +267,19 @@ public sealed partial class EventsEditorWindow : DockableWindow
             {
                 if (comp.Type != ResourceStrings.ue(-444286064))
                 {
-                    hmiCoords = hmiCoords + comp.Name + ResourceStrings.ue(-444289073) + comp.Type + ResourceStrings.ue(-444289064) + comp.Name + ResourceStrings.ue(-444289035);
+                    screenScript = screenScript + comp.Name + ResourceStrings.ue(-444289073) + comp.Type + ResourceStrings.ue(-444289064) + comp.Name + ResourceStrings.ue(-444289035);
                 }
                 else
                 {
                     TimerCtr tm = (TimerCtr)comp;
-                    hmiCoords = hmiCoords + comp.Name + ResourceStrings.ue(-444289535);
-                    hmiCoords = hmiCoords + comp.Name + ResourceStrings.ue(-444289512) + tm.Interval.ToString() + ResourceStrings.ue(-444289148);
-                    hmiCoords = hmiCoords + comp.Name + ResourceStrings.ue(-444289494);
+                    screenScript = screenScript + comp.Name + ResourceStrings.ue(-444289535);
+                    screenScript = screenScript + comp.Name + ResourceStrings.ue(-444289512) + tm.Interval.ToString() + ResourceStrings.ue(-444289148);
+                    screenScript = screenScript + comp.Name + ResourceStrings.ue(-444289494);
                     // This extra line is written only for the timer whose editor triggered the
                     // compile.
                     if (commonCtr.Name == comp.Name)
                     {
-                        hmiCoords = hmiCoords + comp.Name + ResourceStrings.ue(-444289468) + comp.Name + ResourceStrings.ue(-444289435);
+                        screenScript = screenScript + comp.Name + ResourceStrings.ue(-444289468) + comp.Name + ResourceStrings.ue(-444289435);
                     }
                 }
             }
@@ -290,25 +290,25 @@ public sealed partial class EventsEditorWindow : DockableWindow
             if (c is IHMIControl)
             {
                 IHMIControl p = (IHMIControl)c;
-                hmiCoords = hmiCoords + p.NameId + ResourceStrings.ue(-444289073) + c.ProductName + ResourceStrings.ue(-444289870) + c.ProductName + ResourceStrings.ue(-444289064) + p.NameId + ResourceStrings.ue(-444289035);
+                screenScript = screenScript + p.NameId + ResourceStrings.ue(-444289073) + c.ProductName + ResourceStrings.ue(-444289870) + c.ProductName + ResourceStrings.ue(-444289064) + p.NameId + ResourceStrings.ue(-444289035);
             }
         }
-        hmiCoords += ResourceStrings.ue(-444289419);
+        screenScript += ResourceStrings.ue(-444289419);
 
         CommonCtr hmiCommonCtr = controlList[0];
         // Screen-level code is wrapped only when its key exists. A null or empty body still emits
         // the wrapper with nothing inside.
         if (hmiCommonCtr.eventsCode.ContainsKey(ResourceStrings.ue(-444292261)))
         {
-            hmiCoords += ResourceStrings.ue(-444289407);
+            screenScript += ResourceStrings.ue(-444289407);
             string code = hmiCommonCtr.eventsCode[ResourceStrings.ue(-444292261)];
             if (code != null && code != string.Empty)
             {
-                hmiCoords += code;
+                screenScript += code;
             }
-            hmiCoords += ResourceStrings.ue(-444289379);
+            screenScript += ResourceStrings.ue(-444289379);
         }
-        hmiCoords += ResourceStrings.ue(-444289368);
+        screenScript += ResourceStrings.ue(-444289368);
 
         // Only the edited control's event blocks are compiled here, not those of the other
         // controls. The screen-level key is skipped because it was already emitted above.
@@ -320,35 +320,35 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 // one.
                 if (block.Key == ResourceStrings.ue(-444289345))
                 {
-                    hmiCoords = hmiCoords + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444289304);
-                    hmiCoords = hmiCoords + block.Value + ResourceStrings.ue(-444290814);
+                    screenScript = screenScript + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444289304);
+                    screenScript = screenScript + block.Value + ResourceStrings.ue(-444290814);
                 }
                 else if (block.Key == ResourceStrings.ue(-444290802))
                 {
-                    hmiCoords = hmiCoords + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290779);
-                    hmiCoords = hmiCoords + block.Value + ResourceStrings.ue(-444290814);
+                    screenScript = screenScript + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290779);
+                    screenScript = screenScript + block.Value + ResourceStrings.ue(-444290814);
                 }
                 else if (block.Key == ResourceStrings.ue(-444292178))
                 {
-                    hmiCoords = hmiCoords + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290740);
-                    hmiCoords = hmiCoords + block.Value + ResourceStrings.ue(-444290814);
+                    screenScript = screenScript + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290740);
+                    screenScript = screenScript + block.Value + ResourceStrings.ue(-444290814);
                 }
                 else if (block.Key == ResourceStrings.ue(-444292113))
                 {
-                    hmiCoords = hmiCoords + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290711);
-                    hmiCoords = hmiCoords + block.Value + ResourceStrings.ue(-444290814);
+                    screenScript = screenScript + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290711);
+                    screenScript = screenScript + block.Value + ResourceStrings.ue(-444290814);
                 }
                 else if (block.Key != ResourceStrings.ue(-444292261))
                 {
-                    hmiCoords = hmiCoords + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290673);
-                    hmiCoords = hmiCoords + block.Value + ResourceStrings.ue(-444290814);
+                    screenScript = screenScript + ResourceStrings.ue(-444289331) + commonCtr.Name + ResourceStrings.ue(-444289312) + block.Key + ResourceStrings.ue(-444290673);
+                    screenScript = screenScript + block.Value + ResourceStrings.ue(-444290814);
                 }
             }
         }
 
         // A fresh engine replaces the previous one on each compile.
         scriptEngine = new ScriptEng(null, null);
-        scriptEngine.Code(hmiCoords, controlTypeList);
+        scriptEngine.Code(screenScript, controlTypeList);
 
         // A throwaway form is handed to Compile and disposed when the using block ends.
         using (Form xForm = new Form())
@@ -361,7 +361,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
             if (!sucess)
             {
                 // Script lines count from the start of the screen script; the editor's from its own code.
-                int first = hmiCoords.Substring(0, hmiCoords.IndexOf(((EventEditorWindow)sender).codeEditor.Code)).Split('\n').Length - 1;
+                int first = screenScript.Substring(0, screenScript.IndexOf(((EventEditorWindow)sender).codeEditor.Code)).Split('\n').Length - 1;
                 for (int k = 0; k < ec.Count; k++)
                 {
                     int num = int.Parse(ec[k]) - first;
