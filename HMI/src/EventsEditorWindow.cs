@@ -364,8 +364,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 int first = screenScript.Substring(0, screenScript.IndexOf(((EventEditorWindow)sender).codeEditor.Code)).Split('\n').Length - 1;
                 for (int k = 0; k < ec.Count; k++)
                 {
-                    int num = int.Parse(ec[k]) - first;
-                    ec[k] = num.ToString();
+                    ec[k] = (int.Parse(ec[k]) - first).ToString();
                 }
                 ((EventEditorWindow)sender).codeEditor.LoadCompileErrors(scriptEngine.errorListDesc, ec, scriptEngine.errorColList);
                 ((EventEditorWindow)sender).codeEditor.Focus();
@@ -375,11 +374,7 @@ public sealed partial class EventsEditorWindow : DockableWindow
             {
                 // Empty lists clear any errors shown by an earlier failed compile, and the first
                 // description becomes the status text.
-                List<string> s1 = new List<string>();
-                List<string> s2 = new List<string>();
-                List<string> s3 = new List<string>();
-
-                ((EventEditorWindow)sender).codeEditor.LoadCompileErrors(s1, s2, s3);
+                ((EventEditorWindow)sender).codeEditor.LoadCompileErrors(new List<string>(), new List<string>(), new List<string>());
                 ((EventEditorWindow)sender).codeEditor.tsMessage.Text = scriptEngine.errorListDesc[0];
             }
         }
