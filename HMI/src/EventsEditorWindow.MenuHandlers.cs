@@ -504,9 +504,9 @@ public sealed partial class EventsEditorWindow : DockableWindow
                 selectionService.GetSelectedComponents().CopyTo(components, 0);
                 if (components[0] is System.Windows.Forms.Timer)
                 {                    
-                    System.Windows.Forms.Timer sender3 = (System.Windows.Forms.Timer)components[0];
-                    TimerCtr ctr1 = (TimerCtr)sender3.Tag;
-                    ctr1.Events = TimerCtr.EvenType.Tick;
+                    System.Windows.Forms.Timer selectedTimer = (System.Windows.Forms.Timer)components[0];
+                    TimerCtr timerCtr = (TimerCtr)selectedTimer.Tag;
+                    timerCtr.Events = TimerCtr.EvenType.Tick;
                 }
             }
         }
