@@ -46,7 +46,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap01() {
+    internal static System.Drawing.Bitmap GetDLSicon() {
         object obj = GetResourceManager().GetObject("DLSicon", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -54,7 +54,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap02() {
+    internal static System.Drawing.Bitmap GetEditBoarder() {
         object obj = GetResourceManager().GetObject("EditBoarder", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -62,7 +62,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap03() {
+    internal static System.Drawing.Bitmap GetEFSicon() {
         object obj = GetResourceManager().GetObject("EFSicon", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -70,7 +70,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap04() {
+    internal static System.Drawing.Bitmap GetEPLCicon() {
         object obj = GetResourceManager().GetObject("EPLCicon", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -78,7 +78,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap05() {
+    internal static System.Drawing.Bitmap GetGotoFolder() {
         object obj = GetResourceManager().GetObject("GotoFolder", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -86,7 +86,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap06() {
+    internal static System.Drawing.Bitmap GetHMICreator_16x() {
         object obj = GetResourceManager().GetObject("HMICreator_16x", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -94,7 +94,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap07() {
+    internal static System.Drawing.Bitmap GetILAprogram() {
         object obj = GetResourceManager().GetObject("ILAprogram", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -102,7 +102,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap08() {
+    internal static System.Drawing.Bitmap GetILAprogram100() {
         object obj = GetResourceManager().GetObject("ILAprogram100", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -110,7 +110,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap09() {
+    internal static System.Drawing.Bitmap GetIR101Ctr100() {
         object obj = GetResourceManager().GetObject("IR101Ctr100", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -118,7 +118,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap10() {
+    internal static System.Drawing.Bitmap GetProjectIcon() {
         object obj = GetResourceManager().GetObject("ProjectIcon", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -126,7 +126,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap11() {
+    internal static System.Drawing.Bitmap GetRUNicon() {
         object obj = GetResourceManager().GetObject("RUNicon", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -134,7 +134,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap12() {
+    internal static System.Drawing.Bitmap GetSaveAsProject() {
         object obj = GetResourceManager().GetObject("SaveAsProject", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -142,7 +142,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap13() {
+    internal static System.Drawing.Bitmap GetSaveProject() {
         object obj = GetResourceManager().GetObject("SaveProject", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -150,7 +150,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap14() {
+    internal static System.Drawing.Bitmap GetSFCprogram() {
         object obj = GetResourceManager().GetObject("SFCprogram", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -158,7 +158,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmap15() {
+    internal static System.Drawing.Bitmap GetSFCprogram100() {
         object obj = GetResourceManager().GetObject("SFCprogram100", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }

@@ -53,7 +53,7 @@ public sealed class WireRouter
 		this.arrow.Width = (int)(this.canvas.Width / 187.5f);
 		this.arrow.Height = (int)(this.canvas.Height / 666.7f);
 		this.arrow.SizeMode = PictureBoxSizeMode.StretchImage;
-		this.arrow.Image = ImageResources.GetBitmap01();
+		this.arrow.Image = ImageResources.GetDLSicon();
 		this.canvas.Controls.Add(this.arrow);
 		this.RedrawSegments();
 	}
