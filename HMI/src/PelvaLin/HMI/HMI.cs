@@ -69,26 +69,24 @@ namespace PelvaLin.HMI
           AddControlEvent(ctr);
         }
         /// <summary>
-        /// ControlAdded handler. It only forwards to the ControlEventArgs overload.
+        /// ControlAdded handler. It only forwards to WrapAddedControl.
         /// </summary>
         void HMI_ControlAdded(object sender, ControlEventArgs e)
         {
-          HMI_ControlAdded1(sender, e);
+          WrapAddedControl(sender, e);
        }
        /// <summary>
        /// Wraps a newly added control in the matching property object, stores that object in Tag,
        /// announces it, and hooks move and resize so they select the control.
        /// </summary>
-       private void HMI_ControlAdded1(object sender, ControlEventArgs e)
+       private void WrapAddedControl(object sender, ControlEventArgs e)
         {
             // While loading, no wrapper is created, no name is assigned and AddControlEvent is not
             // raised. Only the move and resize hooks are attached.
             if(Loading)
             {
-             // With an EventHandler delegate this binds to the (object, EventArgs) overload, not
-             // to the ControlEventArgs one above. The same holds for SizeChanged on the next line.
-             e.Control.LocationChanged+=new EventHandler(HMI_ControlAdded1);
-             e.Control.SizeChanged+=new EventHandler(HMI_ControlAdded);
+             e.Control.LocationChanged+=new EventHandler(Control_LocationChanged);
+             e.Control.SizeChanged+=new EventHandler(Control_SizeChanged);
              return;  
             }
             // Tested first, so a control implementing IHMIControl always takes this path, even if
@@ -335,8 +333,8 @@ namespace PelvaLin.HMI
 
             // Attached for every control, including types with no branch above. For those, Tag
             // stays as it was, so the handlers do nothing when it is null.
-            e.Control.LocationChanged+=new EventHandler(HMI_ControlAdded1);
-            e.Control.SizeChanged+=new EventHandler(HMI_ControlAdded);
+            e.Control.LocationChanged+=new EventHandler(Control_LocationChanged);
+            e.Control.SizeChanged+=new EventHandler(Control_SizeChanged);
         }
         /// <summary>
         /// Returns ProductName plus the lowest unused suffix from 1 to 1000. For example, with "X1"
@@ -450,7 +448,7 @@ namespace PelvaLin.HMI
         /// control is shown through its wrapper. A control without a Tag leaves the previous
         /// selection in place.
         /// </summary>
-        void HMI_ControlAdded(object sender, EventArgs e)
+        void Control_SizeChanged(object sender, EventArgs e)
         {
              Control nre = (Control)sender;
              if(nre.Tag!=null)
@@ -466,7 +464,7 @@ namespace PelvaLin.HMI
         /// <summary>
         /// Move handler. It does the same as the resize handler.
         /// </summary>
-        void HMI_ControlAdded1(object sender, EventArgs e)
+        void Control_LocationChanged(object sender, EventArgs e)
         {
              Control nre = (Control)sender;
              if(nre.Tag!=null)
