@@ -34,7 +34,7 @@ namespace PelvaLin.HMI
         /// Per-type counters that number the Text of new wrappers. They start at 1 and are only set
         /// back by Reset.
         /// </summary>
-        public int dataGridCounter,hScrollBarCounter,vScrollBarCounter,listBoxCounter,pictureBoxCounter,progressBarCounter,tab,trackBarCounter,barn;
+        public int dataGridCounter,hScrollBarCounter,vScrollBarCounter,listBoxCounter,pictureBoxCounter,progressBarCounter,tab,trackBarCounter,barGraphCounter;
         public bool Loading;
         private IContainer components;
         public HMI()
@@ -48,7 +48,7 @@ namespace PelvaLin.HMI
             this.progressBarCounter = 1;
             this.tab = 1;
             this.trackBarCounter = 1;
-            this.barn = 1;
+            this.barGraphCounter = 1;
         }
         /// <summary>
         /// Must be called before any tagged control is moved or resized, because both move and
@@ -93,8 +93,8 @@ namespace PelvaLin.HMI
             // it also derives from one of the built-in types below.
             if(e.Control is IHMIControl)
             {
-             Type ootype = e.Control.GetType();
-             string myLib = Path.GetFileNameWithoutExtension(ootype.Assembly.CodeBase);             
+             Type controlType = e.Control.GetType();
+             string myLib = Path.GetFileNameWithoutExtension(controlType.Assembly.CodeBase);             
              ExterCtr xrCtr = new ExterCtr();
              // The generated name goes on the control, the wrapper Id and NameId, so all three
              // stay equal.
@@ -292,8 +292,8 @@ namespace PelvaLin.HMI
              BarGraphCtr bag = new BarGraphCtr();
              // Only the wrapper name gets the counter suffix. The control's own Name is left
              // unchanged.
-             bag.SetName(e.Control.Name+barn.ToString());
-             barn++;
+             bag.SetName(e.Control.Name+barGraphCounter.ToString());
+             barGraphCounter++;
              bag.CreateProperties(e.Control);
              e.Control.Tag =bag;
              bag.ChangeEvent +=new BarGraphCtr.BarGraphChangeHandler(Bag_ChangeEvent);
@@ -341,22 +341,22 @@ namespace PelvaLin.HMI
         /// and "X3" already present it returns "X2". Only names of controls with the same
         /// ProductName are checked.
         /// </summary>
-        private string GetProdId(string e)
+        private string GetProdId(string productName)
         {
             List<string> li = new List<string>();
-            foreach(Control cnr in this.Controls)
+            foreach(Control control in this.Controls)
             {
-              if(cnr.ProductName==e)
-              li.Add(cnr.Name);
+              if(control.ProductName==productName)
+              li.Add(control.Name);
             }
             // Once 1 to 1000 are all taken, the fixed "Error" suffix is returned. That name can
             // repeat.
             for(int j=1;j<1001;j++)
             {
-              if(!li.Contains(e+j.ToString()))
-              return e+j.ToString();
+              if(!li.Contains(productName+j.ToString()))
+              return productName+j.ToString();
             }
-            return e+"Error";
+            return productName+"Error";
         }
         private void Shape_ChangeEvent(string e)
         {
@@ -450,15 +450,15 @@ namespace PelvaLin.HMI
         /// </summary>
         void Control_SizeChanged(object sender, EventArgs e)
         {
-             Control nre = (Control)sender;
-             if(nre.Tag!=null)
+             Control control = (Control)sender;
+             if(control.Tag!=null)
              {
-               if(nre.Tag is ExterCtr)
+               if(control.Tag is ExterCtr)
                {
-                prop.SelectedObject = (object)nre;
+                prop.SelectedObject = (object)control;
                 return;   
                }
-               prop.SelectedObject = nre.Tag;  
+               prop.SelectedObject = control.Tag;  
              }
         }
         /// <summary>
@@ -466,15 +466,15 @@ namespace PelvaLin.HMI
         /// </summary>
         void Control_LocationChanged(object sender, EventArgs e)
         {
-             Control nre = (Control)sender;
-             if(nre.Tag!=null)
+             Control control = (Control)sender;
+             if(control.Tag!=null)
              {
-               if(nre.Tag is ExterCtr)
+               if(control.Tag is ExterCtr)
                {
-                prop.SelectedObject = (object)nre;
+                prop.SelectedObject = (object)control;
                 return;   
                }
-               prop.SelectedObject = nre.Tag;  
+               prop.SelectedObject = control.Tag;  
              }
         }
         /// <summary>
@@ -491,7 +491,7 @@ namespace PelvaLin.HMI
             this.progressBarCounter = 1;
             this.tab = 1;
             this.trackBarCounter = 1;
-            this.barn = 1;
+            this.barGraphCounter = 1;
         }
         private void HMI_Load(object sender, EventArgs e)
         {
