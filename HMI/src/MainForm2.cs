@@ -154,8 +154,7 @@ public sealed partial class MainForm2 : System.Windows.Forms.Form
         string selAddr = string.Empty;
         if (ProjectState.TempFilePath != null)
         {
-            ProgramDataLoader sthead = new ProgramDataLoader();
-            ProgramData progdata = sthead.LoadProgramData(ProjectState.TempFilePath);
+            ProgramData progdata = new ProgramDataLoader().LoadProgramData(ProjectState.TempFilePath);
 
             port = progdata.projectProperties[6];
             selAddr = progdata.projectProperties[4];

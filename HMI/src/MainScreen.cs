@@ -127,8 +127,7 @@ public sealed class MainScreen : Form
         // myOnLineVars as soon as ProjectState.clrVariables holds the requested name.
         if (ProjectState.ProjectFilePath != null)
         {
-            ProgramDataLoader from = new ProgramDataLoader();
-            ProgramData program = from.LoadProgramData(ProjectState.ProjectFilePath);
+            ProgramData program = new ProgramDataLoader().LoadProgramData(ProjectState.ProjectFilePath);
 
             myOnLineVars = program.OnLineVars;
             myVarCNT = program.varCNT;
@@ -1565,7 +1564,7 @@ public sealed class MainScreen : Form
     }
 
     /// <summary>
-    /// Does nothing outside run mode or for names absent from ProjectState.clrVariables. Each value has
+    /// Does nothing outside run mode or for names absent from ProjectState.clrVariables. Each ha value has
     /// the form "&lt;address&gt;,&lt;CLR type name&gt;". On-line variables are forced according to
     /// that type; other variables are forced only when their address starts with "out". Types not
     /// listed are ignored.

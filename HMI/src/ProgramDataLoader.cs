@@ -15,8 +15,7 @@ public sealed class ProgramDataLoader
             IFormatter formatter = new BinaryFormatter() { Binder = new ProgramDataBinder() };
             using (Stream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                ProgramData data = (ProgramData)formatter.Deserialize(stream);
-                return data;
+                return (ProgramData)formatter.Deserialize(stream);
             }
         }
         catch when (!File.Exists(fileName))

@@ -51,10 +51,9 @@ namespace PelvaLin.HMI.Script
             variablesRef = new Dictionary<string, int>();
             if (ProjectState.projFile != null)
             {
-                ProgramDataLoader gpl = new ProgramDataLoader();
                 // The program data is loaded again for each new instance, so it reflects the
                 // project file at construction time.
-                ProgramData pData = gpl.LoadProgramData(ProjectState.projFile);
+                ProgramData pData = new ProgramDataLoader().LoadProgramData(ProjectState.projFile);
                 variablesRef = pData.OnLineVars;
             }
             hmi_Test = frm;
