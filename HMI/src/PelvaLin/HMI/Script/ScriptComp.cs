@@ -38,21 +38,21 @@ namespace PelvaLin.HMI.Script
 
                 // References come from the folder of this program, so the current directory does
                 // not change which copies are found.
-                string ass = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(MainForm)).Location);
-                Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, "Lorrerix.Docking.dll"));
-                Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, "InterCode.dll"));
+                string programFolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(MainForm)).Location);
+                Params.ReferencedAssemblies.Add(System.IO.Path.Combine(programFolder, "Lorrerix.Docking.dll"));
+                Params.ReferencedAssemblies.Add(System.IO.Path.Combine(programFolder, "InterCode.dll"));
 
                     // Each entry is a file name without extension, e.g. "Gauge" becomes "<program
                     // folder>/Gauge.dll". A null list throws here.
                     foreach (string extctr in extCtrls)
                     {
-                        Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, extctr + ".dll"));
+                        Params.ReferencedAssemblies.Add(System.IO.Path.Combine(programFolder, extctr + ".dll"));
                     }
 
                 // The assemblies of the screen controls (and plug-in controls) that scripts declare.
                 Params.ReferencedAssemblies.Add("System.Windows.Forms.DataVisualization.dll");
                 foreach (string control in new string[] { "BarGraph", "DigitalDisplay", "Gauges", "GraphLed", "ShapeControl", "ToggleButton", "IHMIControl" })
-                    Params.ReferencedAssemblies.Add(System.IO.Path.Combine(ass, control + ".dll"));
+                    Params.ReferencedAssemblies.Add(System.IO.Path.Combine(programFolder, control + ".dll"));
 
             // Lets scripts use the host application's own types.
             string mainAssembly = System.Reflection.Assembly.GetAssembly(typeof(MainForm)).Location;

@@ -31,7 +31,7 @@ namespace PelvaLin.HMI.Script
         private Lorrerix.PLCEngine.CommUtils commUtilsHMI;
         private Dictionary<string, int> variablesRef;
 
-        private MainScreen hmi_Test;
+        private MainScreen screen;
         private CompilerResults results;
         private object objTest;
         private Type typTest;
@@ -56,7 +56,7 @@ namespace PelvaLin.HMI.Script
                 ProgramData pData = new ProgramDataLoader().LoadProgramData(ProjectState.projFile);
                 variablesRef = pData.OnLineVars;
             }
-            hmi_Test = frm;
+            screen = frm;
         }
 
         #endregion
@@ -265,7 +265,7 @@ namespace PelvaLin.HMI.Script
         {
             // The series is named after the variable, and the value is read as a double at the
             // moment of the call.
-            ChartPoint(varName, hmi_Test.ReadVariableDouble(varName), chartName, legend, chartType);
+            ChartPoint(varName, screen.ReadVariableDouble(varName), chartName, legend, chartType);
         }
 
         public void ChartPoint(string serieName, double value, string chartName, bool legend, int chartType)
@@ -273,7 +273,7 @@ namespace PelvaLin.HMI.Script
             // If no chart on the screen has this name, the point goes into this detached Chart and
             // is never displayed. When several charts share the name, the last one found is used.
             System.Windows.Forms.DataVisualization.Charting.Chart chart = new System.Windows.Forms.DataVisualization.Charting.Chart();
-            foreach (Control c in hmi_Test.Controls)
+            foreach (Control c in screen.Controls)
             {
                 if (c is System.Windows.Forms.DataVisualization.Charting.Chart && chartName == c.Name)
                 {
@@ -317,7 +317,7 @@ namespace PelvaLin.HMI.Script
         public void ChartFIFO(string varName, int numElems, string chartName, bool legend, int chartType)
         {
             System.Windows.Forms.DataVisualization.Charting.Chart chart = new System.Windows.Forms.DataVisualization.Charting.Chart();
-            foreach (Control c in hmi_Test.Controls)
+            foreach (Control c in screen.Controls)
             {
                 if (c is System.Windows.Forms.DataVisualization.Charting.Chart && chartName == c.Name)
                 {
@@ -340,7 +340,7 @@ namespace PelvaLin.HMI.Script
             }
             // FIFO window of numElems points. With numElems = 3 and points [a, b, c], a new value
             // v drops a and gives [b, c, v]. A series holding more points keeps only its last ones.
-            double value = hmi_Test.ReadVariableDouble(varName);
+            double value = screen.ReadVariableDouble(varName);
             if (chart.Series[varName].Points.Count < numElems)
             {
                 chart.Series[varName].Points.AddY(value);
@@ -380,7 +380,7 @@ namespace PelvaLin.HMI.Script
         public void ChartPoints(string serieName, double[] values, string chartName, bool legend, int chartType)
         {
             System.Windows.Forms.DataVisualization.Charting.Chart chart = new System.Windows.Forms.DataVisualization.Charting.Chart();
-            foreach (Control c in hmi_Test.Controls)
+            foreach (Control c in screen.Controls)
             {
                 if (c is System.Windows.Forms.DataVisualization.Charting.Chart && chartName == c.Name)
                 {
@@ -426,7 +426,7 @@ namespace PelvaLin.HMI.Script
         public void ClearChart(string chartName)
         {
             System.Windows.Forms.DataVisualization.Charting.Chart chart = new System.Windows.Forms.DataVisualization.Charting.Chart();
-            foreach (Control c in hmi_Test.Controls)
+            foreach (Control c in screen.Controls)
             {
                 if (c is System.Windows.Forms.DataVisualization.Charting.Chart && chartName == c.Name)
                 {
