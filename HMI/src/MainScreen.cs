@@ -958,7 +958,7 @@ public sealed class MainScreen : Form
     private void myShape_DoubleClick(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -969,7 +969,7 @@ public sealed class MainScreen : Form
     private void myShape_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -980,7 +980,7 @@ public sealed class MainScreen : Form
     private void myDigDispay_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -991,7 +991,7 @@ public sealed class MainScreen : Form
     private void myBarGraph_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1002,7 +1002,7 @@ public sealed class MainScreen : Form
     private void chtControl_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1068,7 +1068,7 @@ public sealed class MainScreen : Form
                 }
             }
         }
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1079,7 +1079,7 @@ public sealed class MainScreen : Form
     private void glControl_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1132,7 +1132,7 @@ public sealed class MainScreen : Form
             SetVar((string)((TrackBar)sender).Tag, ((TrackBar)sender).Value);
         }
 
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1149,7 +1149,7 @@ public sealed class MainScreen : Form
             SetVar((string)((TextBox)sender).Tag, ((TextBox)sender).Text);
         }
 
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1167,7 +1167,7 @@ public sealed class MainScreen : Form
     private void TextBox_KeyDown(object sender, KeyEventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1181,7 +1181,7 @@ public sealed class MainScreen : Form
     private void TextBox_DoubleClick(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1193,7 +1193,7 @@ public sealed class MainScreen : Form
     private void TextBox_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1204,7 +1204,7 @@ public sealed class MainScreen : Form
     private void rtbControl_TextChanged(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1215,7 +1215,7 @@ public sealed class MainScreen : Form
     private void rtbControl_KeyDown(object sender, KeyEventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1228,7 +1228,7 @@ public sealed class MainScreen : Form
     private void rtbControl_DoubleClick(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1240,7 +1240,7 @@ public sealed class MainScreen : Form
     private void rtbControl_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1251,7 +1251,7 @@ public sealed class MainScreen : Form
     private void rbtControl_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1268,7 +1268,7 @@ public sealed class MainScreen : Form
             SetVar((string)((RadioButton)sender).Tag, ((RadioButton)sender).Checked);
         }
 
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1279,7 +1279,7 @@ public sealed class MainScreen : Form
     private void prcControl_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1291,7 +1291,7 @@ public sealed class MainScreen : Form
     private void pcbControl_DoubleClick(object Sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1302,7 +1302,7 @@ public sealed class MainScreen : Form
     private void pcbControl_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1313,7 +1313,7 @@ public sealed class MainScreen : Form
     private void lstControl_SelectedIndexChanged(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1325,7 +1325,7 @@ public sealed class MainScreen : Form
     {
         ScriptEng myGlobal;
 
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1336,7 +1336,7 @@ public sealed class MainScreen : Form
     private void lblControl_DoubleClick(object sender,  EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1347,7 +1347,7 @@ public sealed class MainScreen : Form
     private void lblControl_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1364,7 +1364,7 @@ public sealed class MainScreen : Form
             SetVar((string)((VScrollBar)sender).Tag, ((VScrollBar)sender).Value);
         }
 
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1383,7 +1383,7 @@ public sealed class MainScreen : Form
             SetVar((string)((HScrollBar)sender).Tag, ((HScrollBar)sender).Value);
         }
 
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1396,7 +1396,7 @@ public sealed class MainScreen : Form
     private void dgvControl_DoubleClick(object Sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1407,7 +1407,7 @@ public sealed class MainScreen : Form
     private void dgvControl_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1418,7 +1418,7 @@ public sealed class MainScreen : Form
     private void dgvControl_CellContentClick(object sender, DataGridViewCellEventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1431,7 +1431,7 @@ public sealed class MainScreen : Form
     private void cmbcControl_SelectedIndexChanged(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1442,7 +1442,7 @@ public sealed class MainScreen : Form
     private void cmbcControl_Click(object sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1453,7 +1453,7 @@ public sealed class MainScreen : Form
     private void chkControl_Click(object sender,  EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1470,7 +1470,7 @@ public sealed class MainScreen : Form
             SetVar((string)((CheckBox)sender).Tag, ((CheckBox)sender).Checked);
         }
 
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1487,15 +1487,15 @@ public sealed class MainScreen : Form
         HMICtr sClass = (HMICtr)((Button)Sender).Tag;
         if (sClass != null)
         {
-            if ((string)sClass.variable != string.Empty)
+            if (sClass.variable != string.Empty)
             {
-                if ((string)sClass.variableValue != string.Empty)
+                if (sClass.variableValue != string.Empty)
                 {
-                    SetVar((string)sClass.variable, (string)sClass.variableValue);
+                    SetVar(sClass.variable, sClass.variableValue);
                 }
             }
         }
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1506,7 +1506,7 @@ public sealed class MainScreen : Form
     private void FrmHMIClick(object Sender,  EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1519,7 +1519,7 @@ public sealed class MainScreen : Form
     private void frmHMI_DoubleClick(object Sender, EventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1534,7 +1534,7 @@ public sealed class MainScreen : Form
     private void Form_KeyDown(object sender, KeyEventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1550,7 +1550,7 @@ public sealed class MainScreen : Form
     private void FrmHMIFormClosing(object sender,FormClosingEventArgs e)
     {
         ScriptEng myGlobal;
-        if (((ScriptEng)EventScrpt) == null)
+        if (EventScrpt == null)
         {
             return;
         }
@@ -1584,42 +1584,42 @@ public sealed class MainScreen : Form
                 // event handler. bool.Parse accepts only "True" or "False", in any case. The
                 // numeric parses follow the current culture. "1" for a Boolean throws, and so does
                 // "1.5" under a comma-decimal culture.
-                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                 switch (valueStr[1])
                 {
                     case "System.Boolean":
                         {
-                            Comm.ForceBoolVar((int)myOnLineVars[varName], bool.Parse(valueIn), true);
-                            Comm.ForceBoolVar((int)myOnLineVars[varName], bool.Parse(valueIn), false);
+                            Comm.ForceBoolVar(myOnLineVars[varName], bool.Parse(valueIn), true);
+                            Comm.ForceBoolVar(myOnLineVars[varName], bool.Parse(valueIn), false);
                         }
                         break;
 
                     case "System.Int16":
                         {
-                            Comm.ForceIntVar((int)myOnLineVars[varName], int.Parse(valueIn));
+                            Comm.ForceIntVar(myOnLineVars[varName], int.Parse(valueIn));
                         }
                         break;
 
                     case "System.Int32":
                         {
-                            Comm.ForceLongVar((int)myOnLineVars[varName], long.Parse(valueIn));
+                            Comm.ForceLongVar(myOnLineVars[varName], long.Parse(valueIn));
                         }
                         break;
 
                     case "System.Single":
                         {
-                            Comm.ForceFloatVar((int)myOnLineVars[varName], float.Parse(valueIn));
+                            Comm.ForceFloatVar(myOnLineVars[varName], float.Parse(valueIn));
                         }
                         break;
                     case "System.Double":
                         {
-                            Comm.ForceDoubleVar((int)myOnLineVars[varName], double.Parse(valueIn));
+                            Comm.ForceDoubleVar(myOnLineVars[varName], double.Parse(valueIn));
                         }
                         break;
 
                     case "System.String":
                         {
-                            Comm.ForceStringVar((int)myOnLineVars[varName], valueIn);
+                            Comm.ForceStringVar(myOnLineVars[varName], valueIn);
                         }
                         break;
                     
@@ -1631,7 +1631,7 @@ public sealed class MainScreen : Form
             {
                 // An address such as "out.2.5" gives module 2 and point 5, and "out2_5" is looked
                 // up in the on-line map for the rung. Without an entry the rung passed is -1.
-                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                 string[] valueStr2 = valueStr[0].Split('.');
                 if (valueStr2[0] == "out")
                 {
@@ -1641,7 +1641,7 @@ public sealed class MainScreen : Form
                     string var = "out" + mod.ToString() + "_" + pt.ToString();
                     if (myOnLineVars.ContainsKey(var))
                     {
-                        rung = (int)myOnLineVars[var];
+                        rung = myOnLineVars[var];
                     }
                     Comm.ForceOut(mod, pt, rung, bool.Parse(valueIn), true);
                 }
@@ -1660,13 +1660,13 @@ public sealed class MainScreen : Form
         {
             if (myOnLineVars.ContainsKey(varName))
             {
-                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                 switch (valueStr[1])
                 {
                     case "System.Boolean":
                         {
-                            Comm.ForceBoolVar((int)myOnLineVars[varName], valueIn, true);
-                            Comm.ForceBoolVar((int)myOnLineVars[varName], valueIn, false);
+                            Comm.ForceBoolVar(myOnLineVars[varName], valueIn, true);
+                            Comm.ForceBoolVar(myOnLineVars[varName], valueIn, false);
                         }
                         break;
 
@@ -1674,27 +1674,27 @@ public sealed class MainScreen : Form
                         {
                             // Numeric targets receive 1 for true and 0 for false.
                             int x = valueIn ? 1 : 0;
-                            Comm.ForceIntVar((int)myOnLineVars[varName], (int)x);
+                            Comm.ForceIntVar(myOnLineVars[varName], x);
                         }
                         break;
 
                     case "System.Int32":
                         {
                             long x = valueIn ? 1 : 0;
-                            Comm.ForceLongVar((int)myOnLineVars[varName], x);
+                            Comm.ForceLongVar(myOnLineVars[varName], x);
                         }
                         break;
 
                     case "System.Single":
                         {
                             float x = valueIn ? 1 : 0;
-                            Comm.ForceFloatVar((int)myOnLineVars[varName], x);
+                            Comm.ForceFloatVar(myOnLineVars[varName], x);
                         }
                         break;
                     case "System.Double":
                         {
                             double x = valueIn ? 1 : 0;
-                            Comm.ForceDoubleVar((int)myOnLineVars[varName], x);
+                            Comm.ForceDoubleVar(myOnLineVars[varName], x);
                         }
                         break;
 
@@ -1703,7 +1703,7 @@ public sealed class MainScreen : Form
                             // Strings get lowercase "true" or "false", whereas bool.ToString gives
                             // "True" or "False".
                             String x = valueIn ? "true" : "false";
-                            Comm.ForceStringVar((int)myOnLineVars[varName], x);
+                            Comm.ForceStringVar(myOnLineVars[varName], x);
                         }
                         break;
                     
@@ -1713,7 +1713,7 @@ public sealed class MainScreen : Form
             }
             else
             {
-                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                 string[] valueStr2 = valueStr[0].Split('.');
                 if (valueStr2[0] == "out")
                 {
@@ -1723,7 +1723,7 @@ public sealed class MainScreen : Form
                     string var = "out" + mod.ToString() + "_" + pt.ToString();
                     if (myOnLineVars.ContainsKey(var))
                     {
-                        rung = (int)myOnLineVars[var];
+                        rung = myOnLineVars[var];
                     }
                     Comm.ForceOut(mod, pt, rung, valueIn, true);
                 }
@@ -1745,35 +1745,35 @@ public sealed class MainScreen : Form
         {
             if (myOnLineVars.ContainsKey(varName))
             {
-                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                 switch (valueStr[1])
                 {
                     case "System.Int16":
                         {
-                            Comm.ForceIntVar((int)myOnLineVars[varName], valueIn);
+                            Comm.ForceIntVar(myOnLineVars[varName], valueIn);
                         }
                         break;
 
                     case "System.Int32":
                         {
-                            Comm.ForceLongVar((int)myOnLineVars[varName], (long)valueIn);
+                            Comm.ForceLongVar(myOnLineVars[varName], valueIn);
                         }
                         break;
 
                     case "System.Single":
                         {
-                            Comm.ForceFloatVar((int)myOnLineVars[varName], (float)valueIn);
+                            Comm.ForceFloatVar(myOnLineVars[varName], valueIn);
                         }
                         break;
                     case "System.Double":
                         {
-                            Comm.ForceDoubleVar((int)myOnLineVars[varName], (double)valueIn);
+                            Comm.ForceDoubleVar(myOnLineVars[varName], valueIn);
                         }
                         break;
 
                     case "System.String":
                         {
-                            Comm.ForceStringVar((int)myOnLineVars[varName], valueIn.ToString());
+                            Comm.ForceStringVar(myOnLineVars[varName], valueIn.ToString());
                         }
                         break;
 
@@ -1783,7 +1783,7 @@ public sealed class MainScreen : Form
             }
             else
             {
-                string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                 string[] valueStr2 = valueStr[0].Split('.');
                 if (valueStr2[0] == "out")
                 {
@@ -1793,7 +1793,7 @@ public sealed class MainScreen : Form
                     string var = "out" + mod.ToString() + "_" + pt.ToString();
                     if (myOnLineVars.ContainsKey(var))
                     {
-                        rung = (int)myOnLineVars[var];
+                        rung = myOnLineVars[var];
                     }
                     bool b;
                     // For an off-line "out" address, 0 switches the output off and any other
@@ -1924,7 +1924,7 @@ public sealed class MainScreen : Form
             {
                 if (myOnLineVars.ContainsKey(varName))
                 {
-                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                    string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                     switch (valueStr[1])
                     {
                         case "System.Boolean":
@@ -1934,39 +1934,39 @@ public sealed class MainScreen : Form
                                 string[] valueStr2 = valueStr[0].Split('.');
                                 if (valueStr2[0] == string.Empty)
                                 {
-                                    Boolean tmpBool = Comm.varBool((int)myOnLineVars[varName]);
+                                    Boolean tmpBool = Comm.varBool(myOnLineVars[varName]);
                                     return tmpBool.ToString();
                                 }
                                 else
                                 {
-                                    Boolean tmpBool = Comm.varTMR((int)myOnLineVars[varName]);
+                                    Boolean tmpBool = Comm.varTMR(myOnLineVars[varName]);
                                     return tmpBool.ToString();
                                 }
                             }
 
                         case "System.Int16":
                             {
-                                return Comm.varInt((int)(myOnLineVars[varName])).ToString();
+                                return Comm.varInt(myOnLineVars[varName]).ToString();
                             }
 
                         case "System.Int32":
                             {
-                                return Comm.varLong((int)(myOnLineVars[varName])).ToString();
+                                return Comm.varLong(myOnLineVars[varName]).ToString();
                             }
 
                         case "System.Single":
                             {
-                                return Comm.varFloat((int)(myOnLineVars[varName])).ToString();
+                                return Comm.varFloat(myOnLineVars[varName]).ToString();
                             }
 
                         case "System.Double":
                             {
-                                return Comm.varDouble((int)(myOnLineVars[varName])).ToString();
+                                return Comm.varDouble(myOnLineVars[varName]).ToString();
                             }
 
                         case "System.String":
                             {
-                                return Comm.varString((int)(myOnLineVars[varName]));
+                                return Comm.varString(myOnLineVars[varName]);
                             }                            
 
                         default:
@@ -1977,7 +1977,7 @@ public sealed class MainScreen : Form
                 {
                     // Not on-line: the part of the address before the first dot selects the read,
                     // as in "inp.<mod>.<point>". If a segment is absent, int.Parse throws.
-                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                    string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                     string[] valueStr2 = valueStr[0].Split('.');
                     switch (valueStr2[0])
                     {
@@ -2001,7 +2001,7 @@ public sealed class MainScreen : Form
                             {
                                 int mod = int.Parse(valueStr2[1]);
                                 int inp = int.Parse(valueStr2[2]);
-                                Single value = (Single)Comm.varAInp(mod, inp);
+                                Single value = Comm.varAInp(mod, inp);
                                 return value.ToString();
                             }
 
@@ -2009,7 +2009,7 @@ public sealed class MainScreen : Form
                             {
                                 int mod = int.Parse(valueStr2[1]);
                                 int inp = int.Parse(valueStr2[2]);
-                                Single value = (Single)Comm.varAOut(mod, inp);
+                                Single value = Comm.varAOut(mod, inp);
                                 return value.ToString();
                             }
 
@@ -2021,7 +2021,7 @@ public sealed class MainScreen : Form
                                 // variable name.
                                 if (myVarCNT.ContainsKey(valueStr[0]))
                                 {
-                                    posic = (int)(myVarCNT[valueStr[0]]);
+                                    posic = myVarCNT[valueStr[0]];
                                     return Comm.varCNT(posic).ToString();
                                 }
                                 break;
@@ -2053,7 +2053,7 @@ public sealed class MainScreen : Form
             {
                 if (myOnLineVars.ContainsKey(varName))
                 {
-                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                    string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                     switch (valueStr[1])
                     {
                         case "System.Boolean":
@@ -2061,36 +2061,36 @@ public sealed class MainScreen : Form
                                 string[] valueStr2 = valueStr[0].Split('.');
                                 if (valueStr2[0] == string.Empty)
                                 {
-                                    Boolean tmpBool = Comm.varBool((int)myOnLineVars[varName]);
+                                    Boolean tmpBool = Comm.varBool(myOnLineVars[varName]);
                                     return tmpBool;
                                 }
                                 else
                                 {
-                                    Boolean tmpBool = Comm.varTMR((int)myOnLineVars[varName]);
+                                    Boolean tmpBool = Comm.varTMR(myOnLineVars[varName]);
                                     return tmpBool;
                                 }
                             }
 
                         case "System.Int16":
                             {
-                                Boolean tmpB = (Comm.varInt((int)myOnLineVars[varName]) != 0);
+                                Boolean tmpB = (Comm.varInt(myOnLineVars[varName]) != 0);
                                 return tmpB;
                             }
 
                         case "System.Int32":
                             {
-                                Boolean tmpB = (Comm.varLong((int)myOnLineVars[varName]) != 0);
+                                Boolean tmpB = (Comm.varLong(myOnLineVars[varName]) != 0);
                                 return tmpB;
                             }
 
                         case "System.Single":
                             {
-                                Boolean tmpB = (Comm.varFloat((int)myOnLineVars[varName]) != 0);
+                                Boolean tmpB = (Comm.varFloat(myOnLineVars[varName]) != 0);
                                 return tmpB;
                             }
                         case "System.Double":
                             {
-                                Boolean tmpB = (Comm.varDouble((int)myOnLineVars[varName]) != 0);
+                                Boolean tmpB = (Comm.varDouble(myOnLineVars[varName]) != 0);
                                 return tmpB;
                             }
 
@@ -2100,7 +2100,7 @@ public sealed class MainScreen : Form
                 }
                 else
                 {
-                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                    string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                     string[] valueStr2 = valueStr[0].Split('.');
                     switch (valueStr2[0])
                     {
@@ -2135,36 +2135,36 @@ public sealed class MainScreen : Form
             {
                 if (myOnLineVars.ContainsKey(varName))
                 {
-                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                    string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                     switch (valueStr[1])
                     {
                         case "System.Int16":
                             {
-                                return Comm.varInt((int)(myOnLineVars[varName]));
+                                return Comm.varInt(myOnLineVars[varName]);
                             }
 
                         case "System.Int32":
                             {
                                 // The long is narrowed in the default unchecked context, so
                                 // 4294967297 wraps to 1.
-                                return (int)(Comm.varLong((int)(myOnLineVars[varName])));
+                                return (int)(Comm.varLong(myOnLineVars[varName]));
                             }
 
                         case "System.Single":
                             {
                                 // The cast truncates toward zero: 3.9 gives 3 and -3.9 gives -3.
-                                return (int)Comm.varFloat((int)(myOnLineVars[varName]));
+                                return (int)Comm.varFloat(myOnLineVars[varName]);
                             }
 
                         case "System.Double":
                             {
-                                return (int)Comm.varDouble((int)(myOnLineVars[varName]));
+                                return (int)Comm.varDouble(myOnLineVars[varName]);
                             }
 
                         case "System.String":
                             {
                                 int myInt = 0;
-                                int.TryParse(Comm.varString((int)(myOnLineVars[varName])), out myInt);
+                                int.TryParse(Comm.varString(myOnLineVars[varName]), out myInt);
                                 return myInt;
                             }
 
@@ -2174,7 +2174,7 @@ public sealed class MainScreen : Form
                 }
                 else
                 {
-                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                    string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                     string[] valueStr2 = valueStr[0].Split('.');
                     switch (valueStr2[0])
                     {
@@ -2228,7 +2228,7 @@ public sealed class MainScreen : Form
                                 int posic;
                                 if (myVarCNT.ContainsKey(valueStr[0]))
                                 {
-                                    posic = (int)(myVarCNT[valueStr[0]]);
+                                    posic = myVarCNT[valueStr[0]];
                                     return (int)Comm.varCNT(posic);
                                 }
                                 break;
@@ -2261,33 +2261,33 @@ public sealed class MainScreen : Form
             {
                 if (myOnLineVars.ContainsKey(varName))
                 {
-                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                    string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                     switch (valueStr[1])
                     {
                         case "System.Int16":
                             {
-                                return Comm.varInt((int)(myOnLineVars[varName]));
+                                return Comm.varInt(myOnLineVars[varName]);
                             }
 
                         case "System.Int32":
                             {
-                                return Comm.varLong((int)(myOnLineVars[varName]));
+                                return Comm.varLong(myOnLineVars[varName]);
                             }
 
                         case "System.Single":
                             {
-                                return Comm.varFloat((int)(myOnLineVars[varName]));
+                                return Comm.varFloat(myOnLineVars[varName]);
                             }
 
                         case "System.Double":
                             {
-                                return Comm.varDouble((int)(myOnLineVars[varName]));
+                                return Comm.varDouble(myOnLineVars[varName]);
                             }
 
                         case "System.String":
                             {
                                 double myD = 0;
-                                double.TryParse(Comm.varString((int)(myOnLineVars[varName])), out myD);
+                                double.TryParse(Comm.varString(myOnLineVars[varName]), out myD);
                                 return myD;
                             }
 
@@ -2297,131 +2297,7 @@ public sealed class MainScreen : Form
                 }
                 else
                 {
-                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
-                    string[] valueStr2 = valueStr[0].Split('.');
-                    switch (valueStr2[0])
-                    {
-                        case "inp":
-                            {
-                                int mod = int.Parse(valueStr2[1]);
-                                int inp = int.Parse(valueStr2[2]);
-                                Boolean tmpb = Comm.varInp(mod, inp);
-                                if (tmpb == true)
-                                {
-                                    return 1;
-                                }
-                                else
-                                {
-                                    return 0;
-                                }
-                            }
-
-                        case "out":
-                            {
-                                int mod = int.Parse(valueStr2[1]);
-                                int inp = int.Parse(valueStr2[2]);
-                                Boolean tmpb = Comm.varOut(mod, inp);
-                                if (tmpb == true)
-                                {
-                                    return 1;
-                                }
-                                else
-                                {
-                                    return 0;
-                                }
-                            }
-
-                        case "ainp":
-                            {
-                                int mod = int.Parse(valueStr2[1]);
-                                int inp = int.Parse(valueStr2[2]);
-                                return (double)Comm.varAInp(mod, inp);
-                            }
-
-                        case "aout":
-                            {
-                                int mod = int.Parse(valueStr2[1]);
-                                int inp = int.Parse(valueStr2[2]);
-                                return (double)Comm.varAOut(mod, inp);
-                            }
-
-                        case "cnt":
-                            {
-                                int mod = int.Parse(valueStr2[1]);
-                                int posic;
-                                if (myVarCNT.ContainsKey(valueStr[0]))
-                                {
-                                    posic = (int)(myVarCNT[valueStr[0]]);
-                                    return (double)Comm.varCNT(posic);
-                                }
-                                break;
-                            }
-
-                        case "file":
-                            {
-                                int file = int.Parse(valueStr2[1]);
-                                int rung = int.Parse(valueStr2[2]);
-                                double myD = 0;
-                                double.TryParse(Comm.ReadDB(file, rung).ToString(), out myD);
-                                return myD;
-                            }
-                    }
-                }
-            }
-        }
-        return 0;
-    }
-
-    /// <summary>
-    /// Same mapping as ReadVariableDouble, returned as float for bar graphs and gauges.
-    /// </summary>
-    public float ReadVariableFloat(string varName)
-    {
-        if (ProjectState.clrVariables.ContainsKey(varName))
-        {
-            if (MainForm.GetRunMode() == true)
-            {
-                if (myOnLineVars.ContainsKey(varName))
-                {
-                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
-                    switch (valueStr[1])
-                    {
-                        case "System.Int16":
-                            {
-                                return Comm.varInt((int)(myOnLineVars[varName]));
-                            }
-
-                        case "System.Int32":
-                            {
-                                // A long converted to float keeps about 24 bits of precision, so
-                                // 16777217 reads as 16777216.
-                                return (Comm.varLong((int)(myOnLineVars[varName])));
-                            }
-
-                        case "System.Single":
-                            {
-                                return Comm.varFloat((int)(myOnLineVars[varName]));
-                            }
-
-                        case "System.Double":
-                            {
-                                return (float)(Comm.varDouble((int)(myOnLineVars[varName])));
-                            }
-
-                        case "System.String":
-                            {
-                                Single mySing = 0;
-                                Single.TryParse(Comm.varString((int)(myOnLineVars[varName])), out mySing);
-                                return mySing;
-                            }
-                        
-                        default:
-                            break;
-                    }
-                }
-                else
-                {
-                    string[] valueStr = ((string)(ProjectState.clrVariables[varName])).Split(',');
+                    string[] valueStr = ProjectState.clrVariables[varName].Split(',');
                     string[] valueStr2 = valueStr[0].Split('.');
                     switch (valueStr2[0])
                     {
@@ -2475,7 +2351,131 @@ public sealed class MainScreen : Form
                                 int posic;
                                 if (myVarCNT.ContainsKey(valueStr[0]))
                                 {
-                                    posic = (int)(myVarCNT[valueStr[0]]);
+                                    posic = myVarCNT[valueStr[0]];
+                                    return Comm.varCNT(posic);
+                                }
+                                break;
+                            }
+
+                        case "file":
+                            {
+                                int file = int.Parse(valueStr2[1]);
+                                int rung = int.Parse(valueStr2[2]);
+                                double myD = 0;
+                                double.TryParse(Comm.ReadDB(file, rung).ToString(), out myD);
+                                return myD;
+                            }
+                    }
+                }
+            }
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// Same mapping as ReadVariableDouble, returned as float for bar graphs and gauges.
+    /// </summary>
+    public float ReadVariableFloat(string varName)
+    {
+        if (ProjectState.clrVariables.ContainsKey(varName))
+        {
+            if (MainForm.GetRunMode() == true)
+            {
+                if (myOnLineVars.ContainsKey(varName))
+                {
+                    string[] valueStr = ProjectState.clrVariables[varName].Split(',');
+                    switch (valueStr[1])
+                    {
+                        case "System.Int16":
+                            {
+                                return Comm.varInt(myOnLineVars[varName]);
+                            }
+
+                        case "System.Int32":
+                            {
+                                // A long converted to float keeps about 24 bits of precision, so
+                                // 16777217 reads as 16777216.
+                                return (Comm.varLong(myOnLineVars[varName]));
+                            }
+
+                        case "System.Single":
+                            {
+                                return Comm.varFloat(myOnLineVars[varName]);
+                            }
+
+                        case "System.Double":
+                            {
+                                return (float)(Comm.varDouble(myOnLineVars[varName]));
+                            }
+
+                        case "System.String":
+                            {
+                                Single mySing = 0;
+                                Single.TryParse(Comm.varString(myOnLineVars[varName]), out mySing);
+                                return mySing;
+                            }
+                        
+                        default:
+                            break;
+                    }
+                }
+                else
+                {
+                    string[] valueStr = ProjectState.clrVariables[varName].Split(',');
+                    string[] valueStr2 = valueStr[0].Split('.');
+                    switch (valueStr2[0])
+                    {
+                        case "inp":
+                            {
+                                int mod = int.Parse(valueStr2[1]);
+                                int inp = int.Parse(valueStr2[2]);
+                                Boolean tmpb = Comm.varInp(mod, inp);
+                                if (tmpb == true)
+                                {
+                                    return 1;
+                                }
+                                else
+                                {
+                                    return 0;
+                                }
+                            }
+
+                        case "out":
+                            {
+                                int mod = int.Parse(valueStr2[1]);
+                                int inp = int.Parse(valueStr2[2]);
+                                Boolean tmpb = Comm.varOut(mod, inp);
+                                if (tmpb == true)
+                                {
+                                    return 1;
+                                }
+                                else
+                                {
+                                    return 0;
+                                }
+                            }
+
+                        case "ainp":
+                            {
+                                int mod = int.Parse(valueStr2[1]);
+                                int inp = int.Parse(valueStr2[2]);
+                                return Comm.varAInp(mod, inp);
+                            }
+
+                        case "aout":
+                            {
+                                int mod = int.Parse(valueStr2[1]);
+                                int inp = int.Parse(valueStr2[2]);
+                                return Comm.varAOut(mod, inp);
+                            }
+
+                        case "cnt":
+                            {
+                                int mod = int.Parse(valueStr2[1]);
+                                int posic;
+                                if (myVarCNT.ContainsKey(valueStr[0]))
+                                {
+                                    posic = myVarCNT[valueStr[0]];
                                     return Comm.varCNT(posic);
                                 }
                                 break;
