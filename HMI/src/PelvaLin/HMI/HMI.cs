@@ -455,7 +455,7 @@ namespace PelvaLin.HMI
              {
                if(control.Tag is ExterCtr)
                {
-                prop.SelectedObject = (object)control;
+                prop.SelectedObject = control;
                 return;   
                }
                prop.SelectedObject = control.Tag;  
@@ -471,7 +471,7 @@ namespace PelvaLin.HMI
              {
                if(control.Tag is ExterCtr)
                {
-                prop.SelectedObject = (object)control;
+                prop.SelectedObject = control;
                 return;   
                }
                prop.SelectedObject = control.Tag;  

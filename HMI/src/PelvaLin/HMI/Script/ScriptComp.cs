@@ -57,9 +57,7 @@ namespace PelvaLin.HMI.Script
             // Lets scripts use the host application's own types.
             string mainAssembly = System.Reflection.Assembly.GetAssembly(typeof(MainForm)).Location;
             Params.ReferencedAssemblies.Add(mainAssembly);
-            CompilerResults Results =
-                Provider.CompileAssemblyFromSource(Params, new string[] { Source });
-            return Results;
+            return Provider.CompileAssemblyFromSource(Params, new string[] { Source });
         }
 
         /// <summary>
