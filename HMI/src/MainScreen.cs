@@ -1564,7 +1564,7 @@ public sealed class MainScreen : Form
     }
 
     /// <summary>
-    /// Does nothing outside run mode or for names absent from ProjectState.clrVariables. Each ha value has
+    /// Does nothing outside run mode or for names absent from ProjectState.clrVariables. Each value has
     /// the form "&lt;address&gt;,&lt;CLR type name&gt;". On-line variables are forced according to
     /// that type; other variables are forced only when their address starts with "out". Types not
     /// listed are ignored.
